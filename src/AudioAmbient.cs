@@ -30,7 +30,7 @@ public class AudioAmbient : MonoBehaviour
         if (ControlGame._typeGame == ControlGame.TypeGame.Game ||
             ControlGame._typeGame == ControlGame.TypeGame.TestBase)
             PlayInGame();
-        if (ControlGame._typeGame == ControlGame.TypeGame.MainMenu)
+        if (ControlGame._typeGame == ControlGame.TypeGame.Menu)
             PlayInMenu();
     }
 
@@ -45,7 +45,7 @@ public class AudioAmbient : MonoBehaviour
     }
 
     /// <summary>
-    /// Starts a new random track whenever the current one ends. In MainMenu and ChangeBase this
+    /// Starts a new random track whenever the current one ends. In Menu and ChangeBase this
     /// calls PlayInMenu, which plays nothing.
     /// </summary>
     void _Update()
@@ -57,7 +57,7 @@ public class AudioAmbient : MonoBehaviour
                 PlayInGame();
         }
 
-        if (ControlGame._typeGame == ControlGame.TypeGame.MainMenu ||
+        if (ControlGame._typeGame == ControlGame.TypeGame.Menu ||
             ControlGame._typeGame == ControlGame.TypeGame.ChangeBase)
         {
             if (!source.isPlaying)

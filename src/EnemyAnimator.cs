@@ -245,6 +245,7 @@ public class EnemyAnimator : MonoBehaviour
         return smashGun;
     }
 
+    public enum States { Idle, Walk, AngleL, AngleR, Run, Smash, DeadSimple, ViewZone } // CurrentAnim() values 0-5; DeadSimple/ViewZone are never returned by it
     public int CurrentAnim()
     {
         // Returns -1 when the current state is none of the listed ones; later checks win if

@@ -4,8 +4,6 @@ using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.SceneManagement;
 using NetworkAsync;
-using NetworkAsync.Response;
-using NetworkAsync.Request;
 
 public class GameControllInLevel : MonoBehaviour{
     /// <summary>

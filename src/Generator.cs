@@ -1,7 +1,5 @@
 using UnityEngine;
 using NetworkAsync;
-using NetworkAsync.Response;
-using NetworkAsync.Request;
 using UnityEngine.Analytics;
 
 public class Generator : MonoBehaviour{

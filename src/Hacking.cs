@@ -4,8 +4,6 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using NetworkAsync;
 using NetworkAsync.Profile;
-using NetworkAsync.Response;
-using NetworkAsync.Request;
 using UnityEngine.Analytics;
 
 /// <summary>

@@ -206,7 +206,7 @@ public class PositionObject : MonoBehaviour {
 		StartCoroutine(Sav());
 	}
 
-	public void LoadAnsewerServer (bool value) {
+	public void LoadAnsewerServer (bool value = false) {
 		// Cleanup runs only while the load panel is still showing, so a second false answer does
 		// not close the editor twice.
 		if (!value && panelLoadAnswer.activeSelf) {

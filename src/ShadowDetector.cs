@@ -16,7 +16,7 @@ public class ShadowDetector : MonoBehaviour
     private void Start()
     {
         // The saved setting overrides the inspector distance.
-        distance = PlayerSave.GetFloat("ShadowDistance");
+        distance = PlayerSave.GetFloat("ShadowDetector");
         BoxCollider[] list = GetComponentsInChildren<BoxCollider>();
         listBox.Clear();
         for (int i = 0; i < list.Length; i++)

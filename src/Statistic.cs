@@ -110,7 +110,7 @@ public class Statistic : MonoBehaviour
     /// Stats are stored under "Statistics_" plus the enum number, so renumbering the enum moves all
     /// saved values. The file is written only when save is true.
     /// </summary>
-    public static void Set(ListStat stat, bool save)
+    public static void Set(ListStat stat, bool save = false)
     {
         PlayerSave.SetInt("Statistics_" + (int)stat, PlayerSave.GetInt("Statistics_" + (int)stat) + 1);
         if (save)
@@ -119,7 +119,7 @@ public class Statistic : MonoBehaviour
     /// <summary>
     /// Adds value rather than one, for example seconds of play time.
     /// </summary>
-    public static void Set(ListStat stat, int value, bool save)
+    public static void Set(ListStat stat, int value, bool save = false)
     {
         PlayerSave.SetInt("Statistics_" + (int)stat, PlayerSave.GetInt("Statistics_" + (int)stat) + value);
         if (save)

@@ -67,7 +67,7 @@ public class Teleport : MonoBehaviour
 
     private void Update()
     {
-        if (ControlGame._typeGame == ControlGame.TypeGame.TestCamera || ControlGame._typeGame == ControlGame.TypeGame.ChangeBase)
+        if (ControlGame._typeGame == ControlGame.TypeGame.WatchBase || ControlGame._typeGame == ControlGame.TypeGame.ChangeBase)
             return;
         if (startTimer)
         {

@@ -299,7 +299,7 @@ namespace NetworkAsync.Alliance
             }
         }
 
-        public static void SetRequest(string idAlliance, string idPlayer, int invate, bool creator, bool add = false)
+        public static void SetRequest(string idAlliance, string idPlayer, int invate = 0, bool creator = false, bool add = false)
         {
             instance.StartCoroutine(instance._Request(idAlliance, idPlayer, invate.ToString(), creator, add));
         }

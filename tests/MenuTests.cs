@@ -1,0 +1,234 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Rules of the menu-side classes: tutorial hints, shop purchase, VIP, energy, cards, daily
+/// quests, sounds, help and the player's creation at the end of the tutorial.
+/// </summary>
+public class MenuTests
+{
+    static T Add<T>(string name) where T : Component
+    {
+        return Host.Fill(new GameObject(name).AddComponent<T>());
+    }
+
+    static void SetField(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    [Fact]
+    public void TutorialCloseKeyRecordsHintDone()
+    {
+        Host.Reset();
+        PlayerSave.SetInt("Tutorial_text_19", 0);
+        Add<Tutorial>("Tutorial");
+
+        Assert.True(Tutorial.GetSave("Tutorial_text_19"));
+        Tutorial.Close("Tutorial_text_19");
+        Assert.False(Tutorial.GetSave("Tutorial_text_19"));
+    }
+
+    [Fact]
+    public void TutorialTimedHintsFollowEachOtherAndSaveTheirKey()
+    {
+        Host.Reset();
+        PlayerSave.SetInt("Tutorial_text_18", 0);
+        Tutorial tutorial = Add<Tutorial>("Tutorial");
+
+        // Door.OpenDoor's pair: text 9 for 5 s, then text 5 for 5.2 s.
+        Tutorial.Open("nine", 5f, false, -175f);
+        Tutorial.Open("five", 5.2f, -200f);
+        Assert.Equal("nine", tutorial.text.text);
+        Host.Step(5.1f);
+        Assert.Equal("five", tutorial.text.text);
+        Host.Step(5.3f);
+        Assert.False(tutorial.panel.activeSelf);
+
+        // TutorialMainMenu's hint 18: shown 3 s, then recorded as done.
+        Tutorial.Open("eighteen", 3, "Tutorial_text_18");
+        Assert.True(Tutorial.GetSave("Tutorial_text_18"));
+        Host.Step(3.1f);
+        Assert.False(Tutorial.GetSave("Tutorial_text_18"));
+    }
+
+    [Fact]
+    public void PurchaseWithoutPaymentGrantsNothing()
+    {
+        Host.Reset();
+        Billing.Store.SetPaidForTest(false);
+        EncriptValue.SetInt("Gold", 5);
+        PlayerSave.SetFloat("FullPurchase", 0f);
+
+        SalePack pack = Add<SalePack>("SalePack");
+        SalePack.PanelItem[] panels = new SalePack.PanelItem[6];
+        for (int i = 0; i < panels.Length; i++)
+            panels[i] = new SalePack.PanelItem { panel = new GameObject("Panel" + i), topText = Add<Text>("Top" + i), downText = Add<Text>("Down" + i) };
+        SetField(pack, "panelImg", panels);
+        SetField(pack, "typeMoney", new SalePack.Money[] { new SalePack.Money { gold = 100, cardChance = new SalePack.CardChance(), flash = new SalePack.FlashData[0] } });
+
+        Purhaser shop = Add<Purhaser>("Purhaser");
+        shop.salePack = pack;
+        shop.products = new Purhaser.Product[] { new Purhaser.Product { id = "gold_100", price = 0.99f, type = SalePack.Type.Gold, pack = 0 } };
+
+        shop.Buy(0);
+        Host.Step();
+
+        Assert.Equal(5, EncriptValue.GetInt("Gold"));
+        Assert.Equal(0f, PlayerSave.GetFloat("FullPurchase"));
+    }
+
+    [Fact]
+    public void EnergyComesBackOverServerTime()
+    {
+        Host.Reset();
+        PlayerSave.SetInt("Energy", 5);
+        PlayerSave.SetInt("MaxEnergy", 20);
+        PlayerSave.SetInt("EnergySpeed", 300);
+        PlayerSave.SetInt("EnergyGuard", 3);
+        PlayerSave.SetInt("EnergyTime", 1000);
+        Energy energy = Add<Energy>("Energy");
+
+        // getAllData's utc_time 700 s after the last attack: two steps of 3 points.
+        energy.Get("1700");
+        Assert.Equal(11, PlayerSave.GetInt("Energy"));
+        Assert.Equal(1600, PlayerSave.GetInt("EnergyTime"));
+
+        // The menu stays open: 200 s more complete the next step.
+        Host.Step(200f);
+        Assert.Equal(14, PlayerSave.GetInt("Energy"));
+    }
+
+    [Fact]
+    public void IssuedCardsAreWrittenToTheSave()
+    {
+        Host.Reset();
+        ImprovementPlayer.itemData = null;
+        DrawningCard cards = Add<DrawningCard>("DrawningCard");
+        for (int t = 0; t < cards.countType; t++)
+        {
+            PlayerSave.SetInt("Card_" + t + "_4", 0);
+            PlayerSave.SetInt("CardNew_" + t + "_4", 0);
+        }
+
+        // SalePack.Issunace: three cards of level 5 ("5-7 Lvl"), then NewCards.
+        for (int i = 0; i < 3; i++)
+            DrawningCard.instance.Type(4, false);
+        DrawningCard.instance.NewCards();
+
+        int held = 0, fresh = 0;
+        for (int t = 0; t < cards.countType; t++)
+        {
+            held += PlayerSave.GetInt("Card_" + t + "_4");
+            fresh += PlayerSave.GetInt("CardNew_" + t + "_4") == 1 ? 1 : 0;
+        }
+        Assert.Equal(3, held);
+        Assert.True(fresh >= 1);
+    }
+
+    [Fact]
+    public void CompletedDailyQuestPaysOnce()
+    {
+        Host.Reset();
+        PlayerSave.SetString("DailyQuestDay", string.Empty);
+        EncriptValue.SetInt("Gold", 0);
+        DailyQuest daily = Add<DailyQuest>("DailyQuest");
+
+        daily._Start("120");
+        int type = PlayerSave.GetInt("DailyQuestType_0");
+        int target = PlayerSave.GetInt("DailyQuestTarget_0");
+        int gold = PlayerSave.GetInt("DailyQuestGold_0");
+        Assert.True(target > 0);
+
+        DailyQuest.Set(type, target);
+        daily._Start("120");
+        daily._Start("120");
+
+        Assert.Equal(gold, EncriptValue.GetInt("Gold"));
+    }
+
+    [Fact]
+    public void LoopingSoundStopsByName()
+    {
+        Host.Reset();
+        AudioManager audio = Add<AudioManager>("Audio");
+        audio.sounds = new AudioManager.Sound[] { new AudioManager.Sound { name = "Hacking", loop = true, clip = Resources.Load<AudioClip>("Sound/Hacking") } };
+
+        AudioManager.Play("Hacking");
+        Assert.True(audio.sounds[0].source.isPlaying);
+        AudioManager.Stop("Hacking");
+        Assert.False(audio.sounds[0].source.isPlaying);
+    }
+
+    [Fact]
+    public void HelpOpensTheAskedPage()
+    {
+        Host.Reset();
+        Help help = Add<Help>("Help");
+        help.titles = new Help.Title[2];
+        for (int t = 0; t < 2; t++)
+            help.titles[t] = new Help.Title { panel = new GameObject("Title" + t), pages = new GameObject[] { new GameObject("Page0"), new GameObject("Page1") } };
+        help.textLabel = null;
+        help.textHelp = null;
+
+        help.OpenTitleMenu(1, 0);
+
+        Assert.True(help.panel.activeSelf);
+        Assert.True(help.titles[0].pages[1].activeSelf);
+        Assert.False(help.titles[0].pages[0].activeSelf);
+        Assert.False(help.titles[1].panel.activeSelf);
+    }
+
+    [Fact]
+    public void VipAwardGrantsVipUntilItsEnd()
+    {
+        Host.Reset();
+        using (GameServer.Server server = GameServer.Server.Start(0))
+        {
+            Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
+            PlayerSave.SetInt("VIP", 0);
+            PlayerSave.SetInt("VipTimeEnd", 0);
+            PlayerSave.SetInt("VipMinutes", 0);
+            Vip vip = Add<Vip>("Vip");
+
+            vip.SetVipAward(60, false);
+            Assert.True(Host.RunUntil(() => PlayerSave.GetInt("VipTimeEnd") > 0));
+            Assert.Equal(1, PlayerSave.GetInt("VIP"));
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            Assert.InRange(PlayerSave.GetInt("VipTimeEnd") - now, 3500, 3700);
+
+            // A VIP whose end has passed loses it at the next start.
+            PlayerSave.SetInt("VipTimeEnd", (int)now - 10);
+            Host.Reset();
+            Add<Vip>("Vip");
+            Assert.True(Host.RunUntil(() => PlayerSave.GetInt("VIP") == 0));
+        }
+    }
+
+    [Fact]
+    public void NameAtTheEndOfTheTutorialCreatesThePlayer()
+    {
+        Host.Reset();
+        using (GameServer.Server server = GameServer.Server.Start(0))
+        {
+            Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
+            PlayerSave.SetString("PlayerID", string.Empty);
+            PlayerSave.SetInt("Tutorial", 0);
+            EnterName enter = Add<EnterName>("EnterName");
+
+            EnterName.instance.CreatePlayer();
+            enter.inputName.text = "Newcomer" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            enter.buttonOk.onClick.Invoke();
+
+            Assert.True(Host.RunUntil(() => PlayerSave.GetString("PlayerID") != string.Empty));
+            Assert.Equal(1, PlayerSave.GetInt("Tutorial"));
+            Assert.True(EnterName.tutorial);
+            Assert.Equal("Scene_" + PlayerSave.GetInt("SceneGamePlayer"), LoadScene.nameLoad);
+            Host.Step();
+            Assert.Equal("load", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
+    }
+}
