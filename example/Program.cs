@@ -90,6 +90,7 @@ namespace Example
         /// <summary>The panel that waits for the player, with its text; null while none is open.</summary>
         public string WaitingPanel()
         {
+            if (loadGame == null) return null;
             if (Get<GameObject>(loadGame, "panel").activeSelf) return "panel: " + Get<Text>(loadGame, "panelText").text;
             if (Get<GameObject>(loadGame, "panelBeta").activeSelf) return "panelBeta";
             if (updateGameInfo.panel.activeSelf) return "update notes: " + Get<Text>(updateGameInfo, "textLabel").text;
