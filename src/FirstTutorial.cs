@@ -147,7 +147,7 @@ public class FirstTutorial : MonoBehaviour
 
     private IEnumerator Restart(int room)
     {
-        yield return new WaitForSecondsRealtime(restartDelay);
+        yield return new WaitForSeconds(restartDelay);
 
         Tutorial.Close();
         if (room >= 0 && room < roomStart.Length && roomStart[room] != null && PlayerController.instance != null)

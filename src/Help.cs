@@ -1,11 +1,9 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// Help screen: a menu of titles, each title a set of pages. Open shows the menu (from the
 /// settings); OpenTitleMenu jumps to one page of one title (from the help buttons in the game,
-/// MainMenu.OpenHelpSubTitle then OpenHelpTitle). Page texts are localised as
-/// "HelpLabel_{title}_{page}" and "Help_{title}_{page}".
+/// MainMenu.OpenHelpSubTitle then OpenHelpTitle). The pages carry their own texts.
 /// </summary>
 public class Help : MonoBehaviour
 {
@@ -21,8 +19,6 @@ public class Help : MonoBehaviour
     public GameObject panel;
     public GameObject menu;
     public Title[] titles = new Title[0];
-    public Text textLabel;
-    public Text textHelp;
 
     void Awake()
     {
@@ -43,11 +39,6 @@ public class Help : MonoBehaviour
         if (menu != null)
             menu.SetActive(false);
         ShowTitle(title, subtitle);
-
-        if (textLabel != null)
-            textLabel.text = LocalizationManager.GetWord("HelpLabel_" + title + "_" + subtitle);
-        if (textHelp != null)
-            textHelp.text = LocalizationManager.GetWord("Help_" + title + "_" + subtitle);
     }
 
     /// <summary>Shows only title `title` and its page `page`; -1 hides them all.</summary>

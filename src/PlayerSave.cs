@@ -13,6 +13,8 @@ public static class PlayerSave
     static Dictionary<string, float> floats = new Dictionary<string, float>();
     static Dictionary<string, string> strings = new Dictionary<string, string>();
     static Dictionary<string, List<float>> arrays = new Dictionary<string, List<float>>();
+    // Keys set since the file was last written, by map: "i:", "f:", "s:" or "a:" and the key.
+    static HashSet<string> changed = new HashSet<string>();
 
     public static int GetInt(string key, bool flag = false)
     {
@@ -38,18 +40,21 @@ public static class PlayerSave
     public static void SetInt(string key, int value, bool save = false)
     {
         ints[key] = value;
+        changed.Add("i:" + key);
         if (save) PlayerSaveFile.SaveFile();
     }
 
     public static void SetFloat(string key, float value, bool save = false)
     {
         floats[key] = value;
+        changed.Add("f:" + key);
         if (save) PlayerSaveFile.SaveFile();
     }
 
     public static void SetString(string key, string value, bool save = false)
     {
         strings[key] = value ?? string.Empty;
+        changed.Add("s:" + key);
         if (save) PlayerSaveFile.SaveFile();
     }
 
@@ -65,6 +70,7 @@ public static class PlayerSave
     public static void SetArrayFloat(string key, List<float> value)
     {
         arrays[key] = value == null ? new List<float>() : new List<float>(value);
+        changed.Add("a:" + key);
     }
 
     /// <summary>
@@ -84,6 +90,7 @@ public static class PlayerSave
     public static void SetPosition(string key, Vector3 value)
     {
         arrays[key] = new List<float> { value.x, value.y, value.z };
+        changed.Add("a:" + key);
     }
 
     /// <summary>
@@ -100,11 +107,41 @@ public static class PlayerSave
     internal static Dictionary<string, string> Strings { get { return strings; } }
     internal static Dictionary<string, List<float>> Arrays { get { return arrays; } }
 
-    internal static void Replace(Dictionary<string, int> i, Dictionary<string, float> f, Dictionary<string, string> s, Dictionary<string, List<float>> a)
+    /// <summary>
+    /// Takes the values read from a file. With keepChanged, values set since the last write stay
+    /// on top of the file's, so reading the file never loses them.
+    /// </summary>
+    internal static void Replace(Dictionary<string, int> i, Dictionary<string, float> f, Dictionary<string, string> s, Dictionary<string, List<float>> a, bool keepChanged)
     {
+        if (keepChanged)
+        {
+            foreach (string c in changed)
+            {
+                string key = c.Substring(2);
+                switch (c[0])
+                {
+                    case 'i': if (ints.ContainsKey(key)) i[key] = ints[key]; break;
+                    case 'f': if (floats.ContainsKey(key)) f[key] = floats[key]; break;
+                    case 's': if (strings.ContainsKey(key)) s[key] = strings[key]; break;
+                    case 'a': if (arrays.ContainsKey(key)) a[key] = arrays[key]; break;
+                }
+            }
+        }
+        else
+        {
+            changed.Clear();
+        }
         ints = i;
         floats = f;
         strings = s;
         arrays = a;
+    }
+
+    /// <summary>
+    /// Called once the values are on disk.
+    /// </summary>
+    internal static void Written()
+    {
+        changed.Clear();
     }
 }

@@ -6,8 +6,9 @@ using UnityEngine;
 
 /// <summary>
 /// Keeps PlayerSave's values in the file "PlayerSave.dat" under Application.persistentDataPath.
-/// LoadFile reads the file once per save location, so the several scene Awakes that call it do
-/// not throw away values set since; a missing file reads as an empty save (first run).
+/// LoadFile reads the file once per save location (the several scene Awakes that call it change
+/// nothing after the first), and values set but not yet written stay on top of what it reads; a
+/// missing file reads as an empty save (first run).
 /// </summary>
 public static class PlayerSaveFile
 {
@@ -55,17 +56,9 @@ public static class PlayerSaveFile
             arrays = new Dictionary<string, List<float>>();
         }
 
-        // Values set before the very first load (a script's Awake running ahead of the loader)
-        // are kept on top of the file's values.
-        if (loadedPath == null)
-        {
-            foreach (var p in PlayerSave.Ints) ints[p.Key] = p.Value;
-            foreach (var p in PlayerSave.Floats) floats[p.Key] = p.Value;
-            foreach (var p in PlayerSave.Strings) strings[p.Key] = p.Value;
-            foreach (var p in PlayerSave.Arrays) arrays[p.Key] = p.Value;
-        }
-
-        PlayerSave.Replace(ints, floats, strings, arrays);
+        // Values set and not yet written (a script's Awake running ahead of the loader) stay on
+        // top of the file's values.
+        PlayerSave.Replace(ints, floats, strings, arrays, true);
         loadedPath = path;
 
         // Timers kept in the save go on counting once it is read.
@@ -83,6 +76,7 @@ public static class PlayerSaveFile
             string temp = path + ".tmp";
             File.WriteAllBytes(temp, Write());
             File.Move(temp, path, true);
+            PlayerSave.Written();
         }
         catch (Exception e)
         {
@@ -111,7 +105,7 @@ public static class PlayerSaveFile
         Dictionary<string, List<float>> arrays;
         if (data == null || !Read(data, out ints, out floats, out strings, out arrays))
             return false;
-        PlayerSave.Replace(ints, floats, strings, arrays);
+        PlayerSave.Replace(ints, floats, strings, arrays, false);
         loadedPath = FilePath;
         SaveFile();
         return true;

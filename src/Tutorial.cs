@@ -14,6 +14,7 @@ public class Tutorial : MonoBehaviour
 {
     private static Tutorial instance;
 
+    /// <summary>The hint panel: a child object, so hiding it does not stop this component's timers.</summary>
     public GameObject panel;
     public RectTransform panelRect;
     public Text text;

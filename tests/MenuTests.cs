@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -10,22 +11,12 @@ using Xunit;
 /// </summary>
 public class MenuTests
 {
-    static T Add<T>(string name) where T : Component
-    {
-        return Host.Fill(new GameObject(name).AddComponent<T>());
-    }
-
-    static void SetField(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-    }
-
     [Fact]
     public void TutorialCloseKeyRecordsHintDone()
     {
         Host.Reset();
         PlayerSave.SetInt("Tutorial_text_19", 0);
-        Add<Tutorial>("Tutorial");
+        TestScene.Add<Tutorial>("Tutorial");
 
         Assert.True(Tutorial.GetSave("Tutorial_text_19"));
         Tutorial.Close("Tutorial_text_19");
@@ -37,7 +28,7 @@ public class MenuTests
     {
         Host.Reset();
         PlayerSave.SetInt("Tutorial_text_18", 0);
-        Tutorial tutorial = Add<Tutorial>("Tutorial");
+        Tutorial tutorial = TestScene.Add<Tutorial>("Tutorial");
 
         // Door.OpenDoor's pair: text 9 for 5 s, then text 5 for 5.2 s.
         Tutorial.Open("nine", 5f, false, -175f);
@@ -55,6 +46,22 @@ public class MenuTests
         Assert.False(Tutorial.GetSave("Tutorial_text_18"));
     }
 
+    /// <summary>The shop with one product: SalePack's gold pack 0 (100 Gold) for $0.99.</summary>
+    static Purhaser GoldShop()
+    {
+        SalePack pack = TestScene.Add<SalePack>("SalePack");
+        SalePack.PanelItem[] panels = new SalePack.PanelItem[6];
+        for (int i = 0; i < panels.Length; i++)
+            panels[i] = new SalePack.PanelItem { panel = new GameObject("Panel" + i), topText = TestScene.Add<Text>("Top" + i), downText = TestScene.Add<Text>("Down" + i) };
+        TestScene.SetField(pack, "panelImg", panels);
+        TestScene.SetField(pack, "typeMoney", new SalePack.Money[] { new SalePack.Money { gold = 100, cardChance = new SalePack.CardChance(), flash = new SalePack.FlashData[0] } });
+
+        Purhaser shop = TestScene.Add<Purhaser>("Purhaser");
+        shop.salePack = pack;
+        shop.products = new Purhaser.Product[] { new Purhaser.Product { id = "gold_100", price = 0.99f, type = SalePack.Type.Gold, pack = 0 } };
+        return shop;
+    }
+
     [Fact]
     public void PurchaseWithoutPaymentGrantsNothing()
     {
@@ -62,23 +69,40 @@ public class MenuTests
         Billing.Store.SetPaidForTest(false);
         EncriptValue.SetInt("Gold", 5);
         PlayerSave.SetFloat("FullPurchase", 0f);
-
-        SalePack pack = Add<SalePack>("SalePack");
-        SalePack.PanelItem[] panels = new SalePack.PanelItem[6];
-        for (int i = 0; i < panels.Length; i++)
-            panels[i] = new SalePack.PanelItem { panel = new GameObject("Panel" + i), topText = Add<Text>("Top" + i), downText = Add<Text>("Down" + i) };
-        SetField(pack, "panelImg", panels);
-        SetField(pack, "typeMoney", new SalePack.Money[] { new SalePack.Money { gold = 100, cardChance = new SalePack.CardChance(), flash = new SalePack.FlashData[0] } });
-
-        Purhaser shop = Add<Purhaser>("Purhaser");
-        shop.salePack = pack;
-        shop.products = new Purhaser.Product[] { new Purhaser.Product { id = "gold_100", price = 0.99f, type = SalePack.Type.Gold, pack = 0 } };
+        Purhaser shop = GoldShop();
 
         shop.Buy(0);
         Host.Step();
 
         Assert.Equal(5, EncriptValue.GetInt("Gold"));
         Assert.Equal(0f, PlayerSave.GetFloat("FullPurchase"));
+    }
+
+    [Fact]
+    public void PaidPurchaseGrantsThePackAndLogsIt()
+    {
+        Host.Reset();
+        using (GameServer.Server server = TestScene.StartServer())
+        {
+            PlayerSave.SetString("SLanguageLL", "ENG");
+            UIMenu menu = TestScene.MenuWithMessagePanel();
+            Transform ok = menu.panelOk.transform.Find("Panel/PanelOk");
+            NetworkAsync.Profile.ProfilePlayer profile = TestScene.Add<NetworkAsync.Profile.ProfilePlayer>("ProfilePlayer");
+            profile.enabled = false;
+            profile.setValue = null;
+            EncriptValue.SetInt("Gold", 5);
+            PlayerSave.SetFloat("FullPurchase", 0f);
+            Purhaser shop = GoldShop();
+
+            Billing.Store.SetPaidForTest(true);
+            try { shop.Buy(0); }
+            finally { Billing.Store.SetPaidForTest(false); }
+
+            Assert.Equal(105, EncriptValue.GetInt("Gold"));
+            Assert.Equal("105", menu.goldText.text);
+            Assert.Equal(0.99f, PlayerSave.GetFloat("FullPurchase"));
+            Assert.Equal(LocalizationManager.GetWord("FinishBuyPack"), ok.Find("Text").GetComponent<Text>().text);
+        }
     }
 
     [Fact]
@@ -90,7 +114,7 @@ public class MenuTests
         PlayerSave.SetInt("EnergySpeed", 300);
         PlayerSave.SetInt("EnergyGuard", 3);
         PlayerSave.SetInt("EnergyTime", 1000);
-        Energy energy = Add<Energy>("Energy");
+        Energy energy = TestScene.Add<Energy>("Energy");
 
         // getAllData's utc_time 700 s after the last attack: two steps of 3 points.
         energy.Get("1700");
@@ -107,7 +131,7 @@ public class MenuTests
     {
         Host.Reset();
         ImprovementPlayer.itemData = null;
-        DrawningCard cards = Add<DrawningCard>("DrawningCard");
+        DrawningCard cards = TestScene.Add<DrawningCard>("DrawningCard");
         for (int t = 0; t < cards.countType; t++)
         {
             PlayerSave.SetInt("Card_" + t + "_4", 0);
@@ -135,7 +159,7 @@ public class MenuTests
         Host.Reset();
         PlayerSave.SetString("DailyQuestDay", string.Empty);
         EncriptValue.SetInt("Gold", 0);
-        DailyQuest daily = Add<DailyQuest>("DailyQuest");
+        DailyQuest daily = TestScene.Add<DailyQuest>("DailyQuest");
 
         daily._Start("120");
         int type = PlayerSave.GetInt("DailyQuestType_0");
@@ -154,7 +178,7 @@ public class MenuTests
     public void LoopingSoundStopsByName()
     {
         Host.Reset();
-        AudioManager audio = Add<AudioManager>("Audio");
+        AudioManager audio = TestScene.Add<AudioManager>("Audio");
         audio.sounds = new AudioManager.Sound[] { new AudioManager.Sound { name = "Hacking", loop = true, clip = Resources.Load<AudioClip>("Sound/Hacking") } };
 
         AudioManager.Play("Hacking");
@@ -167,12 +191,10 @@ public class MenuTests
     public void HelpOpensTheAskedPage()
     {
         Host.Reset();
-        Help help = Add<Help>("Help");
+        Help help = TestScene.Add<Help>("Help");
         help.titles = new Help.Title[2];
         for (int t = 0; t < 2; t++)
             help.titles[t] = new Help.Title { panel = new GameObject("Title" + t), pages = new GameObject[] { new GameObject("Page0"), new GameObject("Page1") } };
-        help.textLabel = null;
-        help.textHelp = null;
 
         help.OpenTitleMenu(1, 0);
 
@@ -186,13 +208,12 @@ public class MenuTests
     public void VipAwardGrantsVipUntilItsEnd()
     {
         Host.Reset();
-        using (GameServer.Server server = GameServer.Server.Start(0))
+        using (GameServer.Server server = TestScene.StartServer())
         {
-            Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
             PlayerSave.SetInt("VIP", 0);
             PlayerSave.SetInt("VipTimeEnd", 0);
             PlayerSave.SetInt("VipMinutes", 0);
-            Vip vip = Add<Vip>("Vip");
+            Vip vip = TestScene.Add<Vip>("Vip");
 
             vip.SetVipAward(60, false);
             Assert.True(Host.RunUntil(() => PlayerSave.GetInt("VipTimeEnd") > 0));
@@ -203,21 +224,54 @@ public class MenuTests
             // A VIP whose end has passed loses it at the next start.
             PlayerSave.SetInt("VipTimeEnd", (int)now - 10);
             Host.Reset();
-            Add<Vip>("Vip");
+            TestScene.Add<Vip>("Vip");
             Assert.True(Host.RunUntil(() => PlayerSave.GetInt("VIP") == 0));
         }
+    }
+
+    [Fact]
+    public void DetectedInTheTutorialTheHeroRestartsTheRoom()
+    {
+        Host.Reset();
+        SceneManager.LoadSceneAsync("Tutorial");
+        Host.Step();
+        PlayerSave.SetString("SLanguageLL", "ENG");
+        new GameObject("Lang").AddComponent<LocalizationManager>();
+        GameObject registries = new GameObject("Registries");
+        registries.SetActive(false);
+        GameControllInLevel.instance = registries.AddComponent<GameControllInLevel>();
+        GameObject hero = new GameObject("Hero");
+        hero.SetActive(false);
+        PlayerController.instance = hero.AddComponent<PlayerController>();
+        hero.transform.position = new Vector3(30f, 0f, 30f);
+
+        FirstTutorial tutorial = TestScene.Add<FirstTutorial>("FirstTutorial");
+        Transform roomStart = new GameObject("RoomStart_2").transform;
+        roomStart.position = new Vector3(2f, 0f, 5f);
+        tutorial.roomStart = new Transform[] { null, null, roomStart };
+        // Past the second door with the guard still alive: detection restarts room 2.
+        tutorial.openFistDoor = false;
+        tutorial.openSecondDoor = false;
+        tutorial.firstDeadEnemy = false;
+
+        GameControllInLevel.instance.Alarm();
+        Host.Step(1f);
+        Assert.Equal(new Vector3(30f, 0f, 30f), hero.transform.position);
+        Host.Step(2.5f);
+        Assert.Equal(roomStart.position, hero.transform.position);
+        Assert.Equal("Tutorial", SceneManager.GetActiveScene().name);
     }
 
     [Fact]
     public void NameAtTheEndOfTheTutorialCreatesThePlayer()
     {
         Host.Reset();
-        using (GameServer.Server server = GameServer.Server.Start(0))
+        using (GameServer.Server server = TestScene.StartServer())
         {
-            Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
             PlayerSave.SetString("PlayerID", string.Empty);
             PlayerSave.SetInt("Tutorial", 0);
-            EnterName enter = Add<EnterName>("EnterName");
+            EnterName.tutorial = false;
+            EnterName enter = TestScene.Add<EnterName>("EnterName");
 
             EnterName.instance.CreatePlayer();
             enter.inputName.text = "Newcomer" + Guid.NewGuid().ToString("N").Substring(0, 6);
@@ -228,7 +282,8 @@ public class MenuTests
             Assert.True(EnterName.tutorial);
             Assert.Equal("Scene_" + PlayerSave.GetInt("SceneGamePlayer"), LoadScene.nameLoad);
             Host.Step();
-            Assert.Equal("load", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal("load", SceneManager.GetActiveScene().name);
+            EnterName.tutorial = false;
         }
     }
 }

@@ -76,6 +76,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             Application.Reset();
+            UnityEngine.Analytics.Analytics.events.Clear();
             Prefabs = new Dictionary<string, Object>();
             SceneBuilder = null;
             Errors.Clear();
