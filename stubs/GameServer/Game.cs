@@ -106,6 +106,13 @@ namespace GameServer
             return Json(O("true", "true"));
         }
 
+        // A player's profile column as the server's database holds it ("" when unset), for checks of
+        // columns that no endpoint reads back (e.g. "id_Push").
+        public string PlayerValue(string idPlayer, string column)
+        {
+            lock (sync) return Find(idPlayer).Get(column, "");
+        }
+
         static void SetColumn(Player p, string name, string value)
         {
             if (name.Equals("InvateAlliance", StringComparison.OrdinalIgnoreCase)) name = "InviteAlliance";
