@@ -12,21 +12,13 @@ using Xunit;
 /// </summary>
 public class JobsLevelTests
 {
-    static readonly BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-    /// <summary>Delivers a message Unity's physics would send.</summary>
-    static void Send(object target, string method, params object[] args)
-    {
-        target.GetType().GetMethod(method, Any).Invoke(target, args);
-    }
-
     /// <summary>
     /// Empties a reference the scene leaves unset but Host.Fill filled (runtime links such as the
     /// door being hacked), removing the object made for it.
     /// </summary>
     static void Unset(object owner, string field)
     {
-        FieldInfo info = owner.GetType().GetField(field, Any);
+        FieldInfo info = owner.GetType().GetField(field, TestScene.Any);
         Component made = (Component)info.GetValue(owner);
         made.gameObject.SetActive(false);
         Object.Destroy(made.gameObject);
@@ -302,8 +294,8 @@ public class JobsLevelTests
 
         // The player walks up to the console and presses the button that comes up over it.
         Collider body = PlayerEvent();
-        Send(console, "OnTriggerEnter", body);
-        Send(target, "OnTriggerEnter", body);
+        TestScene.Send(console, "OnTriggerEnter", body);
+        TestScene.Send(target, "OnTriggerEnter", body);
         Object.FindObjectOfType<ButtonItem>().Click();
         Host.Step(0.5f);
         Host.Step();
@@ -487,8 +479,8 @@ public class JobsLevelTests
         GameObject zone = new GameObject("GeneratorZone");
         zone.tag = "GeneratorZone";
         zone.transform.SetParent(new GameObject("Generator").transform);
-        Send(power, "OnTriggerEnter", zone.AddComponent<CapsuleCollider>());
-        Send(console, "OnTriggerEnter", PlayerEvent());
+        TestScene.Send(power, "OnTriggerEnter", zone.AddComponent<CapsuleCollider>());
+        TestScene.Send(console, "OnTriggerEnter", PlayerEvent());
         Host.Step(1f);
         Assert.False(tutorial.cameraConsoleDisbale);
         Host.Step(1.1f);

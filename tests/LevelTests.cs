@@ -10,14 +10,6 @@ using Xunit;
 /// </summary>
 public class LevelTests
 {
-    static readonly BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-    /// <summary>Delivers a message Unity's physics or a private timer would send.</summary>
-    static void Send(object target, string method, params object[] args)
-    {
-        target.GetType().GetMethod(method, Any).Invoke(target, args);
-    }
-
     /// <summary>
     /// A level in play: the ControlGame and GameControllInLevel registries (on an inactive object, so
     /// their scene set-up does not run) and a ScoreLevel with points 1..12 for each row.
@@ -68,7 +60,7 @@ public class LevelTests
 
     static GameObject Light(Component owner)
     {
-        return (GameObject)owner.GetType().GetField("lightActive", Any).GetValue(owner);
+        return (GameObject)owner.GetType().GetField("lightActive", TestScene.Any).GetValue(owner);
     }
 
     [Fact]
@@ -94,7 +86,7 @@ public class LevelTests
         Assert.False(Light(cam).activeSelf);
 
         // Teleport.Update calls OnCamera when its 10-second shield runs out.
-        Send(Teleport.instance, "OnCamera");
+        TestScene.Send(Teleport.instance, "OnCamera");
         Assert.True(Light(cam).activeSelf);
     }
 
@@ -125,7 +117,7 @@ public class LevelTests
         GameObject player = new GameObject("PlayerCollider");
         player.tag = "PlayerCollider";
         Collider body = player.AddComponent<BoxCollider>();
-        Send(cam.GetComponentInChildren<TriggerCamera>(), "OnTriggerStay", body);
+        TestScene.Send(cam.GetComponentInChildren<TriggerCamera>(), "OnTriggerStay", body);
 
         Assert.Equal(1, GameControllInLevel.instance.see);
     }
@@ -141,7 +133,7 @@ public class LevelTests
             GameObject zone = new GameObject("Zone");
             zone.tag = "GeneratorZone";
             zone.transform.SetParent(generator.transform);
-            Send(laser, "OnTriggerEnter", zone.AddComponent<CapsuleCollider>());
+            TestScene.Send(laser, "OnTriggerEnter", zone.AddComponent<CapsuleCollider>());
         }
         return laser;
     }

@@ -19,6 +19,12 @@ static class TestScene
         target.GetType().GetField(field, Any).SetValue(target, value);
     }
 
+    /// <summary>Delivers a message Unity's physics or a private timer would send.</summary>
+    public static void Send(object target, string method, params object[] args)
+    {
+        target.GetType().GetMethod(method, Any).Invoke(target, args);
+    }
+
     /// <summary>A fresh, empty persistent data folder.</summary>
     public static string NewDataFolder()
     {
