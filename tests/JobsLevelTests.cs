@@ -66,21 +66,6 @@ public class JobsLevelTests
         return score;
     }
 
-    /// <summary>The level screen; its Start (drone, texts, complaint list) is left out.</summary>
-    static LevelUI LevelScreen()
-    {
-        GameObject uiObject = new GameObject("LevelUI");
-        uiObject.SetActive(false);
-        LevelUI ui = Host.Fill(uiObject.AddComponent<LevelUI>());
-        Text[] lang = new Text[28];
-        for (int i = 0; i < lang.Length; i++)
-            lang[i] = new GameObject("Lang_" + i).AddComponent<Text>();
-        TestScene.SetField(ui, "lang", lang);
-        ui.enabled = false;
-        uiObject.SetActive(true);
-        return ui;
-    }
-
     /// <summary>
     /// The hero of the level, tagged Player, with his ten body capsules, his throw aim, the main
     /// camera following him and the stick at rest.
@@ -172,7 +157,7 @@ public class JobsLevelTests
     public void InvisibilityUsesOneChargeAndWearsOffAfterItsTime()
     {
         Level();
-        LevelUI ui = LevelScreen();
+        LevelUI ui = TestScene.LevelScreen();
         Transform count = new GameObject("Image").transform;
         count.SetParent(ui.buttonInvisible.transform);
         new GameObject("Text").AddComponent<Text>().transform.SetParent(count);
@@ -202,7 +187,7 @@ public class JobsLevelTests
     public void GuardThatSeesThePlayerRaisesTheAlarm()
     {
         ScoreLevel score = Level();
-        LevelScreen();
+        TestScene.LevelScreen();
         Hero(new Vector3(0, 0, 5));
         GameObject droneObject = new GameObject("Drone");
         droneObject.SetActive(false);
@@ -242,7 +227,7 @@ public class JobsLevelTests
     public void LostHackCostsGoldToRetryAndTheFinishedHackPaysItsLoot()
     {
         Level();
-        LevelScreen();
+        TestScene.LevelScreen();
         ImprovementPlayer.dataFeatures = JsonMapper.ToObject("{\"HackingStart\":6,\"SpeedHackingGame\":100}");
         // Zones as high as the lines: standing on a middle line is always a hit.
         ImprovementPlayer.itemData = JsonMapper.ToObject("{\"ControlConsole\":{\"Hacking\":[1000],\"TimeHackingDoor\":[5],\"SpaceCrypto\":[200]}}");
@@ -388,7 +373,7 @@ public class JobsLevelTests
     public void TimerSoundBombIsDroppedAtTheHerosFeetAndLeavesTheInventory()
     {
         Level();
-        LevelUI ui = LevelScreen();
+        LevelUI ui = TestScene.LevelScreen();
         ui.panelThrow.AddComponent<AnimationMenu>();
         PlayerSave.SetString("InventaryPlayer_2", "Item21");
         PlayerSave.SetInt("InventaryPlayer_GrenadeType_5_2", 1);
@@ -416,7 +401,7 @@ public class JobsLevelTests
     public void DestroyedDroneHandsTheCameraBackToTheHero()
     {
         Level();
-        LevelUI ui = LevelScreen();
+        LevelUI ui = TestScene.LevelScreen();
         ui.lifeShield.transform.SetParent(new GameObject("ShieldBar").transform);
         ui.panelDroneControl.AddComponent<AnimationMenu>();
         PlayerSave.SetFloat("DroneLife", 20f);

@@ -36,16 +36,7 @@ public class LevelTests
     {
         PlayerSave.SetString("SLanguageLL", "ENG");
         new GameObject("Lang").AddComponent<LocalizationManager>();
-
-        GameObject uiObject = new GameObject("LevelUI");
-        uiObject.SetActive(false);
-        LevelUI ui = Host.Fill(uiObject.AddComponent<LevelUI>());
-        Text[] lang = new Text[28];
-        for (int i = 0; i < lang.Length; i++)
-            lang[i] = new GameObject("Lang_" + i).AddComponent<Text>();
-        TestScene.SetField(ui, "lang", lang);
-        ui.enabled = false;
-        uiObject.SetActive(true);
+        TestScene.LevelScreen();
     }
 
     static CameraEnemy Camera()

@@ -19,6 +19,21 @@ static class TestScene
         target.GetType().GetField(field, Any).SetValue(target, value);
     }
 
+    /// <summary>The level screen; its Start (drone, texts, complaint list) is left out.</summary>
+    public static LevelUI LevelScreen()
+    {
+        GameObject uiObject = new GameObject("LevelUI");
+        uiObject.SetActive(false);
+        LevelUI ui = Host.Fill(uiObject.AddComponent<LevelUI>());
+        Text[] lang = new Text[28];
+        for (int i = 0; i < lang.Length; i++)
+            lang[i] = new GameObject("Lang_" + i).AddComponent<Text>();
+        SetField(ui, "lang", lang);
+        ui.enabled = false;
+        uiObject.SetActive(true);
+        return ui;
+    }
+
     /// <summary>Delivers a message Unity's physics or a private timer would send.</summary>
     public static void Send(object target, string method, params object[] args)
     {

@@ -113,11 +113,5 @@ namespace UnityEngine
             foreach (GameObject go in Lifecycle.SceneObjects()) if (go.m_tag == tag && go.activeInHierarchy) return go;
             return null;
         }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject go in Lifecycle.SceneObjects()) if (go.m_tag == tag && go.activeInHierarchy) list.Add(go);
-            return list.ToArray();
-        }
     }
 }

@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine: Screen and SystemInfo (fixed plain values of a desktop machine).
 using System;
-using System.Security.Cryptography;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -21,15 +19,5 @@ namespace UnityEngine
         public static string deviceName { get { return Environment.MachineName; } }
         public static string operatingSystem { get { return System.Runtime.InteropServices.RuntimeInformation.OSDescription; } }
         public static DeviceType deviceType { get { return DeviceType.Desktop; } }
-
-        // Stable for this machine and user.
-        public static string deviceUniqueIdentifier
-        {
-            get
-            {
-                byte[] h = SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName));
-                return Convert.ToHexString(h).ToLowerInvariant();
-            }
-        }
     }
 }

@@ -69,25 +69,6 @@ namespace UnityEngine.UI
             return false;
         }
 
-        /// <summary>Drops every cell and fills the view again starting at list index `offset`.</summary>
-        public void RefillCells(int offset = 0)
-        {
-            ClearCells();
-            itemTypeStart = itemTypeEnd = offset < 0 ? 0 : (offset > totalCount ? totalCount : offset);
-            if (content != null)
-                content.anchoredPosition = Vector2.zero;
-            UpdateBounds();
-        }
-
-        /// <summary>Returns every shown cell to the pool.</summary>
-        public void ClearCells()
-        {
-            while (items.Count > 0)
-                DeleteItemAtEnd();
-            itemTypeStart = itemTypeEnd = 0;
-            startOffset = endOffset = 0;
-        }
-
         protected virtual void LateUpdate()
         {
             UpdateBounds();
