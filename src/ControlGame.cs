@@ -369,12 +369,12 @@ public class ControlGame : MonoBehaviour
 		// The cleanup below waits 1 s, so objects spawned by loading have time to register first.
 		if(SceneManager.GetActiveScene().name != "Tutorial")
 		{
-		if(!LoadGame.debug && typeGame == TypeGame.Menu)
+		if(!LoadGame.debug && _typeGame == TypeGame.Menu)
 		{
 			NetworkAsync.Profile.ProfilePlayer.Set("Tutorial", controlConsole == null ? "1" : "2", string.Empty);
 		}
 		
-		if(typeGame == TypeGame.Menu)
+		if(_typeGame == TypeGame.Menu)
 		{
 			// Keeps only the last registered console. The i-- after RemoveAt stops the next entry
 			// from being skipped.

@@ -252,6 +252,15 @@ public class CreateFurniture : MonoBehaviour
             {                
                 ControlGame.instance.server.Remove(PositionObject.instance.obj.GetComponent<ServerEnemy>());
             }
+            // Every other kind leaves its list too, so the warehouse counts the taken object at once.
+            ControlGame.instance.enemyController.Remove(PositionObject.instance.obj.GetComponent<EnemyController>());
+            ControlGame.instance.turret.Remove(PositionObject.instance.obj.GetComponent<Turret>());
+            ControlGame.instance.camEnemy.Remove(PositionObject.instance.obj.GetComponent<CameraEnemy>());
+            ControlGame.instance.laser.Remove(PositionObject.instance.obj.GetComponent<Laser>());
+            ControlGame.instance.generator.Remove(PositionObject.instance.obj.GetComponent<Generator>());
+            ControlGame.instance.velcro.Remove(PositionObject.instance.obj.GetComponent<Velcro>());
+            ControlGame.instance.pillar.Remove(PositionObject.instance.obj.GetComponent<Pillar>());
+            ControlGame.instance.barrel.Remove(PositionObject.instance.obj.GetComponent<Barrel>());
 
             Destroy(PositionObject.instance.obj.gameObject);
             PositionObject.instance.ClosePanelInPanel(PositionObject.instance.panelSelect.GetComponent<AnimationMenu>());

@@ -95,6 +95,7 @@ public class LoadGame : MonoBehaviour
     private string namedataImprovement = "dataImp", hostMasterServer = "http://master.game-server.example/Server/masterConfig.php";
     private bool ping;
     public bool localhost;
+    private Coroutine timerLoad;
 
     void Awake()
     {
@@ -159,7 +160,7 @@ public class LoadGame : MonoBehaviour
 
         if (load == false)
         {
-            StartCoroutine(TimerLoad());
+            timerLoad = StartCoroutine(TimerLoad());
         }
 
         if (pingStart)
@@ -537,6 +538,7 @@ public class LoadGame : MonoBehaviour
             }
             else
             {
+                StopTime();
                 GetComponent<LoadScene>().Load();
             }
         }
@@ -602,6 +604,7 @@ public class LoadGame : MonoBehaviour
         }
 
 
+        StopTime();
         GetComponent<LoadScene>().Load();
         SetLoad("Downloading files from server", 1);
     }
@@ -620,7 +623,7 @@ public class LoadGame : MonoBehaviour
         panelText.text = _text;
         panelLabel.text = _label;
 
-        StopCoroutine(TimerLoad());
+        StopTime();
     }
 
     public void Quit()
@@ -670,12 +673,13 @@ public class LoadGame : MonoBehaviour
 
     public void StopTime()
     {
-        StopCoroutine(TimerLoad());
+        if (timerLoad != null)
+            StopCoroutine(timerLoad);
     }
 
     public void StartTime()
     {
-        StartCoroutine(TimerLoad());
+        timerLoad = StartCoroutine(TimerLoad());
     }
 
     public void MainMenu()

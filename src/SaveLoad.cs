@@ -135,6 +135,8 @@ public static class SaveLoad
         List<Component> current = new List<Component>();
         Add(current, cg.teleport);
         Add(current, cg.saveMap);
+        // The scene's own save map, which may not have registered with ControlGame yet.
+        Add(current, SaveMap.instance);
         AddAll(current, cg.cc_list);
         Add(current, cg.controlConsole);
         AddAll(current, cg.consoleCameraList);

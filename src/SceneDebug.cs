@@ -28,6 +28,7 @@ public class SceneDebug : MonoBehaviour
             yield break;
         }
         ServerData.hosts[0] = "eu1.gameserver.example";
+        hostMain = host;
       
         WWWForm form = new WWWForm();
         form.AddField("idPlayer", id);

@@ -282,6 +282,39 @@ public class JobsBootTests
     }
 
     [Fact]
+    public void DebugSceneLoadsAPlayersBaseAndSavesItBackToThatPlayer()
+    {
+        Host.Reset();
+        TestScene.NewDataFolder();
+        PlayerSaveFile.LoadFile();
+        using (GameServer.Server server = TestScene.StartServer())
+        {
+            string id = Post(server, "/Server/ProfilePlayer/createPlayer.php", "Name", "Ann")["id"].ToString();
+            MultipartFormDataContent form = new MultipartFormDataContent();
+            form.Add(new StringContent(id), "idPlayer");
+            form.Add(new StringContent("3"), "Scene");
+            form.Add(new ByteArrayContent(new byte[] { 1 }), "data", "file.dat");
+            http.PostAsync(server.Url + "/Server/ProfilePlayer/setBase.php", form).Wait();
+            SceneDebug debug = TestScene.Add<SceneDebug>("SceneDebug");
+            debug.host = server.Url;
+            TestScene.SetField(debug, "id", id);
+            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "load"));
+            Assert.True(LoadGame.debug);
+            Assert.Equal("Scene_3", LoadScene.nameLoad);
+
+            // Saved in the editor, the base goes back to that player.
+            GameObject registries = new GameObject("Registries");
+            registries.SetActive(false);
+            ControlGame.instance = registries.AddComponent<ControlGame>();
+            TestScene.Add<ProfileBase>("ProfileBase");
+            SaveLoadMenu.SaveBase();
+            Assert.True(Host.RunUntil(() => http.PostAsync(server.Url + "/Server/ProfilePlayer/getBase.php",
+                new FormUrlEncodedContent(new[] { new KeyValuePair<string, string>("idPlayer", id) })).Result.Content.ReadAsByteArrayAsync().Result.AsSpan().SequenceEqual(SaveLoad.byteToServer)));
+            LoadGame.debug = false;
+        }
+    }
+
+    [Fact]
     public void ConsoleAddsAnItemToTheBaseInventory()
     {
         Host.Reset();

@@ -160,10 +160,10 @@ public class JobsSocialTests
     /// teleport and control console, the save map, the base profile, the editor (PositionObject with its
     /// path editor and panels on a canvas) and the warehouse (CreateFurniture).
     /// </summary>
-    static PositionObject EditorScene()
+    static PositionObject EditorScene(ControlGame.TypeGame mode = ControlGame.TypeGame.Menu)
     {
         ImprovementPlayer.itemData = JsonMapper.ToObject("{\"ControlConsole\":{\"TimeHackingDoor\":[5],\"SpaceCrypto\":[200]}}");
-        ControlGame game = BaseScene(ControlGame.TypeGame.Menu);
+        ControlGame game = BaseScene(mode);
         // The placed control console was bought, and the menu tutorial's warehouse hints are done.
         PlayerSave.SetInt("BM_ControlConsole", 1);
         PlayerSave.SetInt("Tutorial_text_24", 1);
@@ -305,6 +305,37 @@ public class JobsSocialTests
             Assert.Equal(new Vector3(2, 0, 3), placed.transform.position);
             Assert.True(stored == null);
             Assert.Equal(ControlGame.TypeGame.ChangeBase, ControlGame._typeGame);
+
+            // Taken back, the barrel is listed in the warehouse at once.
+            PositionObject.instance.SelectObject(placed.transform, placed.GetComponentInChildren<ObjectImgPosition>());
+            CreateFurniture.instance.Take();
+            Host.Step();
+            CreateFurniture.instance.Open();
+            Assert.True(Host.RunUntil(() => !Get<GameObject>(CreateFurniture.instance, "imgLoad").activeSelf));
+            Assert.Equal("Barrel_Explosion", list.GetComponentInChildren<ButCreateFurniture>().name);
+            Assert.Empty(Host.Errors);
+        }
+    }
+
+    [Fact]
+    public void ARaidLeavesTheRaidedBaseAsLoaded()
+    {
+        MenuScene();
+        using (GameServer.Server server = TestScene.StartServer())
+        {
+            PlayerSave.SetString("PlayerID", NewPlayer(server, "Raider"));
+            // The raider bought one barrel; the raided base, as loaded, has two.
+            PlayerSave.SetInt("BM_Barrel_Explosion", 1);
+            ProfileBase.cloudData = null;
+            EditorScene(ControlGame.TypeGame.Game);
+            ControlGame.instance.gameObject.AddComponent<AudioListener>();
+            TestScene.SetField(ControlGame.instance, "gameObj", new[] { new GameObject("LevelUI"), new GameObject("DroneUI") });
+            Barrel[] barrels = { TestScene.Add<Barrel>("Barrel_Explosion"), TestScene.Add<Barrel>("Barrel_Explosion") };
+            for (int i = 0; i < 10; i++)
+                Host.Step(0.5f);
+
+            Assert.Equal(2, ControlGame.instance.barrel.Count);
+            Assert.True(barrels[0] != null && barrels[1] != null);
             Assert.Empty(Host.Errors);
         }
     }
@@ -373,6 +404,16 @@ public class JobsSocialTests
             Assert.Equal(1, game.saveMap.openRoom[1]);
             Assert.True(rooms[1].activeSelf);
             Assert.Equal(Color.white, plan.room[1].img.color);
+
+            // Started again, the base comes back from Base.dat with room 1 open, before the save map registers.
+            Host.Reset();
+            BaseScene(ControlGame.TypeGame.Menu);
+            Live<BaseObject>("Base", b => b.room = rooms = new[] { new GameObject("Room0"), new GameObject("Room1") });
+            SaveMap map = TestScene.Add<SaveMap>("SaveMap");
+            Host.Step();
+            Host.Step();
+            Assert.Equal(1, map.openRoom[1]);
+            Assert.True(rooms[1].activeSelf);
             Assert.Empty(Host.Errors);
         }
     }

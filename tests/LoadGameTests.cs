@@ -86,6 +86,22 @@ public class LoadGameTests : IDisposable
     }
 
     [Fact]
+    public void BackToTheMenuThroughTheLoadSceneShowsNoLoadErrorLater()
+    {
+        RegisteredPlayer();
+        Assert.Equal("Scene_2", Run());
+        scene.handedOver = null;
+        scene.loadGame.MainMenu();
+        Host.RunUntil(() => scene.handedOver != null || scene.WaitingPanel() != null, 60f);
+        Assert.Equal("Scene_2", scene.handedOver);
+
+        // The second pass started the 120 s watchdog; the hand-over ended it.
+        for (int i = 0; i < 30; i++)
+            Host.Step(5f);
+        Assert.Null(scene.WaitingPanel());
+    }
+
+    [Fact]
     public void BannedPlayerSeesYourBanned()
     {
         string id = RegisteredPlayer();
