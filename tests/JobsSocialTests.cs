@@ -490,6 +490,18 @@ public class JobsSocialTests
             Assert.Equal(LocalizationManager.GetWord("AllianceUI_Joined"), OkText(ui.panelOk));
             Assert.Equal(ann, PlayerSave.GetString("CreatorID"));
             Assert.Equal("Night Owls", PlayerSave.GetString("PlayerAllianceName"));
+
+            // Carl and Dan ask to join; within two seconds Ann approves Carl and rejects Dan, each answer going to his own profile.
+            string carl = NewPlayer(server, "Carl"), dan = NewPlayer(server, "Dan");
+            foreach (string asker in new[] { carl, dan })
+                Post(server, "/Server/Alliance/setRequest.php", Form("idAlliance", owls, "idPlayer", asker, "invite", "0"));
+            PlayerSave.SetString("PlayerID", ann);
+            control.OpenUserJoin(true);
+            PanelPlayer[] asked = null;
+            Assert.True(Host.RunUntil(() => (asked = ui.parentListUsers.GetComponentsInChildren<PanelPlayer>()).Length == 2));
+            foreach (PanelPlayer row in asked)
+                row.Join(Get<string>(row, "id") == carl ? 1 : 2);
+            Assert.True(Host.RunUntil(() => server.PlayerValue(carl, "InviteAlliance") == "1" && server.PlayerValue(dan, "InviteAlliance") == "2"));
             Assert.Empty(Host.Errors);
         }
     }

@@ -41,7 +41,8 @@ namespace NetworkAsync.Profile
         {
             yield return new WaitForSeconds(2f);
             // Clears the profile's reference so a new batch object will be used for later values.
-            profilePlayer.setValue = null;
+            if (profilePlayer.setValue == gameObject)
+                profilePlayer.setValue = null;
             WWWForm form = new WWWForm();
             // An empty id falls back to the saved player id.
             form.AddField("idPlayer", id == string.Empty ? PlayerSave.GetString("PlayerID") : id);

@@ -93,7 +93,9 @@ namespace NetworkAsync.Profile
 
         public void _gg(string nameTable, string value, string _id)
         {
-            if(setValue == null)
+            if(_id != string.Empty)
+                new GameObject(nameTable).AddComponent<GetData>().Set(ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + "/Server/ProfilePlayer/setValue.php?", nameTable, value, _id, this);
+            else if(setValue == null)
             {
                 setValue = new GameObject(nameTable);
                 setValue.AddComponent<GetData>().Set(ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + "/Server/ProfilePlayer/setValue.php?", nameTable, value, _id, this);
