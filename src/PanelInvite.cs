@@ -46,6 +46,7 @@ public class PanelInvite : MonoBehaviour
     public void Accept()
     {
         AudioManager.Play("Button");
+        AllianceControll.instance.nameAlliance = nameAlliance.text;
         // An empty alliance ID means the player has no group, so they join at once; otherwise a
         // confirmation panel is shown.
         if (PlayerSave.GetString("PlayerAllianceID", false) == string.Empty)

@@ -640,17 +640,38 @@ public class JobsSocialTests
             Post(server, "/Server/ProfilePlayer/setBase.php", new MultipartFormDataContent {
                 { new StringContent(bob), "idPlayer" }, { new StringContent("3"), "Scene" },
                 { new ByteArrayContent(new byte[] { 1, 2, 3 }), "data", "data.dat" } });
-            PlayerSave.SetString("PlayerID", NewPlayer(server, "Ann"));
+            string ann = NewPlayer(server, "Ann");
+            PlayerSave.SetString("PlayerID", ann);
             ProfileBase.idTestBase = string.Empty;
             TestScene.Add<MainMenu>("MainMenu").enabled = false;
             Text[] data = Texts(6, true);
-            ProfilePlayerUI ui = Live<ProfilePlayerUI>("ProfilePlayerUI", p => TestScene.SetField(p, "dataPlayer", data));
+            GameObject inviteRow = Prefab<PanelInvite>("Test/PanelInvite", i => TestScene.SetField(i, "lang", Texts(2)));
+            ProfilePlayerUI ui = Live<ProfilePlayerUI>("ProfilePlayerUI", p =>
+            {
+                TestScene.SetField(p, "dataPlayer", data);
+                TestScene.SetField(p, "prefabInvite", inviteRow);
+            });
 
             ui.OpenProfilePlayer(bob);
             Assert.True(Host.RunUntil(() => Get<GameObject>(ui, "panel").activeSelf));
             Assert.Equal("Bob", data[0].text);
             Assert.Equal(LocalizationManager.GetWord("AllianceUI_Online"), Get<Text>(ui, "statusNetwork").text);
             Assert.False(data[3].transform.parent.gameObject.activeSelf);
+
+            // Carl's invite-only "Owls" invited Ann, in no alliance: she accepts from her invite list and joins it under its name.
+            string owls = JsonMapper.ToObject(Post(server, "/Server/Alliance/setAlliance.php",
+                Form("nameAlliance", "Owls", "idCreator", NewPlayer(server, "Carl"), "type", "invite")))["check"].ToString();
+            Post(server, "/Server/Alliance/setInvite.php", Form("idAlliance", owls, "idPlayer", ann));
+            AllianceScreen();
+            TestScene.Add<AllianceControll>("AllianceControll");
+            PlayerSave.SetString("PlayerAllianceID", string.Empty);
+            ui.OpenPanelInvite();
+            PanelInvite invite = null;
+            Assert.True(Host.RunUntil(() => (invite = Get<Transform>(ui, "parentInvite").GetComponentInChildren<PanelInvite>()) != null));
+            invite.Accept();
+            Assert.True(Host.RunUntil(() => PlayerSave.GetString("PlayerAllianceID") == owls));
+            Assert.Equal("Owls", PlayerSave.GetString("PlayerAllianceName"));
+            Assert.True(Host.RunUntil(() => Post(server, "/Server/Chat/get.php", Form("TableName", "Owls")).Contains(LocalizationManager.GetWord("Chat_JoinedAlliance"))));
 
             ui.TestBase();
             Host.Step();
