@@ -176,6 +176,20 @@ public class JobsRaidTests
             Assert.Equal(750, EncriptValue.GetInt("Crypto"));
             Assert.Equal(75, EncriptValue.GetInt("Gold"));
             Assert.True(Host.RunUntil(() => Post(server, "/Server/ProfilePlayer/getAllData.php", "idPlayer", me)["battle"].ToString() == "0"));
+
+            // The league's alliance table lists both alliances in it and counts them.
+            Post(server, "/Server/Alliance/setAlliance.php", "nameAlliance", "Rivals", "idCreator", NewPlayer(server, "Rival"));
+            TestScene.Add<League>("League");
+            GameObject row = TestScene.Add<PanelRank>("PanelRank").gameObject;
+            row.AddComponent<Image>();
+            TestScene.SetField(league, "prefabPanel", row);
+            TestScene.SetField(league, "prefabAward", TestScene.Add<PanelPlace>("PanelPlace").gameObject);
+            TestScene.SetField(league, "imgAllianceLeague", new[] { new GameObject("League0") });
+            league.DefaultLenght();
+            league.OpenAlliance();
+            Assert.True(Host.RunUntil(() => Field<GameObject>(league, "panel").activeSelf));
+            Assert.Equal(2, Field<RectTransform>(league, "parentList").GetComponentsInChildren<PanelRank>().Length);
+            Assert.Equal("2 / 2", Field<Text>(league, "textCount").text);
         }
     }
 

@@ -545,7 +545,7 @@ namespace GameServer
         Reply LeagueAlliance(Req r)
         {
             List<Alliance> rows = alliances.OrderByDescending(AllianceInfo).ToList();
-            return Json(O("id_league", "0", "data", rows.Select((a, i) => (object)O("place", (i + 1).ToString(), "name", a.Name,
+            return Json(O("id_league", "0", "count", rows.Count.ToString(), "data", rows.Select((a, i) => (object)O("place", (i + 1).ToString(), "name", a.Name,
                 "ls_info", Player.Fmt(AllianceInfo(a)), "id", a.Id, "icon", a.Icon)).ToList()));
         }
 

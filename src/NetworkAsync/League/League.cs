@@ -138,6 +138,7 @@ namespace NetworkAsync.League
             }else
             {
                 
+                count = int.Parse(JsonMapper.ToObject(get_id.text)["count"].ToString());
                 LeagueUI.instance.Panel(true);
                 LeagueUI.instance.SetUI(LeagueUI.Type.Alliance, JsonMapper.ToObject(get_id.text));
             }
