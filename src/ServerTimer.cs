@@ -62,8 +62,8 @@ public class ServerTimer : MonoBehaviour
 
     /// <summary>
     /// Starts a shield of time minutes. currentShield 1 means a shield is on and the new time is
-    /// added to it. ownShield false puts the shield on another player (the base just attacked),
-    /// whose end time is stored on the server under that player.
+    /// added to it. ownShield false puts the shield on another player (the base just attacked).
+    /// Either shield's end time is stored on the server under its player.
     /// </summary>
     public static void Set(string playerId, string time, Type type, int currentShield, bool ownShield)
     {
@@ -128,6 +128,13 @@ public class ServerTimer : MonoBehaviour
         if (type == Type.Shield && currentShield == 1 && End(type) > start)
             start = End(type);
         double end = start + minutes * 60d;
+        if (type == Type.Shield)
+        {
+            WWWForm form = new WWWForm();
+            form.AddField("idPlayer", playerId);
+            form.AddField("Data", "Shield," + end.ToString("F0", CultureInfo.InvariantCulture) + ";");
+            new WWW(ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + "/Server/ProfilePlayer/setValue.php?", form);
+        }
 
         PlayerSave.SetString(Key(type), end.ToString("R", CultureInfo.InvariantCulture));
         if (type == Type.TranscriptInfo)

@@ -237,6 +237,40 @@ public class JobsRaidTests
         }
     }
 
+    // The names the attack search (FindEnemy.Open -> getListEnemy.php) offers.
+    static string Offered(FindEnemy find)
+    {
+        TestScene.SetField(find, "listEnemy", null);
+        find.Open();
+        Assert.True(Host.RunUntil(() => Field<JsonData>(find, "listEnemy") != null));
+        JsonData list = Field<JsonData>(find, "listEnemy");
+        string names = "";
+        for (int i = 0; i < list.Count; i++)
+            names += list[i]["name"] + ";";
+        return names;
+    }
+
+    [Fact]
+    public void AShieldedBaseIsNotOfferedUntilTheShieldEnds()
+    {
+        Fresh();
+        using (GameServer.Server server = TestScene.StartServer())
+        {
+            string shielded = NewPlayer(server, "Shielded");
+            NewBase(server, shielded, "2");
+            NewBase(server, NewPlayer(server, "Open"), "3");
+            FindEnemy find = FindScreen("2", "3");
+            PlayerSave.SetString("PlayerID", shielded);
+            TestScene.Add<Shield>("Shield").SetShiled("0.05", false);
+            Assert.True(Host.RunUntil(() => PlayerSave.GetInt("ShieldBase") == 1));
+
+            PlayerSave.SetString("PlayerID", NewPlayer(server, "Raider"));
+            Assert.True(Host.RunUntil(() => Offered(find) == "Open;"));
+            // The three-second shield ends on the server's clock: the base is offered again.
+            Assert.True(Host.RunUntil(() => Offered(find) == "Shielded;Open;", 15f));
+        }
+    }
+
     [Fact]
     public void RevengeFromTheAttackLogGoesForTheSeenRaiderOnce()
     {

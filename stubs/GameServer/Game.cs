@@ -262,7 +262,7 @@ namespace GameServer
         Reply GetListEnemy(Req r)
         {
             Player me = Seen(r["idPlayer"]);
-            List<Player> withBase = players.Where(p => p.Base.Length > 0).ToList();
+            List<Player> withBase = players.Where(p => p.Base.Length > 0 && p.Num("Shield") <= UnixNow()).ToList();
             List<Player> list = withBase.Where(p => p != me && !p.UnderAttack).ToList();
             if (list.Count == 0) list = withBase.Where(p => p != me).ToList();
             if (list.Count == 0) list = withBase; // a lone player can only be shown their own base
