@@ -111,10 +111,7 @@ public class ServerTimer : MonoBehaviour
         {
             double endEnemy = clock + minutes * 60d;
             MyDebug.Log("Shield for " + playerId + " until " + endEnemy);
-            WWWForm form = new WWWForm();
-            form.AddField("idPlayer", playerId);
-            form.AddField("Data", "Shield," + endEnemy.ToString("F0", CultureInfo.InvariantCulture) + ";");
-            WWW hs_post = new WWW(ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + "/Server/ProfilePlayer/setValue.php?", form);
+            WWW hs_post = SendShield(playerId, endEnemy);
             yield return hs_post;
             if (hs_post.error != null)
                 MyDebug.Log("There was an error setting the shield of " + playerId + ": " + hs_post.error);
@@ -129,12 +126,7 @@ public class ServerTimer : MonoBehaviour
             start = End(type);
         double end = start + minutes * 60d;
         if (type == Type.Shield)
-        {
-            WWWForm form = new WWWForm();
-            form.AddField("idPlayer", playerId);
-            form.AddField("Data", "Shield," + end.ToString("F0", CultureInfo.InvariantCulture) + ";");
-            new WWW(ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + "/Server/ProfilePlayer/setValue.php?", form);
-        }
+            SendShield(playerId, end);
 
         PlayerSave.SetString(Key(type), end.ToString("R", CultureInfo.InvariantCulture));
         if (type == Type.TranscriptInfo)
@@ -149,6 +141,15 @@ public class ServerTimer : MonoBehaviour
             TranscriptInfo.instance.LoadImg(false);
 
         nextPoll = 0;
+    }
+
+    // The shield's end goes to the server as the player's "Shield" value.
+    static WWW SendShield(string playerId, double end)
+    {
+        WWWForm form = new WWWForm();
+        form.AddField("idPlayer", playerId);
+        form.AddField("Data", "Shield," + end.ToString("F0", CultureInfo.InvariantCulture) + ";");
+        return new WWW(ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + "/Server/ProfilePlayer/setValue.php?", form);
     }
 
     IEnumerator SyncClock()

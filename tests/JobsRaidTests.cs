@@ -261,12 +261,12 @@ public class JobsRaidTests
             NewBase(server, NewPlayer(server, "Open"), "3");
             FindEnemy find = FindScreen("2", "3");
             PlayerSave.SetString("PlayerID", shielded);
-            TestScene.Add<Shield>("Shield").SetShiled("0.05", false);
+            TestScene.Add<Shield>("Shield").SetShiled("0.1", false);
             Assert.True(Host.RunUntil(() => PlayerSave.GetInt("ShieldBase") == 1));
 
             PlayerSave.SetString("PlayerID", NewPlayer(server, "Raider"));
             Assert.True(Host.RunUntil(() => Offered(find) == "Open;"));
-            // The three-second shield ends on the server's clock: the base is offered again.
+            // The six-second shield ends on the server's clock: the base is offered again.
             Assert.True(Host.RunUntil(() => Offered(find) == "Shielded;Open;", 15f));
         }
     }
