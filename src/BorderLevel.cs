@@ -7,9 +7,13 @@ public class BorderLevel : MonoBehaviour {
 
     public static Vector3 border;
 
+    private void Awake () {
+        border = bor;
+    }
+
     private void OnDrawGizmos () {
-        // Publishes the size to the static border only while gizmos are drawn in the editor;
-        // builds keep it at zero.
+        // Publishes the size to the static border on load and again while gizmos are drawn in the
+        // editor.
         Gizmos.DrawWireCube (center, bor);
         border = bor;
     }

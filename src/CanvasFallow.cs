@@ -276,8 +276,8 @@ public class CanvasFallow : MonoBehaviour {
 			// The displayed number is the gold cost of a retry.
 			panelFalse.transform.Find("Panel").transform.Find("Panel").transform.Find("Text").GetComponent<Text>().text = _gold.ToString();
 			GameObject button = panelFalse.transform.Find("Panel").transform.Find("Panel").transform.Find("Button").gameObject;
-			// AddListener adds a listener every time, so each failure on the same panel registers
-			// another Repeat call on the button.
+			// The panel is reused, so the button's earlier Repeat listener is dropped first.
+			button.GetComponent<Button>().onClick.RemoveAllListeners();
 			if (server != null) {button.GetComponent<Button>().onClick.AddListener(server.Repeat); server.SetButton(button);}
 			if (console != null) {button.GetComponent<Button>().onClick.AddListener(console.Repeat);	console.SetButton(button);}
 			AudioManager.Play ("ErrorHacking");

@@ -61,7 +61,7 @@ public class Door : MonoBehaviour {
 					OpenDoor (true);
 				}
 				if (other.gameObject.CompareTag("PlayerEvent") || other.gameObject.CompareTag("DroneEvent")) {
-					startHacking = true;
+					startHacking = openDoor == false;
 					// Once hacked, later player or drone entries open the door straight away and
 					// trigger the noise pulse.
 					if (openDoor == true) {
@@ -88,7 +88,7 @@ public class Door : MonoBehaviour {
 	void OnTriggerExit (Collider other) {
 		if (locked == false) {
 			if (close == false) {
-				if (other.gameObject.CompareTag("PlayerEvent") || other.gameObject.CompareTag("EnemyCollider") || other.gameObject.CompareTag("DroneEvent")) {
+				if (other.gameObject.CompareTag("PlayerEvent") || other.gameObject.CompareTag("DroneEvent")) {
 					if (drone == null && player == true) {
 						OpenDoor (false);
 						if (openDoor == false) {

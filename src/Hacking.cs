@@ -119,8 +119,8 @@ public class Hacking : MonoBehaviour{
         hackingObj.currentLine = 0;
         hackingGame.Restart();
 
-        // Gold is deducted, then mirrored to the profile and saved right away.
-        EncriptValue.MinusInt("Gold", hackingObj.goldRestart);
+        // Outside the tutorial gold is deducted, then mirrored to the profile and saved right away.
+        if (SceneManager.GetActiveScene().name != "Tutorial") EncriptValue.MinusInt("Gold", hackingObj.goldRestart);
         UpdateGold();
         ProfilePlayer.Set("Gold", EncriptValue.GetInt("Gold").ToString());
         PlayerSave.Save();

@@ -38,7 +38,7 @@ public class Joystik : MonoBehaviour, IDragHandler,IPointerUpHandler,IPointerDow
  
    // The local point is divided by the background size, so an edge touch gives ±0.5; doubling maps
    // it to ±1. Example: 100 px wide, touch at x=25 gives 0.25, then 0.5.
-   inputVector = Camera.main.transform.TransformDirection(new Vector3(pos.x * 2, 0, pos.y * 2));
+   inputVector = Quaternion.Euler(0, Camera.main.transform.eulerAngles.y, 0) * new Vector3(pos.x * 2, 0, pos.y * 2);
    Vector3 knobVector = new Vector3(pos.x * 2, 0, pos.y * 2);
    // Both vectors are clamped to length 1, so dragging past the rim does not speed up movement or
    // push the knob further out.
@@ -145,8 +145,7 @@ public class Joystik : MonoBehaviour, IDragHandler,IPointerUpHandler,IPointerDow
  }
 
  public static float Speed(){
-  // Only x is tested, so a drag that is purely along z reads as keyboard input here.
-  if(instance.inputVector.x != 0){
+  if(instance.inputVector != Vector3.zero){
    return instance.inputVector.magnitude;
   }else{
    return new Vector3(Input.GetAxisRaw("Horizontal"),0f,Input.GetAxisRaw("Vertical")).magnitude;

@@ -307,8 +307,8 @@ public class PlayerController : MonoBehaviour
         if (target != null)
         {
             target.gameObject.GetComponent<EnemyController>().deadForBack = true;
+            target.gameObject.GetComponent<EnemyController>().Dead();
         }
-        target.gameObject.GetComponent<EnemyController>().Dead();
         TargetAttack(null);
     }
 
@@ -573,7 +573,7 @@ public class PlayerController : MonoBehaviour
         // While the button is held in planning mode with at least 0.01 budget left, the floor hit
         // is snapped to the NavMesh within 5 units.
         if (Input.GetMouseButton(0) && fastMove && !playMove && lenghtValue >= 0.01f && 
-            Physics.Raycast(Camera.main.transform.position, Camera.main.ScreenToWorldPoint( Input.mousePosition + new Vector3(0, 0, 2000)), out hit, 2000, floorMask))
+            Physics.Raycast(Camera.main.transform.position, Camera.main.ScreenToWorldPoint( Input.mousePosition + new Vector3(0, 0, 2000)) - Camera.main.transform.position, out hit, 2000, floorMask))
         {
             NavMesh.SamplePosition(hit.point, out hitNav, 5, 1);
             hitPoint = hit.point;

@@ -52,6 +52,7 @@ public class RecordController : MonoBehaviour {
     public void SetObj(RecordMove value)
     {
         objs.Add(value);
+        if (arrayPosition.arrayPos != null) value.SetArray(maxLenghtArray);
     }
 
     IEnumerator Start ()

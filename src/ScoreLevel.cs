@@ -366,9 +366,8 @@ public class ScoreLevel : MonoBehaviour
                 if ((int)bufferTotalScore >= (totalScore + scoreVip))
                 {
                     scoreAnimation.totalScoreFinish = false;
-                    // Shows totalScore without the VIP bonus once done, even though the count ran
-                    // to totalScore + scoreVip.
-                    totalScoreText.text = totalScore.ToString();
+                    // Shows the exact total with the VIP bonus once done.
+                    totalScoreText.text = (totalScore + scoreVip).ToString();
                     StartCoroutine(_EffectLevelImg(0.5f));
                 }
             }

@@ -48,6 +48,7 @@ public class ServerEnemy : MonoBehaviour
         startHacking = true;
         timeHacking = 4;
         timeRandom = -1;
+        gold = GoldNext(currentHack++);
         CanvasFallow.instance.FinishHacking(gold,false,false,this.crypto,info,this);
     }
     /// <summary>

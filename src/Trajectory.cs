@@ -193,7 +193,7 @@ public class Trajectory : MonoBehaviour {
         if (setTargetGrenade)
         {
             RaycastHit hit;
-            if (Physics.Raycast(Camera.main.transform.position, Camera.main.ScreenToWorldPoint(Input.mousePosition + new Vector3(0, 0, 1500f)), out hit, 1500f, maskFloor))
+            if (Physics.Raycast(Camera.main.transform.position, Camera.main.ScreenToWorldPoint(Input.mousePosition + new Vector3(0, 0, 1500f)) - Camera.main.transform.position, out hit, 1500f, maskFloor))
             {
                 DrawTrajectory(transform.position, hit.point);
             }

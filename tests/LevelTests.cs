@@ -267,6 +267,26 @@ public class LevelTests
     }
 
     [Fact]
+    public void LevelBorderIsPublishedWhenTheLevelLoads()
+    {
+        Host.Reset();
+        GameObject level = new GameObject("BorderLevel");
+        level.SetActive(false);
+        BorderLevel border = level.AddComponent<BorderLevel>();
+        TestScene.SetField(border, "bor", new Vector3(40, 5, 30));
+        level.SetActive(true);
+
+        Assert.Equal(new Vector3(40, 5, 30), BorderLevel.border);
+    }
+
+    [Fact]
+    public void SmoothStepSettlesOnItsTargetFromAbove()
+    {
+        Assert.Equal(1f, Lerp.Smooth(1.05f, 1f, 0.1f));
+        Assert.Equal(-1f, Lerp.Smooth(0f, -10f, 0.1f));
+    }
+
+    [Fact]
     public void EveryLanguageFileHoldsTheKeysTheCodeAsksFor()
     {
         foreach (string lang in new[] { "ENG", "RUS", "CNI" })
