@@ -78,6 +78,7 @@ public class ControlConsole : MonoBehaviour {
 			// Reset to a 4-second hack and a new random draw before the result is reported.
 			timeHacking = 4f;
 			timeRandom = -1f;
+			gold = GoldNext (currentHack++);
 			CanvasFallow.instance.FinishHacking (gold, false, false, crypto, info, null, this);
 			AudioManager.Play ("Hacking");
 		}

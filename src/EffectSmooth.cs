@@ -28,15 +28,15 @@ public class EffectSmooth : MonoBehaviour {
     }
 
     /// <summary>
-    /// Not a standard lerp: each call steps `a` by `b * t` toward `b`, so the step size scales with
-    /// the target, not with the remaining distance.
+    /// Not a standard lerp: each call steps `a` by `b * t` toward `b`, stopping at `b`, so the step
+    /// size scales with the target, not with the remaining distance.
     /// </summary>
     float Lerp(float a, float b, float t){
         if (a > b){
-            a -= (b * t);
+            a = Mathf.Max(a - Mathf.Abs(b * t), b);
         }
         if (a < b){
-            a += (b * t);
+            a = Mathf.Min(a + Mathf.Abs(b * t), b);
         }
         if (a == b){
             return a;

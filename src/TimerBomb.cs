@@ -121,16 +121,15 @@ public class TimerBomb : MonoBehaviour {
     }
 
     /// <summary>
-    /// Moves a toward b by a step of b*t; it can overshoot, and after that it swings around b
-    /// instead of settling.
+    /// Moves a toward b by a step of b*t, stopping at b.
     /// </summary>
     private float Lerp (float a, float b, float t) {
         if (a > b) {
-            a = a - (b * t);
+            a = Mathf.Max(a - Mathf.Abs(b * t), b);
         }
 
         if (a < b) {
-            a = a + (b * t);
+            a = Mathf.Min(a + Mathf.Abs(b * t), b);
         }
         if (a == b) {
             return a;

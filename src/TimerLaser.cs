@@ -140,14 +140,14 @@ public class TimerLaser : MonoBehaviour
     }
 
     /// <summary>
-    /// Unlike Mathf.Lerp this steps a by b times t, not toward b by a fraction, and returns a in
-    /// every branch.
+    /// Unlike Mathf.Lerp this steps a by b times t toward b, stopping at b, not by a fraction, and
+    /// returns a in every branch.
     /// </summary>
     private float Lerp(float a, float b, float t) {
         if(a > b)
-            a -= b * t;
+            a = Mathf.Max(a - Mathf.Abs(b * t), b);
         if(a < b)
-            a += b * t;
+            a = Mathf.Min(a + Mathf.Abs(b * t), b);
         if(a == b)
             return a;
         else
