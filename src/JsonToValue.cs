@@ -11,7 +11,7 @@ public class JsonToValue : UnityEngine.MonoBehaviour
     /// </summary>
     public static string Get(JsonData json, string _name)
     {
-        return json[_name].ToString();
+        return json[_name] == null ? "null" : json[_name].ToString();
     }
 
     /// <summary>

@@ -171,6 +171,11 @@ public class LoadGame : MonoBehaviour
             WWWForm msForm = new WWWForm();
             WWW msWWW = new WWW(hostMasterServer);
             yield return msWWW;
+            if (msWWW.error != null)
+            {
+                OpenPanel(LocalizationManager.GetWord("ServerRepair"), 3);
+                yield break;
+            }
             JsonData jdHosts = JsonMapper.ToObject(msWWW.text);
 
             if (JsonToValue.JsonNull(jdHosts, "leaderboard"))
@@ -275,7 +280,6 @@ public class LoadGame : MonoBehaviour
 
                 XmlDocument reverseGeocodeResult = new XmlDocument();
                 reverseGeocodeResult.XmlResolver = null;
-                reverseGeocodeResult.LoadXml(www.text);
 
                 string countryCode = null;
                 bool countryFound = false;
@@ -283,6 +287,7 @@ public class LoadGame : MonoBehaviour
                 print("Next 3");
                 try
                 {
+                    reverseGeocodeResult.LoadXml(www.text);
                     print("Xml node: " + reverseGeocodeResult.GetElementsByTagName("result").Item(0).ChildNodes.Count);
 
                     foreach (XmlNode node in reverseGeocodeResult.GetElementsByTagName("result").Item(0).ChildNodes)
@@ -587,6 +592,7 @@ public class LoadGame : MonoBehaviour
         if (hs_blob.error != null)
         {
             MyDebug.Log("There was an error getting the blob base save: " + hs_blob.error);
+            yield return new WaitForSeconds(5);
             StartCoroutine(LoadSave(ProfileBase.idEnemy, attack));
             yield break;
         }
@@ -639,6 +645,9 @@ public class LoadGame : MonoBehaviour
     public void UpdateGame()
     {
         string urlStart = updateAndroid;
+#if UNITY_IOS
+        urlStart = updateIos;
+#endif
         Application.OpenURL(urlStart);
     }
 

@@ -123,6 +123,35 @@ public class LoadGameTests : IDisposable
     }
 
     [Fact]
+    public void MasterServerErrorPageShowsServerRepair()
+    {
+        RegisteredPlayer();
+        // Every request reaches a path the server stand-in answers with a "Not found" page.
+        Environment.SetEnvironmentVariable("GAME_SERVER", server.Url + "/missing");
+
+        Assert.Equal("panel: ServerRepair", Run());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void FailedCountryLookupStillLoadsTheGame()
+    {
+        RegisteredPlayer();
+        PlayerSave.SetInt("LocationGPS", 0);
+        Input.location.isEnabledByUser = true;
+
+        // The geocoding request reaches the server stand-in, which does not serve it.
+        Assert.Equal("Scene_2", Run());
+        Assert.Equal(0, PlayerSave.GetInt("LocationGPS"));
+    }
+
+    [Fact]
+    public void JsonNullValueReadsAsNullText()
+    {
+        Assert.True(JsonToValue.Null(JsonToValue.Get(JsonMapper.ToObject("{\"name\":null}"), "name")));
+    }
+
+    [Fact]
     public void FirstStartShowsTheBetaNoticeOnce()
     {
         Assert.Equal("panelBeta", Run());

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: Input (no device here: plain values; the host sets the state) and the location service
-// (disabled by the user).
+// (disabled by the user unless the host enables it).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -58,6 +58,7 @@ namespace UnityEngine
             mousePosition = Vector3.zero;
             mouseScrollDelta = Vector2.zero;
             location.Stop();
+            location.isEnabledByUser = false;
         }
     }
 
@@ -69,10 +70,10 @@ namespace UnityEngine
         public float longitude { get { return 0f; } }
     }
 
-    // Location is disabled by the user: starting the service fails.
+    // Location is disabled by the user unless the host enables it; starting the service fails.
     public class LocationService
     {
-        public bool isEnabledByUser { get { return false; } }
+        public bool isEnabledByUser { get; set; }
         public LocationServiceStatus status { get; private set; }
         public LocationInfo lastData { get { return new LocationInfo(); } }
         public void Start() { status = LocationServiceStatus.Failed; }
