@@ -453,10 +453,12 @@ public class FindEnemy : MonoBehaviour {
 
         yield return get_id;
 
-        // An error is only logged; parsing then proceeds on the response text.
+        // An error is logged and the loading overlay hidden; the attack does not start.
         if (get_id.error != null)
         {
             MyDebug.Log("There was an error getting the energy time from attack: " + get_id.error);
+            loadAnswer.SetActive(false);
+            yield break;
         }
 
         PlayerSave.SetInt("EnergyTime", int.Parse(LitJson.JsonMapper.ToObject(get_id.text)["date"].ToString()));

@@ -30,6 +30,7 @@ public class MainMenu : MonoBehaviour
     private GameObject roomEditor;
     private Camera _cam;
     private bool dontCamera;
+    private Coroutine camSet;
 
     private void Awake()
     {
@@ -383,10 +384,12 @@ public class MainMenu : MonoBehaviour
     {
         if (!value)
         {
-            StartCoroutine(_CamSet());
+            camSet = StartCoroutine(_CamSet());
         }
         else if (!dontCamera)
         {
+            if (camSet != null)
+                StopCoroutine(camSet);
             _cam.enabled = value;
         }
     }

@@ -62,6 +62,11 @@ public class Quest : MonoBehaviour
 			int indexQ = PlayerSave.GetInt("QuestListDraw_" + i);
 			GameObject obj = Instantiate(prefab, parentPanel[i]);
 			objQuest.Add(obj.GetComponent<QuestPanel>());
+			if (indexQ == -1)
+			{
+				obj.SetActive(false);
+				continue;
+			}
 			objQuest[i].Set(
 				(int)listQuest[indexQ]._type,
 				listQuest[indexQ].target,
@@ -103,7 +108,7 @@ public class Quest : MonoBehaviour
 			SetArray();
 			for (int i =0; i <3; i++)
 			{
-				if (PlayerSave.GetInt("QuestListDraw_" + i) == -1)
+				if (PlayerSave.GetInt("QuestListDraw_" + i) == -1 && listNumber.Count > 0)
 				{
 					PlayerSave.SetInt("QuestListDraw_" + i, IndexQuest());
 					PlayerSave.SetInt("QuestIndexArray" + PlayerSave.GetInt("QuestListDraw_" + i), -1);
@@ -208,7 +213,7 @@ public class Quest : MonoBehaviour
 	{
 		for (int i = 0; i < 3; i++)
 		{
-			if (_type == instance.listQuest[PlayerSave.GetInt("QuestListDraw_" + i)]._type)
+			if (PlayerSave.GetInt("QuestListDraw_" + i) != -1 && _type == instance.listQuest[PlayerSave.GetInt("QuestListDraw_" + i)]._type)
 			{
 				Analytics.CustomEvent("Quest: Succesful type " + instance.listQuest[PlayerSave.GetInt("QuestListDraw_" + i)]._type, new Dictionary<string, object>());
 				Analytics.CustomEvent("Quest: Succesful category " + instance.listQuest[PlayerSave.GetInt("QuestListDraw_" + i)].category, new Dictionary<string, object>());
@@ -226,15 +231,15 @@ public class Quest : MonoBehaviour
 	{
 		if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Tutorial")
 		{
-			if (_type == instance.listQuest[PlayerSave.GetInt("QuestListDraw_0")]._type)
+			if (PlayerSave.GetInt("QuestListDraw_0") != -1 && _type == instance.listQuest[PlayerSave.GetInt("QuestListDraw_0")]._type)
 			{
 				PlayerSave.SetInt("QuestValueToGo_0", PlayerSave.GetInt("QuestValueToGo_0") + value);
 			}
-			if (_type == instance.listQuest[PlayerSave.GetInt("QuestListDraw_1")]._type)
+			if (PlayerSave.GetInt("QuestListDraw_1") != -1 && _type == instance.listQuest[PlayerSave.GetInt("QuestListDraw_1")]._type)
 			{
 				PlayerSave.SetInt("QuestValueToGo_1", PlayerSave.GetInt("QuestValueToGo_1") + value);
 			}
-			if (_type == instance.listQuest[PlayerSave.GetInt("QuestListDraw_2")]._type)
+			if (PlayerSave.GetInt("QuestListDraw_2") != -1 && _type == instance.listQuest[PlayerSave.GetInt("QuestListDraw_2")]._type)
 			{
 				PlayerSave.SetInt("QuestValueToGo_2", PlayerSave.GetInt("QuestValueToGo_2") + value);
 			}
@@ -243,15 +248,15 @@ public class Quest : MonoBehaviour
 
 	public static void Reset(TypeQuest.Type _type, int value = 0)
 	{
-		if (_type == instance.listQuest[PlayerSave.GetInt("QuestListDraw_0")]._type)
+		if (PlayerSave.GetInt("QuestListDraw_0") != -1 && _type == instance.listQuest[PlayerSave.GetInt("QuestListDraw_0")]._type)
 		{
 			PlayerSave.SetInt("QuestValueToGo_0", value);
 		}
-		if (_type == instance.listQuest[PlayerSave.GetInt("QuestListDraw_1")]._type)
+		if (PlayerSave.GetInt("QuestListDraw_1") != -1 && _type == instance.listQuest[PlayerSave.GetInt("QuestListDraw_1")]._type)
 		{
 			PlayerSave.SetInt("QuestValueToGo_1", value);
 		}
-		if (_type == instance.listQuest[PlayerSave.GetInt("QuestListDraw_2")]._type)
+		if (PlayerSave.GetInt("QuestListDraw_2") != -1 && _type == instance.listQuest[PlayerSave.GetInt("QuestListDraw_2")]._type)
 		{
 			PlayerSave.SetInt("QuestValueToGo_2", value);
 		}

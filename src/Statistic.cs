@@ -94,7 +94,7 @@ public class Statistic : MonoBehaviour
 	public void MoreAlliance() //ot statistiki k alliance
 	{
 		// Does nothing until Profile has set an alliance id.
-		if (idAlliance == string.Empty)
+		if (string.IsNullOrEmpty(idAlliance))
 			return;
         NetworkAsync.Alliance.AllianceUI.instatnce.panelAlliance.SetActive(true);
         NetworkAsync.Alliance.AllianceControll.instance.MoreAlliance(idAlliance, string.Empty);

@@ -7,7 +7,8 @@ using Xunit;
 
 /// <summary>
 /// Rules of the menu-side classes: tutorial hints, shop purchase, VIP, energy, cards, daily
-/// quests, sounds, help and the player's creation at the end of the tutorial.
+/// quests, quests, sounds, help, the menu camera, the attack's start and the player's creation at
+/// the end of the tutorial.
 /// </summary>
 public class MenuTests
 {
@@ -285,5 +286,73 @@ public class MenuTests
             Assert.Equal("load", SceneManager.GetActiveScene().name);
             EnterName.tutorial = false;
         }
+    }
+
+    [Fact]
+    public void CameraTurnedBackOnStaysOnAfterTheDelayedTurnOff()
+    {
+        Host.Reset();
+        GameObject cameraObject = new GameObject("Camera");
+        cameraObject.tag = "MainCamera";
+        Camera camera = cameraObject.AddComponent<Camera>();
+        MainMenu menu = TestScene.Add<MainMenu>("MainMenu");
+        Host.Step();
+
+        menu.SetCamera(false);
+        Host.Step(0.2f);
+        menu.SetCamera(true);
+        Host.Step(1f);
+        Assert.True(camera.enabled);
+    }
+
+    [Fact]
+    public void QuestPanelOpensWhenNoQuestIsLeftToDraw()
+    {
+        Host.Reset();
+        TestScene.NewDataFolder();
+        PlayerSaveFile.LoadFile();
+        new GameObject("Lang").AddComponent<LocalizationManager>();
+        GameObject prefab = new GameObject("QuestPanel");
+        TestScene.SetField(Host.Fill(prefab.AddComponent<QuestPanel>()), "imgAward", new[] { new GameObject("Crypto"), new GameObject("Gold") });
+        Host.Prefabs["UI/QuestPanel"] = prefab;
+        Quest quest = TestScene.Add<Quest>("Quest");
+        Transform[] slots = { new GameObject("Slot0").transform, new GameObject("Slot1").transform, new GameObject("Slot2").transform };
+        TestScene.SetField(quest, "parentPanel", slots);
+        quest.listQuest.Add(new TypeQuest { _type = TypeQuest.Type.DeadEnemy, target = 1 });
+        quest.listQuest.Add(new TypeQuest { _type = TypeQuest.Type.HackingDoor, target = 1 });
+        quest.listQuest.Add(new TypeQuest { _type = TypeQuest.Type.FindInfo, target = 1 });
+        Host.Step();
+        quest.OpenQuest();
+
+        // The first quest's award is taken (QuestPanel.Take); the list has none left to draw.
+        quest.DestroyQuest(TypeQuest.Type.DeadEnemy);
+        Host.Step();
+        Quest.Set(TypeQuest.Type.HackingDoor);
+
+        int done = Array.FindIndex(new[] { 0, 1, 2 }, i => PlayerSave.GetInt("QuestListDraw_" + i) == -1);
+        int hacking = Array.FindIndex(new[] { 0, 1, 2 }, i => PlayerSave.GetInt("QuestListDraw_" + i) == 1);
+        Assert.False(slots[done].GetChild(0).gameObject.activeSelf);
+        Assert.True(slots[hacking].GetChild(0).gameObject.activeSelf);
+        Assert.Equal(1, PlayerSave.GetInt("QuestValueToGo_" + hacking));
+    }
+
+    [Fact]
+    public void AttackWithoutTheServerTimeHidesTheLoadingAndKeepsTheEnergy()
+    {
+        Host.Reset();
+        TestScene.NewDataFolder();
+        PlayerSaveFile.LoadFile();
+        PlayerSave.SetInt("Energy", 5);
+        // No server listens on this port.
+        ServerData.SetHost("127.0.0.1:1", "127.0.0.1:1");
+        FindEnemy find = TestScene.Add<FindEnemy>("FindEnemy");
+        find.SetData(LitJson.JsonMapper.ToObject("[{\"id_player\":\"7\"}]"));
+        GameObject loading = (GameObject)typeof(FindEnemy).GetField("loadAnswer", TestScene.Any).GetValue(find);
+
+        find.Attack();
+        Assert.True(loading.activeSelf);
+        Assert.True(Host.RunUntil(() => !loading.activeSelf));
+        Assert.Equal(5, PlayerSave.GetInt("Energy"));
+        Assert.Empty(Host.Errors);
     }
 }
