@@ -68,8 +68,8 @@ public class AllianceBankPanel : MonoBehaviour
         // An empty bank has nothing to show.
         if(jd.Count == 0)
             yield break;
-        // A bank with one entry other than "other" has no items to list for this row.
-        if (jd.Count == 1 && !JsonToValue.JsonNull(jd, "other"))
+        // A bank whose one entry is not this row's has no items to list for this row.
+        if (jd.Count == 1 && JsonToValue.JsonNull(jd, idPlayer))
             yield break;
         for (int i = 0; i < jd[idPlayer]["items"].Count; i++)
         {

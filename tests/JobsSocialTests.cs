@@ -506,6 +506,36 @@ public class JobsSocialTests
         }
     }
 
+    [Fact]
+    public void AllianceRequestsThatFailEndTheirLoadingState()
+    {
+        MenuScene();
+        string me;
+        using (GameServer.Server server = TestScene.StartServer())
+            me = NewPlayer(server, "Ann");
+        // The server is gone: each request fails.
+        PlayerSave.SetString("PlayerID", me);
+        AllianceUI ui = AllianceScreen();
+        TestScene.Add<AllianceControll>("AllianceControll");
+        GameObject loading = ui.panelOk.transform.Find("Panel/ImageLoad").gameObject;
+
+        NetworkAsync.Alliance.Alliance.SetAlliance("Owls", me, "", "0", "", "open", "0");
+        Assert.True(Host.RunUntil(() => OkText(ui.panelOk) == LocalizationManager.GetWord("AllianceUI_Create_Error")));
+        Assert.False(loading.activeSelf);
+        NetworkAsync.Alliance.Alliance.ChangeAlliance("1", "", "0", "", "open", "0");
+        Assert.True(Host.RunUntil(() => OkText(ui.panelOk) == LocalizationManager.GetWord("NotConnection")));
+        Assert.False(loading.activeSelf);
+        NetworkAsync.Alliance.Alliance.LeaveAlliance("1", me);
+        Assert.True(loading.activeSelf);
+        Assert.True(Host.RunUntil(() => !loading.activeSelf));
+        Assert.Equal(LocalizationManager.GetWord("NotConnection"), OkText(ui.panelOk));
+
+        NetworkAsync.Alliance.Alliance.GetAlliance("Name", "owls", true);
+        Assert.True(Host.RunUntil(() => !ui.loadImg.activeSelf));
+        Assert.True(ui.panelMask.activeSelf);
+        Assert.Empty(Host.Errors);
+    }
+
     // ---------------- job 24 ----------------
 
     /// <summary>An inventory grid of count cells named by their index, 10 apart from origin along x.</summary>
@@ -585,6 +615,35 @@ public class JobsSocialTests
         }
     }
 
+    [Fact]
+    public void TheSharedBankRowListsTheItemsOfAMemberWhoLeft()
+    {
+        MenuScene();
+        using (GameServer.Server server = TestScene.StartServer())
+        {
+            // Ann put 3 grenades in the bank and left: they went to the shared row, the bank's only entry.
+            string ann = NewPlayer(server, "Ann"), bob = NewPlayer(server, "Bob");
+            string vault = JsonMapper.ToObject(Post(server, "/Server/Alliance/setAlliance.php",
+                Form("nameAlliance", "Vault", "idCreator", ann, "type", "open")))["check"].ToString();
+            Post(server, "/Server/Alliance/joinToAlliance.php", Form("idAlliance", vault, "idPlayer", bob));
+            Post(server, "/Server/Alliance/setBank.php", Form("idAlliance", vault, "idPlayer", ann, "idItem", "Item0", "NumItem", "3", "Take", "false"));
+            Post(server, "/Server/Alliance/leaveAlliance.php", Form("idAlliance", vault, "idPlayer", ann));
+            PlayerSave.SetString("PlayerID", bob);
+            PlayerSave.SetString("PlayerAllianceID", vault);
+            Prefab<AllianceBankPanel>("UI/PanelPlayerBank");
+            BankItemPrefab("Item0");
+            TestScene.Add<NetworkAsync.Alliance.Alliance>("Alliance");
+            AllianceBank bank = Live<AllianceBank>("AllianceBank", b => Host.Fill(Get<AllianceBankPanel>(b, "playerPanelBank")));
+
+            bank.Open(null);
+            AllianceBankItem shared = null;
+            Assert.True(Host.RunUntil(() => (shared = Array.Find(UnityEngine.Object.FindObjectsOfType<AllianceBankItem>(),
+                b => Get<string>(b, "idItem") == "Item0")) != null));
+            Assert.Equal("other", Get<string>(shared, "idPlayerTake"));
+            Assert.Empty(Host.Errors);
+        }
+    }
+
     // ---------------- job 25 ----------------
 
     [Fact]
@@ -623,6 +682,45 @@ public class JobsSocialTests
             control.SendComplaint();
             Assert.True(Host.RunUntil(() => ui.panelOk.activeSelf));
             Assert.False(ui.imgComplaintLoad.activeSelf);
+            Assert.Empty(Host.Errors);
+        }
+    }
+
+    [Fact]
+    public void ChatGetsOverAFailedFetchShowsDatesAndPagesBackToAFullPage()
+    {
+        MenuScene();
+        string ann;
+        using (GameServer.Server server = TestScene.StartServer())
+            ann = NewPlayer(server, "Ann");
+        PlayerSave.SetString("PlayerID", ann);
+        PlayerSave.SetString("PlayerAllianceName", "Owls");
+        UIChat ui = Live<UIChat>("UIChat", u =>
+        {
+            u.prefabMessage = Prefab<PanelMessage>("Test/PanelMessage");
+            u._dropdown.captionText = new GameObject("Reason").AddComponent<Text>();
+        });
+        ChatControl control = TestScene.Add<ChatControl>("ChatControl");
+        TestScene.Add<ChatRoom>("Chat").formatDate = ChatRoom.FormatDate.Date;
+
+        // The first fetch, at start, fails: the loading image goes.
+        Host.Step();
+        Assert.True(Host.RunUntil(() => !ui.imgLoad.activeSelf));
+
+        using (GameServer.Server server = TestScene.StartServer())
+        {
+            for (int i = 0; i < 25; i++)
+                Post(server, "/Server/Chat/setMessage.php", Form("idPlayer", ann, "Message", "m" + i, "TableName", "Owls"));
+            control.Open();
+            PanelMessage[] rows = null;
+            Assert.True(Host.RunUntil(() => (rows = ui.parentPanel.GetComponentsInChildren<PanelMessage>()).Length == 20));
+            Assert.Matches(@"^\d{4}-\d{1,2}-\d{1,2} \d{1,2}:\d{1,2}:\d{1,2}$", rows[0].date.text);
+
+            // Forward to the end (25 of 25), then back: a full first page again.
+            control.Next(true);
+            Assert.Equal(25, control.lenght);
+            control.Next(false);
+            Assert.Equal(20, control.lenght);
             Assert.Empty(Host.Errors);
         }
     }

@@ -41,6 +41,7 @@ namespace NetworkAsync.Alliance
             if (hs_post.error != null)
             {
                 MyDebug.Log("There was an error create alliance: " + hs_post.error);
+                AllianceUI.PanelOk(LocalizationManager.GetWord("AllianceUI_Create_Error"), false, AllianceUI.OkPanelClose, AllianceUI.OkPanelClose);
             }
             else
             {
@@ -97,6 +98,8 @@ namespace NetworkAsync.Alliance
             if (hs_get.error != null)
             {
                 MyDebug.Log("There was an error getting the list alliance: " + hs_get.error);
+                AllianceUI.instatnce.loadImg.SetActive(false);
+                AllianceUI.instatnce.panelMask.SetActive(true);
             }
            
             else
@@ -250,6 +253,7 @@ namespace NetworkAsync.Alliance
             if (hs_post.error != null)
             {
                 MyDebug.Log("There was an error changed alliance: " + hs_post.error);
+                AllianceUI.PanelOk(LocalizationManager.GetWord("NotConnection"), false, AllianceUI.OkPanelClose, AllianceUI.OkPanelClose);
             }
             else
             {
@@ -282,6 +286,7 @@ namespace NetworkAsync.Alliance
             if (hs_post.error != null)
             {
                 MyDebug.Log("There was an error join to alliance: " + hs_post.error);
+                AllianceUI.PanelOk(LocalizationManager.GetWord("NotConnection"), false, AllianceUI.OkPanelClose, AllianceUI.OkPanelClose);
             }
             else
             {
@@ -318,6 +323,7 @@ namespace NetworkAsync.Alliance
             if (hs_post.error != null)
             {
                 MyDebug.Log("There was an error set request: " + hs_post.error);
+                AllianceUI.PanelOk(LocalizationManager.GetWord("NotConnection"), false, AllianceUI.OkPanelClose, AllianceUI.OkPanelClose);
             }
             else
             {
@@ -349,6 +355,7 @@ namespace NetworkAsync.Alliance
             if (hs_post.error != null)
             {
                 MyDebug.Log("There was an error set invate: " + hs_post.error);
+                AllianceUI.PanelOk(LocalizationManager.GetWord("NotConnection"), false, AllianceUI.OkPanelClose, AllianceUI.OkPanelClose);
             }
             else
             {
@@ -376,6 +383,7 @@ namespace NetworkAsync.Alliance
             if (hs_post.error != null)
             {
                 MyDebug.Log("There was an error send message chat: " + hs_post.error);
+                AllianceUI.PanelOk(LocalizationManager.GetWord("NotConnection"), false, AllianceUI.OkPanelClose, AllianceUI.OkPanelClose);
             }
             else
             {
@@ -408,6 +416,7 @@ namespace NetworkAsync.Alliance
             if (hs_post.error != null)
             {
                 MyDebug.Log("There was an error remove user: " + hs_post.error);
+                AllianceUI.PanelOk(LocalizationManager.GetWord("NotConnection"), false, AllianceUI.OkPanelClose, AllianceUI.OkPanelClose);
             }
             else
             {

@@ -474,7 +474,7 @@ namespace NetworkAsync.Alliance
                 PlayerSave.SetString("InvateCreatorID", string.Empty);
                 PlayerSaveFile.SaveFile();
                 AllianceUI.instatnce.buttonJoin.transform.Find("Text").GetComponent<Text>().text =
-                    typeAlliance == "invite" ? LocalizationManager.GetWord("AllianceUI_Request") : LocalizationManager.GetWord("AllianceUI_Join");
+                    typeAlliance == "close" ? LocalizationManager.GetWord("AllianceUI_Request") : LocalizationManager.GetWord("AllianceUI_Join");
                 return;
             }
             #endregion

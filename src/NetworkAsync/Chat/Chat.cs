@@ -85,6 +85,8 @@ namespace NetworkAsync.Chat
             if (get.error != null)
             {
                 Debug.Log("There was an error getting the chat: " + get.error);
+                UIChat.instance.imgLoad.SetActive(false);
+                update = false;
                 yield break;
             }
             JsonData data = JsonMapper.ToObject(get.text);
@@ -94,6 +96,7 @@ namespace NetworkAsync.Chat
                 {
                     dateMess.Add(TimeMessageReverse(data["data"][i]["time"].ToString(), data["time"].ToString()));
                 }
+                else dateMess.Add(formatDate == FormatDate.Date ? TimeMessage(data["data"][i]["time"].ToString()) : string.Empty);
             }
 
             if (UIChat.instance.panelChat.activeSelf && ChatControl.instance.lenght <= ChatControl.instance.max)

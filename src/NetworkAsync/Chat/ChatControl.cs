@@ -59,7 +59,7 @@ namespace NetworkAsync.Chat
             }
             else
             {
-                if (lenght - max <= 0)
+                if (lenght - max < max)
                 {
                     lenght = max;
                 }

@@ -54,6 +54,8 @@ namespace NetworkAsync.Leaderboard
             if (get.error != null)
             {                
                 MyDebug.Log("There was an error getting the player table: " + get.error);
+                LeaderboardUI.instance.Panel(true);
+                yield break;
             }
             
             // The response must contain "count". It is stored before SetUI runs, because SetUI
@@ -88,6 +90,8 @@ namespace NetworkAsync.Leaderboard
             if (get.error != null)
             {                
                 MyDebug.LogError("There was an error getting the alliance: " + get.error);
+                LeaderboardUI.instance.Panel(true);
+                yield break;
             }
             
             JsonData jd = JsonMapper.ToObject(get.text);
@@ -121,6 +125,8 @@ namespace NetworkAsync.Leaderboard
             if (get_id.error != null)
             {                
                 MyDebug.Log("There was an error getting the shadow score: " + get_id.error);
+                LeaderboardUI.instance.Panel(true);
+                yield break;
             }
 
             JsonData jd = JsonMapper.ToObject(get_id.text);

@@ -200,7 +200,7 @@ namespace NetworkAsync.Leaderboard
         {
             // Steps back one page but never below max. From the clamped end in the example above,
             // 12 goes to 7, then to 5.
-            if (lenght - max <= 0)
+            if (lenght - max < max)
             {
                 lenght = max;
             }

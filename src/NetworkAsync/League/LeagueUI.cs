@@ -151,6 +151,7 @@ namespace NetworkAsync.League
             buttons[1].gameObject.SetActive(PlayerSave.GetString("PlayerAllianceID") != string.Empty);
             buttons[2].gameObject.SetActive(PlayerSave.GetString("PlayerAllianceID") != string.Empty);
             League.GetPlayer(lenght);
+            _type = Type.Player;
         }
 
         public void OpenAlliance()
@@ -315,6 +316,7 @@ namespace NetworkAsync.League
             panelAward.SetActive(true);
             int cr = 0;
             int gld = 0;
+            NumAwardSelect(_idLeague - 1);
             if (place <= _typeLeague[typeLeagueNum].num[0])
             {
                 cr = _awardPlayer[_idLeague - 1].crypto_1;
@@ -418,7 +420,7 @@ namespace NetworkAsync.League
         /// </summary>
         public void Back()
         {
-            if (lenght - max <= 0)
+            if (lenght - max < max)
             {
                 lenght = max;
             }
