@@ -127,8 +127,11 @@ public class ConsoleCamera : MonoBehaviour {
 
 	public void TurnOff (GameObject obj) {
 		listGenerator.Remove(obj);
-		// When the last generator is removed the console goes dark and stops updating.
+		// When the last generator is removed the console goes dark and stops updating; a hack in
+		// progress ends with it.
 		if (listGenerator.Count <= 0) {
+			CanvasFallow.instance.DestroyHacking(transform);
+			if (player) {PlayerController.instance._cameraHacking = null;}
 			SetLight (false);
 			this.enabled = false;
 		}

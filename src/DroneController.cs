@@ -104,6 +104,8 @@ public class DroneController : MonoBehaviour {
 	public void _Update() {
 
 		if(automatic) {
+            // Set again below only while AutoShield sees an enemy this frame.
+            autoShield = false;
             if(!automaticFire) {
                 fireGun = false;
                 if(shield.activeSelf) {
@@ -264,7 +266,7 @@ public class DroneController : MonoBehaviour {
 			// An unobstructed line of sight is required; a blocked enemy clears the shield facing.
 			if (!Physics.Raycast(transform.position, d, dist, maskObstacle)) {
                 if(shield.activeSelf) {
-                    autoShield = false;
+                    autoShield = true;
                 }
 				pos = FindPoint(PlayerController.instance.transform.position, _hitColliders[_i].transform.position);
 				agent.SetDestination(pos);

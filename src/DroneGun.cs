@@ -90,8 +90,8 @@ public class DroneGun : MonoBehaviour
     private Type _type;//тип пушки
 
     /// <summary>
-    /// Outside Game and TestBase modes no pool, line or bolt is set up, so Fire and the beam
-    /// branches of Update would fail with null references there.
+    /// Outside Game and TestBase modes no pool, line or bolt is set up, so Fire would fail with null
+    /// references there and Update skips the beam branches.
     /// </summary>
     private void Start()
     {
@@ -203,13 +203,13 @@ public class DroneGun : MonoBehaviour
             }
         }
 
-        if (_type == Type.Type_3)
+        if (_type == Type.Type_3 && line != null)
         {
             if (fireGun)
             {
                 // Type_3 laser: damage is applied every frame the ray hits, scaled by
                 // Time.deltaTime inside Hit.
-                if (timeFire < _overheat)//если не перегрет
+                if (timeFire < _overheat && !overheat)//если не перегрет
                 {
                     if (!overheat)
                     {
@@ -303,13 +303,13 @@ public class DroneGun : MonoBehaviour
             }
         }
 
-        if (_type == Type.Type_4)
+        if (_type == Type.Type_4 && bolt != null)
         {
             if (fireGun)
             {
                 // Type_4 lightning: it targets only the closest collider in targetMask within
                 // length, inside the cone and with no obstacle in line of sight.
-                if (timeFire < _overheat)//если не перегрет
+                if (timeFire < _overheat && !overheat)//если не перегрет
                 {
                     if (!overheat)
                     {

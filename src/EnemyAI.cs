@@ -198,7 +198,8 @@ public class EnemyAI : MonoBehaviour
                                     if (Vector3.Angle(controller.head.forward, DroneController.instance.transform.position - directionCenterHead) <
                                     controller.viewAngle / 2 &&
                                     Vector3.Distance(controller.head.position, DroneController.instance.transform.position) <=
-                                    controller.lenghtView)
+                                    controller.lenghtView &&
+                                    !Physics.Linecast(controller.head.position, DroneController.instance.transform.position, obstacleMask))
                                     {
                                         if (debug)
                                             Debug.DrawLine(controller.head.position, hit.point, Color.white);
@@ -206,7 +207,7 @@ public class EnemyAI : MonoBehaviour
                                         if (debugFire)
                                             SeePlayer(SeePlayerType.Fire, DroneController.instance.transform.position);
 
-                                        RotationToTarget(direction);
+                                        RotationToTarget(DroneController.instance.transform.position - directionCenterHead);
                                     }
                                 }
                                 else
@@ -273,7 +274,7 @@ public class EnemyAI : MonoBehaviour
                                                 if (debugFire)
                                                     SeePlayer(SeePlayerType.Fire, DroneController.instance.transform.position);
 
-                                                RotationToTarget(GetFurther(target).position - directionCenterHead);
+                                                RotationToTarget(DroneController.instance.transform.position - directionCenterHead);
                                             }
                                         }
                                         else
@@ -349,7 +350,7 @@ public class EnemyAI : MonoBehaviour
                 {
                     SeePlayer(SeePlayerType.Fire, DroneController.instance.transform.position);
 
-                    RotationToTarget(GetFurther(target).position - directionCenterHead);
+                    RotationToTarget(DroneController.instance.transform.position - directionCenterHead);
                 }
             }
 
@@ -455,6 +456,16 @@ public class EnemyAI : MonoBehaviour
                                 soundGrenade = false;
                             }
                         }
+                        // No grenade on the line: the guard goes to search the spot.
+                        else
+                        {
+                            see = true;
+                            SeePlayer(SeePlayerType.Find, soundPos, false);
+
+                            animator.SetSoundFind(true);
+                            soundFind = true;
+                            soundGrenade = false;
+                        }
                     }
                     //Не видит гранату
                     else
@@ -552,7 +563,7 @@ public class EnemyAI : MonoBehaviour
 
             if (viewZone && rotationFind)
             {
-                StartCoroutine(ViewZone());
+                StartCoroutine("ViewZone");
             }
 
             findAfterFire = false;
@@ -615,9 +626,8 @@ public class EnemyAI : MonoBehaviour
             soundFind = false;
             animator.SetSoundFind(false);
 
-            // StopCoroutine is given a new IEnumerator from ViewZone(), not the running instance,
-            // so a ViewZone already started by StartCoroutine keeps running after this call.
-            StopCoroutine(ViewZone());
+            // A look-around still running would later send the guard back to patrol.
+            StopCoroutine("ViewZone");
 
             animator.SetRunRiffle();
         }
@@ -706,9 +716,8 @@ public class EnemyAI : MonoBehaviour
         soundFind = false;
         animator.SetSoundFind(false);
 
-        // StopCoroutine is given a new IEnumerator from ViewZone(), not the running instance, so a
-        // ViewZone already started by StartCoroutine keeps running after this call.
-        StopCoroutine(ViewZone());
+        // A look-around still running would later send the guard back to patrol.
+        StopCoroutine("ViewZone");
 
         animator.SetRunRiffle();
     }

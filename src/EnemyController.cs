@@ -258,12 +258,13 @@ public class EnemyController : MonoBehaviour
         life = life - minusLife;
         CreateEnemyLiving(life);
 
-        // Life of exactly 0 still counts as alive; only negative life kills.
+        // Life of exactly 0 still counts as alive; only negative life kills, and only once, as Dead
+        // disables this component.
         if (life >= 0)
         {
             enemyAnimator.IdleHitReation();
         }
-        else
+        else if (enabled)
         {
             Dead();
 
@@ -278,7 +279,7 @@ public class EnemyController : MonoBehaviour
         life = life - minusLife;
         CreateEnemyLiving(life);
 
-        if (life < 0)
+        if (life < 0 && enabled)
         {
            Dead();
         }

@@ -141,13 +141,13 @@ public class EnemyGun : MonoBehaviour
             }
         }
 
-        if (_type == Type.Type_3)//стрельба из лазера
+        if (_type == Type.Type_3 && line != null)//стрельба из лазера
         {
             // The laser is on only while fireGun is true. For Type_3 that lasts from Fire() until
             // the cooldown expires, so speed sets how long each burst lasts.
             if (fireGun)
             {
-                if (timeFire < _overheat)//проверка перегрева
+                if (timeFire < _overheat && !overheat)//проверка перегрева
                 {
                     if (!overheat)
                     {

@@ -34,10 +34,11 @@ public class Generator : MonoBehaviour{
     public void _Start(){
         if (loadFeatures){
             // With loadFeatures set, life and radius come from the upgrade levels and override the
-            // inspector values. startLife is only assigned here.
+            // inspector values.
             life = startLife = ImprovementPlayer.GetData("Generator", "Live", lifeLevel);
             radius = ImprovementPlayer.GetData("Generator", "Radius", radiusLevel);
         }
+        startLife = life;
 
         
         generatorZone.radius = radius;

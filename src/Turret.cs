@@ -157,6 +157,8 @@ public class Turret : MonoBehaviour {
                                     Debug.DrawLine (baseObjX.position, hit.point, Color.white);
                                     targetFire = DroneController.instance.transform;
                                     fireGun = true;
+                                } else {
+                                    fireGun = false;
                                 }
                             } else {
                                 fireGun = false;
@@ -188,6 +190,8 @@ public class Turret : MonoBehaviour {
                                             Debug.DrawLine (baseObjX.position, hit.point, Color.green);
                                             targetFire = DroneController.instance.transform;
                                             fireGun = true;
+                                        } else {
+                                            fireGun = false;
                                         }
                                     } else {
                                         fireGun = false;
@@ -213,6 +217,8 @@ public class Turret : MonoBehaviour {
                 fireGun = false;
             }
 
+        } else {
+            fireGun = false;
         }
 
         SizeSphereSound(soundEffect.orthographicSize);
@@ -278,8 +284,9 @@ public class Turret : MonoBehaviour {
     IEnumerator EndElectro () {
         yield return new WaitForSeconds (timerStart);
         electroEffect.SetActive (false);
-        lightActive.SetActive (true);
-        soundEffect.enabled = true;
+        // Only a turret still in a generator zone and not turned off comes back on.
+        lightActive.SetActive (listGenerator.Count > 0);
+        soundEffect.enabled = enabled;
         Destroy (objImg);
     }
 

@@ -16,7 +16,7 @@ public class JobsLevelTests
     /// Empties a reference the scene leaves unset but Host.Fill filled (runtime links such as the
     /// door being hacked), removing the object made for it.
     /// </summary>
-    static void Unset(object owner, string field)
+    internal static void Unset(object owner, string field)
     {
         FieldInfo info = owner.GetType().GetField(field, TestScene.Any);
         Component made = (Component)info.GetValue(owner);
@@ -30,7 +30,7 @@ public class JobsLevelTests
     /// inactive object, so their scene set-up does not run), the English texts, a ScoreLevel with
     /// points 1..12 per row and the follow canvas with its timer panel prefab.
     /// </summary>
-    static ScoreLevel Level(string scene = null)
+    internal static ScoreLevel Level(string scene = null)
     {
         Host.Reset();
         TestScene.NewDataFolder();
@@ -70,7 +70,7 @@ public class JobsLevelTests
     /// The hero of the level, tagged Player, with his ten body capsules, his throw aim, the main
     /// camera following him and the stick at rest.
     /// </summary>
-    static PlayerController Hero(Vector3 at)
+    internal static PlayerController Hero(Vector3 at)
     {
         GameObject main = new GameObject("Main Camera");
         main.tag = "MainCamera";
@@ -124,7 +124,7 @@ public class JobsLevelTests
     }
 
     /// <summary>The quest list, with a quest of the given type drawn in all three slots.</summary>
-    static void QuestsCount(TypeQuest.Type type)
+    internal static void QuestsCount(TypeQuest.Type type)
     {
         GameObject quests = new GameObject("Quest");
         quests.SetActive(false);
@@ -183,21 +183,15 @@ public class JobsLevelTests
         Assert.False(ui.buttonInvisible.activeSelf);
     }
 
-    [Fact]
-    public void GuardThatSeesThePlayerRaisesTheAlarm()
+    /// <summary>
+    /// A guard at the origin looking along +Z, with a 10-unit, 90-degree view and his rifle's
+    /// prefab.
+    /// </summary>
+    internal static EnemyController Guard()
     {
-        ScoreLevel score = Level();
-        TestScene.LevelScreen();
-        Hero(new Vector3(0, 0, 5));
-        GameObject droneObject = new GameObject("Drone");
-        droneObject.SetActive(false);
-        DroneController.instance = droneObject.AddComponent<DroneController>();
         Host.Prefabs["EnemyGun/Gun_0_0"] = new GameObject("Gun_0_0");
-
-        // A guard at the origin with a 10-unit, 90-degree view, looking away from the hero.
         GameObject guard = new GameObject("Guard");
         guard.SetActive(false);
-        guard.transform.rotation = Quaternion.Euler(0, 180, 0);
         guard.AddComponent<NavMeshAgent>();
         guard.AddComponent<Animator>();
         Host.Fill(guard.AddComponent<EnemyAnimator>());
@@ -212,11 +206,26 @@ public class JobsLevelTests
         new GameObject("TriggerEvent").transform.SetParent(guard.transform, false);
         new GameObject("BackAttack").transform.SetParent(guard.transform, false);
         guard.SetActive(true);
+        return enemy;
+    }
+
+    [Fact]
+    public void GuardThatSeesThePlayerRaisesTheAlarm()
+    {
+        ScoreLevel score = Level();
+        TestScene.LevelScreen();
+        Hero(new Vector3(0, 0, 5));
+        GameObject droneObject = new GameObject("Drone");
+        droneObject.SetActive(false);
+        DroneController.instance = droneObject.AddComponent<DroneController>();
+        // The guard looks away from the hero.
+        Transform guard = Guard().transform;
+        guard.rotation = Quaternion.Euler(0, 180, 0);
         Host.Step();
         Host.Step();
         Assert.Equal(0, GameControllInLevel.instance.see);
 
-        guard.transform.rotation = Quaternion.identity;
+        guard.rotation = Quaternion.identity;
         Host.Step();
 
         Assert.Equal(1, GameControllInLevel.instance.see);
