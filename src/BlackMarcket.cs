@@ -508,13 +508,13 @@ public class BlackMarcket : MonoBehaviour {
     }
 
     /// <summary>
-    /// Adds the count to the matching cell. If the total would reach the cell's maxItem, the stored
+    /// Adds the count to the matching cell. If the total would pass the cell's maxItem, the stored
     /// value is replaced by the bought count rather than added to it.
     /// </summary>
     void BuyExpander () {
         int number = inventary.ChecNumberCell(nameInventaryItem,false);
         PlayerSave.SetString("InventaryBase_" + number, nameInventaryItem);
-        PlayerSave.SetInt("InventaryBase_" + nameItem + "_" + number, numberItem + PlayerSave.GetInt("InventaryBase_" + nameItem + "_" + number) < inventary.cellsBox.cells[number].maxItem ? PlayerSave.GetInt("InventaryBase_" + nameItem + "_" + number) + numberItem : numberItem);
+        PlayerSave.SetInt("InventaryBase_" + nameItem + "_" + number, numberItem + PlayerSave.GetInt("InventaryBase_" + nameItem + "_" + number) <= inventary.cellsBox.cells[number].maxItem ? PlayerSave.GetInt("InventaryBase_" + nameItem + "_" + number) + numberItem : numberItem);
     }
 
     /// <summary>

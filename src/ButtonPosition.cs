@@ -66,9 +66,9 @@ public class ButtonPosition : MonoBehaviour, IPointerDownHandler, IPointerUpHand
 		if (_transform == null){
 			_transform = GetComponent<RectTransform>();
 		}
-		// A stored default x of exactly 0 is treated as no default yet, so the current scene
+		// A stored default scale of 0 is treated as no default yet, so the current scene
 		// placement is saved as the default and copied into the live keys.
-		if (PlayerSave.GetFloat ("def" + nameButton + "position.x", false) == 0) {
+		if (PlayerSave.GetFloat ("def" + nameButton + "scale.x", false) == 0) {
 			SetPositionDefault ();
 			GetPositionDefault ();
 		}

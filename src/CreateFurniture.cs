@@ -112,16 +112,14 @@ public class CreateFurniture : MonoBehaviour
             if (PlayerSave.GetString("TypeFurniture_" + i, false) != string.Empty)
             {
                 // The two consoles get a button only while none is shown for that type and the
-                // matching console is absent from the scene. Both checks run, so a slot can pass
-                // the second even after the first made a button; CreateButton then replaces
-                // buttonObj[i] with a new object.
+                // matching console is absent from the scene.
                 if(PlayerSave.GetString("TypeFurniture_" + i, false) == BlackMarcket.TypeShop.CameraConsole.ToString() || PlayerSave.GetString("TypeFurniture_" + i, false) == BlackMarcket.TypeShop.ControlConsole.ToString())
                 {
-                    if (CheckWarehouseButton(PlayerSave.GetString("TypeFurniture_" + i, false)) == 0 && ControlGame.instance.controlConsole == null)
+                    if (PlayerSave.GetString("TypeFurniture_" + i, false) == BlackMarcket.TypeShop.ControlConsole.ToString() && CheckWarehouseButton(PlayerSave.GetString("TypeFurniture_" + i, false)) == 0 && ControlGame.instance.controlConsole == null)
                     {
                         CreateButton(i, butPrefab);
                     }
-                    if(CheckWarehouseButton(PlayerSave.GetString("TypeFurniture_" + i, false)) == 0 && ControlGame.instance.consoleCamera == null)
+                    if(PlayerSave.GetString("TypeFurniture_" + i, false) == BlackMarcket.TypeShop.CameraConsole.ToString() && CheckWarehouseButton(PlayerSave.GetString("TypeFurniture_" + i, false)) == 0 && ControlGame.instance.consoleCamera == null)
                     {
                         CreateButton(i, butPrefab);
                     }
@@ -548,10 +546,8 @@ public class CreateFurniture : MonoBehaviour
             ghost.transform.rotation = Quaternion.Euler(0, rot, 0);
             
             RaycastHit hit;
-            // Casts down from a point 0.3 up and 0.2 forward of the ghost. The mask is passed in
-            // the distance position, so it acts as the ray length and the ray uses the default
-            // layers.
-            if(Physics.Raycast(ghost.transform.position + ghost.transform.TransformDirection(new Vector3(0, 0.3f, 0.2f)), -ghost.transform.up, out hit, layerFloor))
+            // Casts down from a point 0.3 up and 0.2 forward of the ghost.
+            if(Physics.Raycast(ghost.transform.position + ghost.transform.TransformDirection(new Vector3(0, 0.3f, 0.2f)), -ghost.transform.up, out hit, 2000, layerFloor))
             {
                 if (hit.collider.gameObject.CompareTag("Floor"))
                 {

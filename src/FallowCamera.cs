@@ -300,7 +300,7 @@ public class FallowCamera : MonoBehaviour
     {
         RaycastHit hit;
         if ((ControlGame._typeGame == ControlGame.TypeGame.ChangeBase && button) 
-            && Physics.Raycast(transform.position, cam.ScreenToWorldPoint(Input.mousePosition + new Vector3(0, 0, 2000)), 
+            && Physics.Raycast(transform.position, cam.ScreenToWorldPoint(Input.mousePosition + new Vector3(0, 0, 2000)) - transform.position, 
             out hit, 2000, layerButton))
         {
             if (hit.collider.gameObject.name == "ButtonConsole" ||
@@ -330,7 +330,7 @@ public class FallowCamera : MonoBehaviour
         if (!openPanel) return;
 
         RaycastHit hit;
-        if (Physics.Raycast(transform.position, cam.ScreenToWorldPoint(Input.mousePosition + new Vector3(0, 0, 2000)),
+        if (Physics.Raycast(transform.position, cam.ScreenToWorldPoint(Input.mousePosition + new Vector3(0, 0, 2000)) - transform.position,
             out hit, 2000, layerButton))
         {
             if (hit.collider.gameObject.name == "ButtonConsole")

@@ -208,8 +208,8 @@ public class Inventary : MonoBehaviour
         else
         {
             // Stackable items need room either from an empty base cell or space left in a matching
-            // stack.
-            if (CheckInFreeCell("InventaryBase_", nameValue) <= 0)
+            // stack, counted under the item's own count name.
+            if (CheckInFreeCell((Resources.Load("UI/ItemInventary/" + nameValue) as GameObject).GetComponent<InventaryItem>().nameItem, nameValue) <= 0)
             {
                 UIMenu.PanelOk(LocalizationManager.GetWord("NotFreeCell"), false, UIMenu.OkPanelClose, UIMenu.OkPanelClose, "Ok");
             }
@@ -452,8 +452,6 @@ public class Inventary : MonoBehaviour
             }
         }
 
-        // The button state is computed from the count that will remain, before the key is written.
-        CheckDivide(arrayDivide, PlayerSave.GetInt(key) - divideNumber > 1);
         PlayerSave.SetInt(key, PlayerSave.GetInt(key) - divideNumber);
         inventoryItem.UpdateValue();
 
@@ -464,6 +462,9 @@ public class Inventary : MonoBehaviour
         PlayerSave.SetString(newObj.transform.parent.transform.parent.GetComponent<InventoryArray>().nameInventary + _item.cellNum, newObj.gameObject.name);
         PlayerSave.SetInt(key2, divideNumber);
         _item.UpdateValue();
+        // The button state is computed once the new cell is written, so a split into the last
+        // free cell turns it off.
+        CheckDivide(arrayDivide, PlayerSave.GetInt(key) > 1);
 
         PlayerSaveFile.SaveFile();
         AudioManager.Play("Button");

@@ -212,6 +212,8 @@ public class InventaryItem : MonoBehaviour, IDragHandler, IPointerUpHandler, IPo
 		nameCell = transform.parent.transform.parent.GetComponent<InventoryArray>().cells[cellNum].onlyName;
 
 		startParent = transform.parent;
+		// A tap without a drag drops the item back where it started.
+		parentCell = startParent;
 
 		// Reparents the item to the array itself so it is no longer inside the cell while dragged.
 		// This keeps the cell's own GetComponentInChildren check from finding it.
@@ -669,7 +671,7 @@ public class InventaryItem : MonoBehaviour, IDragHandler, IPointerUpHandler, IPo
 			if (joing [i].gameObject.activeSelf) {
 
 				if (joing [i] != null)
-					num = Vector3.Distance (joing [joing.Count == 1 ? 0 : 3].transform.position, currentPosition);
+					num = Vector3.Distance (joing [i].transform.position, currentPosition);
 
 				if (num < closestDistanceSqr) {
 					closestDistanceSqr = num;
@@ -677,6 +679,6 @@ public class InventaryItem : MonoBehaviour, IDragHandler, IPointerUpHandler, IPo
 			}
 		}
 
-		return num;
+		return closestDistanceSqr;
 	}
 }

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -145,9 +146,9 @@ public class LockedInfo : MonoBehaviour
         panelSure.SetActive(true);
     }
     /// <summary>
-    /// flashLockedArray is built as "name,fill;" pairs, with fill written to two decimals. With no
-    /// history yet, the current transfer alone is sent. The field is only cleared in
-    /// SetFinishLocked.
+    /// flashLockedArray is built as "name,fill;" pairs, with fill written to two decimals and a
+    /// decimal point in every locale. With no history yet, the current transfer alone is sent. The
+    /// field is only cleared in SetFinishLocked.
     /// </summary>
     public void Yes()
     {
@@ -161,13 +162,13 @@ public class LockedInfo : MonoBehaviour
 
         for (int i = 0; i < PlayerSave.GetInt("LenghtLockedFlash"); i++)
         {
-            flashLockedArray += PlayerSave.GetString("LockedFlashName" + i) + "," + PlayerSave.GetFloat("LockedFlashFull" + i).ToString("F2") + ";";
+            flashLockedArray += PlayerSave.GetString("LockedFlashName" + i) + "," + PlayerSave.GetFloat("LockedFlashFull" + i).ToString("F2", CultureInfo.InvariantCulture) + ";";
         }
         if (PlayerSave.GetInt("LenghtLockedFlash") == 0)
         {
-            flashLockedArray += PlayerSave.GetInt("InventaryFlash_LockedFlash_0").ToString() + "K," + imgProgress.fillAmount.ToString("F2") + ";";
+            flashLockedArray += PlayerSave.GetInt("InventaryFlash_LockedFlash_0").ToString() + "K," + imgProgress.fillAmount.ToString("F2", CultureInfo.InvariantCulture) + ";";
         }
-        NetworkAsync.Profile.ProfilePlayer.SetLockedInfo(info, flashLockedArray);
+        NetworkAsync.Profile.ProfilePlayer.SetLockedInfo(info.ToString(CultureInfo.InvariantCulture), flashLockedArray);
     }
     /// <summary>
     /// Order matters: SetInfo reads InventaryFlash_LockedFlash_0 before it is zeroed. Gold is taken

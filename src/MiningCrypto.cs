@@ -134,8 +134,12 @@ public class MiningCrypto : MonoBehaviour
         if (get_id.error != null)
         {
             Debug.Log("There was an error set the mining crypto: " + get_id.error);
+            // The amounts were credited up to the menu's server time, so the next interval starts
+            // there.
+            PlayerSave.SetInt("TimeMiningCrypto", int.Parse(jd["utc_time"].ToString()), false);
+            PlayerSaveFile.SaveFile();
+            yield break;
         }
-        // Runs even after a request error, so parsing an empty or error reply can throw here.
         PlayerSave.SetInt("TimeMiningCrypto", int.Parse(LitJson.JsonMapper.ToObject(get_id.text)["date"].ToString()), false);
         PlayerSaveFile.SaveFile();
     }

@@ -105,9 +105,9 @@ public class ObjectImgPosition : MonoBehaviour
         if (colliders.navMesh != null)
             colliders.navMesh.enabled = !_open;
 
-        // Each open or close resets saved to true, but the SetColor call just above may already
-        // have set it, so saved ends true in every case.
-        saved = true;
+        // Each open or close resets saved to true, whatever a floor flag left from before made
+        // SetColor set, except on a ghost camera, which stays blocked until it touches an obstacle.
+        saved = !(ghost && _camera);
 
         if (rb)
             if (transform.parent.GetComponent<Rigidbody>() != null)

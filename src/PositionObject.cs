@@ -299,8 +299,8 @@ public class PositionObject : MonoBehaviour {
 			// 0.2 on every local axis. A single probe is not enough. The ban is set once per
 			// editing session because onceShadow is cleared after the first hit and reset only in
 			// Change.
-			if (onceShadow && Physics.Raycast(pointZones[i].position + pointZones[i].TransformDirection(new Vector3(0, 0.2f, 0)), -pointZones[i].up, out hit, layerShadow) && hit.collider.gameObject.CompareTag("ShadowMask") && 
-				Physics.Raycast(pointZones[i].position + pointZones[i].TransformDirection(new Vector3(0.2f, 0.2f, 0.2f)), -pointZones[i].up, out hit, layerShadow) && hit.collider.gameObject.CompareTag("ShadowMask")) {
+			if (onceShadow && Physics.Raycast(pointZones[i].position + pointZones[i].TransformDirection(new Vector3(0, 0.2f, 0)), -pointZones[i].up, out hit, 2000, layerShadow) && hit.collider.gameObject.CompareTag("ShadowMask") && 
+				Physics.Raycast(pointZones[i].position + pointZones[i].TransformDirection(new Vector3(0.2f, 0.2f, 0.2f)), -pointZones[i].up, out hit, 2000, layerShadow) && hit.collider.gameObject.CompareTag("ShadowMask")) {
 					if (onceShadow) {
 						BanController.Set(_type, value);
 						print("Check shadow ban");
@@ -459,11 +459,11 @@ public class PositionObject : MonoBehaviour {
 		// If the first probe finds shadow, the item is always snapped back to where it stood when
 		// first selected, even if the second probe then misses. The second probe runs from that
 		// restored spot, so it checks the old placement, not the rejected one.
-		if (Physics.Raycast(obj.position + obj.TransformDirection(new Vector3(0, 0.2f, 0)), -obj.up, out hit, layerShadow) && hit.collider.gameObject.CompareTag("ShadowMask")) {
+		if (Physics.Raycast(obj.position + obj.TransformDirection(new Vector3(0, 0.2f, 0)), -obj.up, out hit, 2000, layerShadow) && hit.collider.gameObject.CompareTag("ShadowMask")) {
 			obj.position = defaultPos;
 			obj.eulerAngles = defaultRot;
 
-			if (Physics.Raycast(obj.position + obj.TransformDirection(new Vector3(0.2f, 0.2f, 0.2f)), -obj.up, out hit, layerShadow) && hit.collider.gameObject.CompareTag("ShadowMask")) {
+			if (Physics.Raycast(obj.position + obj.TransformDirection(new Vector3(0.2f, 0.2f, 0.2f)), -obj.up, out hit, 2000, layerShadow) && hit.collider.gameObject.CompareTag("ShadowMask")) {
 				// The ban is applied only when saveObj is set, and saveObj is cleared afterwards.
 				// So at most one ban comes from each confirm, and a later confirm has to set
 				// saveObj again through SaveObjPosition.
@@ -735,14 +735,13 @@ public class PositionObject : MonoBehaviour {
 					imgObj.posCamera = false;
 				}
 
-				// The ray direction here is a world point, not a direction from the camera.
 				// Dragging moves the object only if this press hit the selected object itself,
 				// since objTrans must equal obj.
-				if (Input.GetMouseButtonDown(0) && Physics.Raycast(Camera.main.transform.position, Camera.main.ScreenToWorldPoint(Input.mousePosition + new Vector3(0, 0, 2000)), out hit, 2000, layer)) {
+				if (Input.GetMouseButtonDown(0) && Physics.Raycast(Camera.main.transform.position, Camera.main.ScreenToWorldPoint(Input.mousePosition + new Vector3(0, 0, 2000)) - Camera.main.transform.position, out hit, 2000, layer)) {
 					objTrans = hit.collider.transform.parent;
 				}
 				if (Input.GetMouseButton(0)) {
-					if (Physics.Raycast(Camera.main.transform.position, Camera.main.ScreenToWorldPoint(Input.mousePosition + new Vector3(0, 0, 2000)), out hit, 2000, layerPosition)) {
+					if (Physics.Raycast(Camera.main.transform.position, Camera.main.ScreenToWorldPoint(Input.mousePosition + new Vector3(0, 0, 2000)) - Camera.main.transform.position, out hit, 2000, layerPosition)) {
 						// pointDown blocks moves for 0.5 s after ImageClose, so the release that
 						// closed the panel cannot drag the item. saveObj blocks moves once the
 						// placement is being confirmed.
@@ -765,7 +764,7 @@ public class PositionObject : MonoBehaviour {
 						imgObj.field.GetZone();
 					}
 					// floor
-					if (Physics.Raycast(obj.position + obj.TransformDirection(new Vector3(0, 0.3f, 0.2f)), -obj.up, out hit, maskFloor)) {
+					if (Physics.Raycast(obj.position + obj.TransformDirection(new Vector3(0, 0.3f, 0.2f)), -obj.up, out hit, 2000, maskFloor)) {
 						if (hit.collider.gameObject.CompareTag("Floor")) {
 							imgObj.floor = true;
 						} else {

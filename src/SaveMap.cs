@@ -80,17 +80,17 @@ public class SaveMap : MonoBehaviour {
 			ControlConsole.instance.crypto = cryptoVal;
 			ControlConsole.instance.info = infoVal;
 		} else if (server.Count == 2) {
-			// With two servers the second one gets the console's half minus the first share: 250
-			// crypto gives the console 100, the first server 75 and the second 25.
+			// With two servers the second one gets what the first leaves of the servers' half: 250
+			// crypto gives the console 100 and each server 75.
 			int cryptoVal = (crypto / 100) * 50;
 			int cryptoRem = (crypto - cryptoVal) / 2;
-			int cryptoRem2 = cryptoVal - cryptoRem;
+			int cryptoRem2 = crypto - cryptoVal - cryptoRem;
 			server [0].crypto = cryptoRem;
 			server [1].crypto = cryptoRem2;
 
 			int infoVal = (info / 100) * 50;
 			int infoRem = (info - infoVal) / 2;
-			int infoRem2 = infoVal - infoRem;
+			int infoRem2 = info - infoVal - infoRem;
 			server [0].info = infoRem;
 			server [1].info = infoRem2;
 

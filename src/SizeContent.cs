@@ -19,7 +19,7 @@ public class SizeContent : MonoBehaviour
             float factor = 0.82f;
             // Needs a Canvas on this object, or this throws.
             if (_type == Type.Canvas) GetComponent<Canvas>().scaleFactor = factor;
-            else GetComponent<RectTransform>().localScale = new Vector2(1, 1);
+            else GetComponent<RectTransform>().localScale = new Vector3(factor, factor, 1);
 
             scaleFactor = factor;
         }
@@ -28,7 +28,7 @@ public class SizeContent : MonoBehaviour
         {
             float factor = 1.0f;
             if (_type == Type.Canvas) GetComponent<Canvas>().scaleFactor = factor;
-            else GetComponent<RectTransform>().localScale = new Vector2(1, 1);
+            else GetComponent<RectTransform>().localScale = new Vector3(factor, factor, 1);
 
             scaleFactor = factor;
         }
@@ -37,7 +37,7 @@ public class SizeContent : MonoBehaviour
         {
             float factor = 1.4f;
             if (_type == Type.Canvas) GetComponent<Canvas>().scaleFactor = factor;
-            else GetComponent<RectTransform>().localScale = new Vector2(1, 1);
+            else GetComponent<RectTransform>().localScale = new Vector3(factor, factor, 1);
 
             scaleFactor = factor;
         }
@@ -48,7 +48,7 @@ public class SizeContent : MonoBehaviour
             // overwrites 1.4 with 1.6, so block order matters.
             float factor = 1.6f;
             if (_type == Type.Canvas) GetComponent<Canvas>().scaleFactor = factor;
-            else GetComponent<RectTransform>().localScale = new Vector2(1, 1);
+            else GetComponent<RectTransform>().localScale = new Vector3(factor, factor, 1);
 
             scaleFactor = factor;
         }
@@ -59,7 +59,7 @@ public class SizeContent : MonoBehaviour
             // 0.5.
             float factor = 0.5f;
             if (_type == Type.Canvas) GetComponent<Canvas>().scaleFactor = factor;
-            else GetComponent<RectTransform>().localScale = new Vector2(1, 1);
+            else GetComponent<RectTransform>().localScale = new Vector3(factor, factor, 1);
 
             scaleFactor = factor;
         }

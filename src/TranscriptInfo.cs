@@ -117,8 +117,8 @@ public class TranscriptInfo : MonoBehaviour {
         buttonNext.SetActive(EncriptValue.GetDouble("InfoEncripted") > 0 ? true : false);
 
         // One Next/Back step is a fifth of the encrypted total, so 100 encrypted gives steps of
-        // 20; the int casts below drop any fraction.
-        walkNextInfo = EncriptValue.GetDouble("InfoEncripted") / 5d;
+        // 20; the int casts below drop any fraction, and the step is at least one unit.
+        walkNextInfo = System.Math.Max(1d, EncriptValue.GetDouble("InfoEncripted") / 5d);
 
         bool _default = PlayerSave.GetInt("BufferInfo") != 0;
 

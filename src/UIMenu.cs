@@ -382,7 +382,7 @@ public class UIMenu : MonoBehaviour
 		// side.
 		imgCurentLevel.fillAmount = (!minus) ? (_valueStart / _allImprov) : (_valueStart / _allImprov);
 		imgCurentLevel.fillOrigin = (!minus) ? 0 : 1;
-		imgNextLevel.fillAmount = (!minus) ?  ((_valueStart + _valueFinish) / _allImprov) : (_valueStart + _valueFinish);
+		imgNextLevel.fillAmount = (!minus) ?  ((_valueStart + _valueFinish) / _allImprov) : ((_valueStart + _valueFinish) / _allImprov);
 		imgNextLevel.fillOrigin = (!minus) ? 0 : 1;
 
 		// At max level both the buy buttons and the lock panel are hidden.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net.Http;
 using LitJson;
 using UnityEngine;
@@ -71,26 +72,9 @@ public class JobsEconomyTests
             EncriptValue.SetInt("Crypto", 1000);
             UIMenu menu = TestScene.MenuWithMessagePanel();
             Transform ok = menu.panelOk.transform.Find("Panel/PanelOk");
-            Profile();
-            TestScene.Add<Purhaser>("Purhaser");
-            TestScene.Add<TutorialMainMenu>("TutorialMainMenu");
-            TestScene.Add<CreateFurniture>("CreateFurniture").enabled = false;
-            BlackMarcket market = TestScene.Add<BlackMarcket>("BlackMarcket");
-            market.transform.SetParent(TestScene.Add<AnimationMenu>("Window").transform);
-
             // One tab holding the control console's card: 300 Crypto, one minute's delivery.
-            ItemBlackMarcket card = TestScene.Add<ItemBlackMarcket>("ControlConsole");
-            card.type = BlackMarcket.TypeShop.ControlConsole;
-            card._text = Texts(4);
-            TestScene.SetField(card, "buttons", Objects(3));
-            TestScene.SetField(card, "priceBuy", 300);
-            TestScene.SetField(card, "timeShipping", 1);
-            TestScene.Add<Text>("TextLabel").transform.SetParent(card.transform);
-            market.itemList.Add(card);
-            TestScene.SetField(market, "panelsType", Objects(1));
-            TestScene.SetField(market, "scroll", new ScrollRect[] { TestScene.Add<ScrollRect>("Scroll") });
-            TestScene.SetField(market, "buttonsType", new Button[] { TestScene.Add<Button>("Tab") });
-            TestScene.SetField(market, "itemBM", new BlackMarcket.ItemBM[] { new BlackMarcket.ItemBM { item = new[] { card } } });
+            ItemBlackMarcket card;
+            BlackMarcket market = Market(BlackMarcket.TypeShop.ControlConsole, 300, 1, out card);
             Host.Step();
 
             market.Open();
@@ -105,6 +89,71 @@ public class JobsEconomyTests
             Assert.Equal("ControlConsole", PlayerSave.GetString("TypeFurniture_0"));
             Assert.Equal(1, PlayerSave.GetInt("BM_ControlConsole"));
             Assert.StartsWith(LocalizationManager.GetWord("BM_ShippingBase"), ok.Find("Text").GetComponent<Text>().text);
+        }
+    }
+
+    // The black market with one tab holding one card, and the menu parts a purchase reaches.
+    static BlackMarcket Market(BlackMarcket.TypeShop type, int price, int time, out ItemBlackMarcket card)
+    {
+        Profile();
+        TestScene.Add<Purhaser>("Purhaser");
+        TestScene.Add<TutorialMainMenu>("TutorialMainMenu");
+        TestScene.Add<CreateFurniture>("CreateFurniture").enabled = false;
+        BlackMarcket market = TestScene.Add<BlackMarcket>("BlackMarcket");
+        market.transform.SetParent(TestScene.Add<AnimationMenu>("Window").transform);
+        card = TestScene.Add<ItemBlackMarcket>(type.ToString());
+        card.type = type;
+        card._text = Texts(4);
+        TestScene.SetField(card, "buttons", Objects(3));
+        TestScene.SetField(card, "priceBuy", price);
+        TestScene.SetField(card, "timeShipping", time);
+        TestScene.Add<Text>("TextLabel").transform.SetParent(card.transform);
+        market.itemList.Add(card);
+        TestScene.SetField(market, "panelsType", Objects(1));
+        TestScene.SetField(market, "scroll", new ScrollRect[] { TestScene.Add<ScrollRect>("Scroll") });
+        TestScene.SetField(market, "buttonsType", new Button[] { TestScene.Add<Button>("Tab") });
+        TestScene.SetField(market, "itemBM", new BlackMarcket.ItemBM[] { new BlackMarcket.ItemBM { item = new[] { card } } });
+        return market;
+    }
+
+    [Fact]
+    public void GrenadesBoughtToTopUpAStackAreAddedToIt()
+    {
+        Fresh();
+        using (GameServer.Server server = TestScene.StartServer())
+        {
+            PlayerSave.SetString("PlayerID", "bm-2");
+            PlayerSave.SetInt("ShippingUpdate", -1);
+            EncriptValue.SetInt("Crypto", 100);
+            // The base holds two sound grenades in cell 0 and other items in all but the last cell.
+            for (int i = 0; i < 11; i++)
+                PlayerSave.SetString("InventaryBase_" + i, i == 0 ? "Item0" : "Item5");
+            PlayerSave.SetInt("InventaryBase_GrenadeType_1_0", 2);
+            TestScene.MenuWithMessagePanel();
+            ItemBlackMarcket card;
+            BlackMarcket market = Market(BlackMarcket.TypeShop.Grenade_Sound, 10, 0, out card);
+            Inventary inventary = TestScene.Add<Inventary>("Inventary");
+            inventary.cellsBox = Grid(inventary, "InventaryBase_", "Base", 12, 500);
+            TestScene.SetField(market, "inventary", inventary);
+            GameObject parked = new GameObject("Base");
+            parked.SetActive(false);
+            ControlGame.instance = parked.AddComponent<ControlGame>();
+            ControlGame.instance.controlConsole = parked.AddComponent<ControlConsole>();
+            Host.Step();
+
+            // Three more, bought at once; the last free cell is filled before they arrive.
+            market.Open();
+            card.Buy();
+            market.SetNameItem("GrenadeType_1");
+            market.SetNameInventaryItem("Item0");
+            for (int i = 0; i < 3; i++)
+                market.NextNumber();
+            market.Buy();
+            PlayerSave.SetString("InventaryBase_11", "Item5");
+            Host.Step(1f);
+
+            Assert.Equal(70, EncriptValue.GetInt("Crypto"));
+            Assert.Equal(5, PlayerSave.GetInt("InventaryBase_GrenadeType_1_0"));
         }
     }
 
@@ -145,6 +194,63 @@ public class JobsEconomyTests
             Assert.Equal(7d, EncriptValue.GetDouble("InfoEncripted"));
             Assert.True(Host.RunUntil(() => PlayerSave.GetInt("TimeMiningCrypto") > 1100));
         }
+    }
+
+    [Fact]
+    public void MinedCryptoIsPaidOnceWhenTheServerTimeCannotBeRead()
+    {
+        Fresh();
+        using (GameServer.Server server = TestScene.StartServer())
+        {
+            PlayerSave.SetString("PlayerID", "mining-2");
+            PlayerSave.SetInt("ChekServer", 1);
+            PlayerSave.SetInt("TimeMiningCrypto", 1000);
+            ImprovementPlayer.dataFeatures = JsonMapper.ToObject("{\"MiningCrypto\":0.1,\"MiningInfo\":0.05}");
+            EncriptValue.SetInt("Crypto", 50);
+            TestScene.MenuWithMessagePanel();
+            Profile();
+            TestScene.Add<TranscriptInfo>("TranscriptInfo").enabled = false;
+            GameObject parked = new GameObject("Base");
+            parked.SetActive(false);
+            ControlGame.instance = parked.AddComponent<ControlGame>();
+            ControlGame.instance.server.Add(parked.AddComponent<ServerEnemy>());
+            ControlConsole.instance = parked.AddComponent<ControlConsole>();
+            ControlConsole.instance.spaceCrypto = 15;
+            MiningCrypto mining = TestScene.Add<MiningCrypto>("MiningCrypto");
+            Host.Step();
+
+            // 100 s of one server since the last collection; the server is gone when they are taken.
+            mining._StartMenu(JsonMapper.ToObject("{\"utc_time\":\"1100\"}"));
+            server.Dispose();
+            mining.Take();
+            Assert.Equal(60, EncriptValue.GetInt("Crypto"));
+            Assert.True(Host.RunUntil(() => PlayerSave.GetInt("TimeMiningCrypto") == 1100));
+
+            mining._StartMenu(JsonMapper.ToObject("{\"utc_time\":\"1100\"}"));
+            Assert.Equal("0 / 15", mining.transform.Find("_text").GetComponent<Text>().text);
+        }
+    }
+
+    [Fact]
+    public void NextStepsThroughFewerThanFiveEncryptedUnitsOneByOne()
+    {
+        Fresh();
+        EncriptValue.SetDouble("InfoEncripted", 3);
+        TestScene.MenuWithMessagePanel();
+        TranscriptInfo transcript = TestScene.Add<TranscriptInfo>("TranscriptInfo");
+        transcript.enabled = false;
+        Text selected = transcript.transform.Find("startTranscript").GetComponent<Text>();
+
+        transcript.Open();
+        transcript.InfoBuffer(true);
+        Assert.Equal("1", selected.text);
+        transcript.InfoBuffer(true);
+        transcript.InfoBuffer(true);
+        transcript.InfoBuffer(true);
+        Assert.Equal("3", selected.text);
+        Assert.False(transcript.transform.Find("buttonNext").gameObject.activeSelf);
+        transcript.InfoBuffer(false);
+        Assert.Equal("2", selected.text);
     }
 
     [Fact]
@@ -237,6 +343,32 @@ public class JobsEconomyTests
     }
 
     [Fact]
+    public void TheLockedHistoryIsSentWithDecimalPointsInARussianLocale()
+    {
+        Fresh();
+        using (GameServer.Server server = TestScene.StartServer())
+        {
+            PlayerSave.SetString("PlayerID", "locked-2");
+            PlayerSave.SetInt("LenghtLockedFlash", 2);
+            PlayerSave.SetString("LockedFlashName0", "5K");
+            PlayerSave.SetFloat("LockedFlashFull0", 0.6f);
+            PlayerSave.SetString("LockedFlashName1", "1K");
+            PlayerSave.SetFloat("LockedFlashFull1", 1f);
+            TestScene.MenuWithMessagePanel();
+            Profile();
+            LockedInfo locked = TestScene.Add<LockedInfo>("LockedInfo");
+
+            // The device's Russian locale writes decimal commas.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
+            try { locked.Yes(); }
+            finally { CultureInfo.CurrentCulture = culture; }
+
+            Assert.Equal("5K,0.60;1K,1.00;", typeof(LockedInfo).GetField("flashLockedArray", TestScene.Any).GetValue(locked));
+        }
+    }
+
+    [Fact]
     public void ReachingALevelPaysItsAwardOnce()
     {
         Fresh();
@@ -315,6 +447,102 @@ public class JobsEconomyTests
         Assert.Equal(3, PlayerSave.GetInt("InventaryPlayer_GrenadeType_1_2"));
         Assert.Equal(string.Empty, PlayerSave.GetString("InventaryBase_0"));
         Assert.Equal(0, PlayerSave.GetInt("InventaryBase_GrenadeType_1_0"));
+    }
+
+    // The menu inventory as saved: seven loadout cells, a base box of the given size, grenades.
+    static Inventary Inventory(int boxCells)
+    {
+        ControlGame._typeGame = ControlGame.TypeGame.Menu;
+        TestScene.MenuWithMessagePanel();
+        GameObject prefab = new GameObject("Item0");
+        prefab.AddComponent<RectTransform>();
+        Host.Fill(prefab.AddComponent<InventaryItem>()).nameItem = "GrenadeType_1";
+        Host.Prefabs["UI/ItemInventary/Item0"] = prefab;
+        Inventary inventary = TestScene.Add<Inventary>("Inventary");
+        inventary.cells = Grid(inventary, "InventaryPlayer_", "Player", 7, 0);
+        inventary.cellsBox = Grid(inventary, "InventaryBase_", "Base", boxCells, 500);
+        inventary._Start();
+        return inventary;
+    }
+
+    // Sound grenades saved in a cell of the loadout ("InventaryPlayer_") or the base ("InventaryBase_").
+    static void Stack(string array, int cell, int count)
+    {
+        PlayerSave.SetString(array + cell, "Item0");
+        PlayerSave.SetInt(array + "GrenadeType_1_" + cell, count);
+    }
+
+    [Fact]
+    public void SplittingIntoTheLastFreeCellTurnsTheSplitOff()
+    {
+        Fresh();
+        Stack("InventaryBase_", 0, 4);
+        Stack("InventaryBase_", 1, 1);
+        Stack("InventaryBase_", 2, 1);
+        Inventary inventary = Inventory(4);
+        InventaryItem grenades = inventary.cellsBox.cells[0].cell.GetComponentInChildren<InventaryItem>();
+        grenades.OnPointerDown(new PointerEventData());
+        grenades.OnPointerUp(new PointerEventData());
+        Assert.True(inventary.transform.Find("buttonDivide").gameObject.activeSelf);
+
+        inventary.Divide();
+
+        Assert.Equal(2, PlayerSave.GetInt("InventaryBase_GrenadeType_1_0"));
+        Assert.Equal(2, PlayerSave.GetInt("InventaryBase_GrenadeType_1_3"));
+        Assert.False(inventary.transform.Find("buttonDivide").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AStackableItemIsNotCreatedOverAFullStack()
+    {
+        Fresh();
+        for (int i = 0; i < 12; i++)
+            Stack("InventaryBase_", i, 5);
+        Inventary inventary = Inventory(12);
+
+        inventary.CreateItem("Item0", 1, false);
+
+        Assert.Equal(5, PlayerSave.GetInt("InventaryBase_GrenadeType_1_0"));
+        Assert.Single(inventary.cellsBox.cells[0].cell.GetComponentsInChildren<InventaryItem>());
+        Assert.Equal(LocalizationManager.GetWord("NotFreeCell"), UIMenu.instance.panelOk.transform.Find("Panel/PanelOk/Text").GetComponent<Text>().text);
+    }
+
+    [Fact]
+    public void AnItemLeavesATwoCellBoxForTheLoadoutCellItIsDroppedOn()
+    {
+        Fresh();
+        Stack("InventaryBase_", 1, 2);
+        Inventary inventary = Inventory(2);
+        InventaryItem grenades = inventary.cellsBox.cells[1].cell.GetComponentInChildren<InventaryItem>();
+
+        grenades.OnPointerDown(new PointerEventData());
+        grenades.OnDrag(new PointerEventData { position = new Vector2(300, 0) });
+        grenades.OnPointerUp(new PointerEventData());
+
+        Assert.Same(inventary.cells.cells[3].cell, grenades.transform.parent);
+        Assert.Equal(2, PlayerSave.GetInt("InventaryPlayer_GrenadeType_1_3"));
+    }
+
+    [Fact]
+    public void ATapAfterARefusedDropLeavesBothStacksInPlace()
+    {
+        Fresh();
+        Stack("InventaryPlayer_", 0, 2);
+        Stack("InventaryPlayer_", 1, 5);
+        Inventary inventary = Inventory(6);
+        InventaryItem grenades = inventary.cells.cells[0].cell.GetComponentInChildren<InventaryItem>();
+
+        // Dropped on the full stack next to it, the item goes back; then it is only tapped.
+        grenades.OnPointerDown(new PointerEventData());
+        grenades.OnDrag(new PointerEventData { position = new Vector2(100, 0) });
+        grenades.OnPointerUp(new PointerEventData());
+        grenades.OnPointerDown(new PointerEventData());
+        grenades.OnPointerUp(new PointerEventData());
+
+        Assert.Same(inventary.cells.cells[0].cell, grenades.transform.parent);
+        Assert.Equal(2, PlayerSave.GetInt("InventaryPlayer_GrenadeType_1_0"));
+        Assert.Equal(5, PlayerSave.GetInt("InventaryPlayer_GrenadeType_1_1"));
+        Assert.Equal("Item0", PlayerSave.GetString("InventaryPlayer_1"));
     }
 
     [Fact]
@@ -478,14 +706,72 @@ public class JobsEconomyTests
         Assert.Equal(1.5f, placed.localScale.x);
     }
 
-    // The in-game attack button as the layout holds it: at 100,50 unless moved.
-    static ButtonPosition AttackButton(Transform group)
+    [Fact]
+    public void AButtonAtTheLeftEdgeStartsThereAndIsResetThere()
+    {
+        Fresh();
+        ControlGame._typeGame = ControlGame.TypeGame.Menu;
+        GameObject canvas = new GameObject("Canvas");
+        canvas.AddComponent<Canvas>();
+        canvas.AddComponent<SizeContent>();
+        Transform group = new GameObject("Group").transform;
+        group.SetParent(new GameObject("Panel").transform);
+        group.parent.SetParent(canvas.transform);
+        RectTransform button = AttackButton(group, 0).GetComponent<RectTransform>();
+        SettingButton setting = TestScene.Add<SettingButton>("SettingButton");
+        TestScene.SetField(setting, "button", new[] { button.GetComponent<ButtonPosition>() });
+        Host.Step();
+        Assert.Equal(new Vector2(0, 50), button.anchoredPosition);
+
+        setting.OpenSetting();
+        button.GetComponent<ButtonPosition>().OnDrag(new PointerEventData { position = new Vector2(280, 140) });
+        button.GetComponent<ButtonPosition>().OnPointerUp(new PointerEventData());
+        setting.Default();
+
+        Assert.Equal(new Vector2(0, 50), button.anchoredPosition);
+    }
+
+    [Fact]
+    public void AnImprovementThatLowersItsValueShowsTheNextLevelAsAShareOfTheTotal()
+    {
+        Fresh();
+        ImprovementPlayer.itemData = JsonMapper.ToObject("{\"Velcro\":{\"Damage\":[10,20,30]}}");
+        TestScene.Add<ImprovementPlayer>("ImprovementPlayer");
+        GameObject card = new GameObject("Card");
+        Host.Fill(card.AddComponent<ButtonCard>());
+        Host.Prefabs["UI/Cards/Card"] = card;
+        UIMenu menu = TestScene.MenuWithMessagePanel();
+
+        // 10 of a 40 scale, the next level 2 further.
+        menu.SetDescriptionImprovement("", 1, 40, "", 10, 2, 100, true, false, 0, 0, true);
+
+        Assert.Equal(0.25f, menu.transform.Find("imgCurentLevel").GetComponent<Image>().fillAmount);
+        Assert.Equal(0.3f, menu.transform.Find("imgNextLevel").GetComponent<Image>().fillAmount, 3);
+    }
+
+    [Fact]
+    public void APanelIsScaledForTheScreenSize()
+    {
+        Fresh();
+        GameObject panel = new GameObject("Panel");
+        panel.AddComponent<RectTransform>();
+        TestScene.SetField(panel.AddComponent<SizeContent>(), "_type", SizeContent.Type.Panel);
+
+        Host.Step();
+
+        // The 1080 pixel high screen's factor.
+        Assert.Equal(new Vector3(1.4f, 1.4f, 1), panel.transform.localScale);
+        Assert.Equal(1.4f, panel.GetComponent<SizeContent>().scaleFactor);
+    }
+
+    // The in-game attack button as the layout holds it: at 100,50 (or x,50) unless moved.
+    static ButtonPosition AttackButton(Transform group, float x = 100)
     {
         GameObject go = new GameObject("Attack");
         go.SetActive(false);
         go.transform.SetParent(group);
         RectTransform rect = go.AddComponent<RectTransform>();
-        rect.anchoredPosition = new Vector2(100, 50);
+        rect.anchoredPosition = new Vector2(x, 50);
         ButtonPosition button = go.AddComponent<ButtonPosition>();
         TestScene.SetField(button, "nameButton", "Attack");
         go.SetActive(true);
