@@ -121,7 +121,7 @@ public class CreatePathEnemy : MonoBehaviour
         if (panelPoint.activeSelf)
         {
             RaycastHit hitPoint;
-            if (Input.GetMouseButtonDown(0) && Physics.Raycast(Camera.main.transform.position, Camera.main.ScreenToWorldPoint(Input.mousePosition + new Vector3(0, 0, 4000)), out hitPoint, 2000f, pointMask))
+            if (Input.GetMouseButtonDown(0) && Physics.Raycast(Camera.main.transform.position, Camera.main.ScreenToWorldPoint(Input.mousePosition + new Vector3(0, 0, 4000)) - Camera.main.transform.position, out hitPoint, 2000f, pointMask))
             {
                 for(int i = 0; i < pointSphere.Count; i++)
                 {
@@ -139,7 +139,7 @@ public class CreatePathEnemy : MonoBehaviour
 
 
             RaycastHit hitFood;
-            if (Input.GetMouseButton(0) && pointTransform != null && Physics.Raycast(Camera.main.transform.position, Camera.main.ScreenToWorldPoint(Input.mousePosition + new Vector3(0, 0, 4000)), out hitFood, 2000f, floorMask))
+            if (Input.GetMouseButton(0) && pointTransform != null && Physics.Raycast(Camera.main.transform.position, Camera.main.ScreenToWorldPoint(Input.mousePosition + new Vector3(0, 0, 4000)) - Camera.main.transform.position, out hitFood, 2000f, floorMask))
             {
                 // Dragging moves only X and Z; the point keeps its height from when it was
                 // created.

@@ -95,6 +95,44 @@ public class BaseTests
     }
 
     [Fact]
+    public void APatrolPointPickedAwayFromTheOriginIsDragged()
+    {
+        Base(ControlGame.TypeGame.ChangeBase);
+        PositionObject editor = Editor(new Vector3(100, 20, 0));
+        editor.enabled = false;
+        GameObject guard = new GameObject("Guard");
+        guard.SetActive(false);
+        guard.AddComponent<EnemyController>().path = new List<Vector3> { new Vector3(100, 0, 0), new Vector3(110, 0, 0) };
+        editor.obj = guard.transform;
+        // The point sphere's prefab, parked far off, on the Button layer.
+        GameObject sphere = new GameObject("Point");
+        sphere.transform.position = new Vector3(-500, 0, 0);
+        sphere.layer = LayerMask.NameToLayer("Button");
+        sphere.AddComponent<BoxCollider>();
+        new GameObject("Select").transform.SetParent(sphere.transform);
+        editor.gameObject.AddComponent<LineRenderer>();
+        CreatePathEnemy path = Host.Fill(editor.gameObject.AddComponent<CreatePathEnemy>());
+        TestScene.SetField(path, "prefab", sphere);
+        TestScene.SetField(path, "pointMask", (LayerMask)(1 << LayerMask.NameToLayer("Button")));
+        TestScene.SetField(path, "floorMask", (LayerMask)1);
+        Host.Step();
+        path.OpenPoint();
+
+        // Press on the first point straight below the camera, then drag a tenth of the screen to the right.
+        Input.mousePosition = new Vector3(960, 540, 0);
+        Input.mouseDown[0] = Input.mouseHeld[0] = true;
+        Host.Step();
+        Input.mouseDown[0] = false;
+        Input.mousePosition = new Vector3(1152, 540, 0);
+        Host.Step();
+        Input.mouseHeld[0] = false;
+
+        Vector3 moved = GameObject.Find("0").transform.position;
+        Assert.Equal(104.11f, moved.x, 1);
+        Assert.Equal(0f, moved.z, 3);
+    }
+
+    [Fact]
     public void AConsoleLeftInAShadowZoneIsCountedByTheSaveCheck()
     {
         ControlGame game = Base(ControlGame.TypeGame.ChangeBase);

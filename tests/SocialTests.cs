@@ -69,9 +69,10 @@ public class SocialTests
         TestScene.SetField(league, "buttons", new[] { TestScene.Add<Button>("Tab0"), TestScene.Add<Button>("Tab1"), TestScene.Add<Button>("Tab2") });
         using (TestScene.StartServer()) { }
 
-        // The alliance tab (its request fails here), then back to the player tab: paging refetches the players.
+        // The alliance tab (its request fails here and its loading image goes), then back to the player tab: paging refetches the players.
         league.DefaultLenght();
         league.OpenAlliance();
+        Assert.True(Host.RunUntil(() => !loading.activeSelf));
         league.Open();
         Assert.True(Host.RunUntil(() => !loading.activeSelf));
         league.Next();

@@ -131,10 +131,11 @@ namespace NetworkAsync.League
             // Standings come from the leaderboard host.
             WWW get_id = new WWW(ServerData.typeHost + ServerData.hostLeaderboard + "/Server/League/getAlliance.php?", form);
             yield return get_id;
-            // On error, Panel(true) is not called, so the window keeps showing the loading image.
+            // On error the loading image goes and the table stays empty.
             if (get_id.error != null)
             {                
                 Debug.LogError("There was an error getting the alliance league: " + get_id.error);
+                LeagueUI.instance.Panel(true);
             }else
             {
                 
@@ -166,6 +167,7 @@ namespace NetworkAsync.League
             if (get_.error != null)
             {
                 Debug.Log("There was an error getting the get alliance: " + get_.error);
+                LeagueUI.instance.Panel(true);
             }
             else
             {
