@@ -13,58 +13,23 @@ using Xunit;
 public class HeroTests
 {
     /// <summary>
-    /// A level in play with a fresh save: the registries (inactive, so their scene set-up does not
-    /// run), English texts, a ScoreLevel with points 1..12 per row, the follow canvas with its timer
-    /// panel prefab and the profile object that batches setValue.php writes.
+    /// The level of the level jobs' tests, with the quest list (one quest) and the profile object
+    /// that batches setValue.php writes.
     /// </summary>
     static ScoreLevel Level(string scene = null)
     {
-        Host.Reset();
-        TestScene.NewDataFolder();
-        PlayerSaveFile.LoadFile();
-        if (scene != null)
-        {
-            SceneManager.LoadSceneAsync(scene);
-            Host.Step();
-        }
-        ControlGame._typeGame = ControlGame.TypeGame.Game;
-        GameObject registries = new GameObject("Registries");
-        registries.SetActive(false);
-        ControlGame.instance = registries.AddComponent<ControlGame>();
-        GameControllInLevel.instance = registries.AddComponent<GameControllInLevel>();
-        Quest.instance = registries.AddComponent<Quest>();
+        ScoreLevel score = JobsLevelTests.Level(scene);
+        Quest.instance = ControlGame.instance.gameObject.AddComponent<Quest>();
         Quest.instance.listQuest.Add(new TypeQuest());
-        PlayerSave.SetString("SLanguageLL", "ENG");
-        new GameObject("Lang").AddComponent<LocalizationManager>();
         NetworkAsync.Profile.ProfilePlayer profile = TestScene.Add<NetworkAsync.Profile.ProfilePlayer>("ProfilePlayer");
         profile.enabled = false;
         profile.setValue = null;
-
-        ScoreLevel score = TestScene.Add<ScoreLevel>("ScoreLevel");
-        score.scoreDefault = new int[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12 };
-        score.scoreShadowDefault = new int[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12 };
-        TestScene.Add<CanvasFallow>("CanvasFallow");
-        GameObject timer = new GameObject("PanelHacking");
-        timer.SetActive(false);
-        timer.AddComponent<FallowImg>();
-        Host.Fill(timer.AddComponent<HackingDraw>());
-        timer.AddComponent<AnimationMenu>();
-        Host.Prefabs["UI/PanelHacking"] = timer;
         return score;
     }
 
     static T Field<T>(object target, string field)
     {
         return (T)target.GetType().GetField(field, TestScene.Any).GetValue(target);
-    }
-
-    /// <summary>Empties a runtime link that Host.Fill filled, removing the object made for it.</summary>
-    static void Unset(object owner, string field)
-    {
-        Component made = Field<Component>(owner, field);
-        made.gameObject.SetActive(false);
-        Object.Destroy(made.gameObject);
-        TestScene.SetField(owner, field, null);
     }
 
     static Collider Tagged(string tag)
@@ -125,9 +90,9 @@ public class HeroTests
         player.trajectory = Host.Fill(trajectory);
 
         Host.Fill(player);
-        Unset(player, "target");
-        Unset(player, "_doorHacking");
-        Unset(player, "_cameraHacking");
+        JobsLevelTests.Unset(player, "target");
+        JobsLevelTests.Unset(player, "_doorHacking");
+        JobsLevelTests.Unset(player, "_cameraHacking");
         player.radiusEffect.AddComponent<Projector>();
         player.radiusEffect.AddComponent<EffectSmooth>();
         FallowCamera.instance.target = hero.transform;

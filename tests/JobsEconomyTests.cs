@@ -193,40 +193,16 @@ public class JobsEconomyTests
             Assert.Equal(65, EncriptValue.GetInt("Crypto"));
             Assert.Equal(7d, EncriptValue.GetDouble("InfoEncripted"));
             Assert.True(Host.RunUntil(() => PlayerSave.GetInt("TimeMiningCrypto") > 1100));
-        }
-    }
 
-    [Fact]
-    public void MinedCryptoIsPaidOnceWhenTheServerTimeCannotBeRead()
-    {
-        Fresh();
-        using (GameServer.Server server = TestScene.StartServer())
-        {
-            PlayerSave.SetString("PlayerID", "mining-2");
-            PlayerSave.SetInt("ChekServer", 1);
-            PlayerSave.SetInt("TimeMiningCrypto", 1000);
-            ImprovementPlayer.dataFeatures = JsonMapper.ToObject("{\"MiningCrypto\":0.1,\"MiningInfo\":0.05}");
-            EncriptValue.SetInt("Crypto", 50);
-            TestScene.MenuWithMessagePanel();
-            Profile();
-            TestScene.Add<TranscriptInfo>("TranscriptInfo").enabled = false;
-            GameObject parked = new GameObject("Base");
-            parked.SetActive(false);
-            ControlGame.instance = parked.AddComponent<ControlGame>();
-            ControlGame.instance.server.Add(parked.AddComponent<ServerEnemy>());
-            ControlConsole.instance = parked.AddComponent<ControlConsole>();
-            ControlConsole.instance.spaceCrypto = 15;
-            MiningCrypto mining = TestScene.Add<MiningCrypto>("MiningCrypto");
-            Host.Step();
-
-            // 100 s of one server since the last collection; the server is gone when they are taken.
-            mining._StartMenu(JsonMapper.ToObject("{\"utc_time\":\"1100\"}"));
+            // 100 s later the server is gone when they are taken: paid once, and the next interval
+            // starts at the menu's server time.
+            int last = PlayerSave.GetInt("TimeMiningCrypto");
+            mining._StartMenu(JsonMapper.ToObject("{\"utc_time\":\"" + (last + 100) + "\"}"));
             server.Dispose();
             mining.Take();
-            Assert.Equal(60, EncriptValue.GetInt("Crypto"));
-            Assert.True(Host.RunUntil(() => PlayerSave.GetInt("TimeMiningCrypto") == 1100));
-
-            mining._StartMenu(JsonMapper.ToObject("{\"utc_time\":\"1100\"}"));
+            Assert.Equal(80, EncriptValue.GetInt("Crypto"));
+            Assert.True(Host.RunUntil(() => PlayerSave.GetInt("TimeMiningCrypto") == last + 100));
+            mining._StartMenu(JsonMapper.ToObject("{\"utc_time\":\"" + (last + 100) + "\"}"));
             Assert.Equal("0 / 15", mining.transform.Find("_text").GetComponent<Text>().text);
         }
     }
