@@ -55,48 +55,14 @@ public class HeroTests
         return main.AddComponent<Camera>();
     }
 
-    /// <summary>The hero, tagged Player, with his ten body capsules and his throw aim, followed by the camera.</summary>
-    static PlayerController Hero(Vector3 at)
+    /// <summary>The level jobs' hero, with the main camera at a place and angle and his floor masks on every layer.</summary>
+    static PlayerController Hero(Vector3 at, Vector3 eye, Vector3 angles)
     {
-        GameObject hero = new GameObject("Hero");
-        hero.SetActive(false);
-        hero.tag = "Player";
-        hero.transform.position = at;
-        hero.AddComponent<CharacterController>();
-        hero.AddComponent<NavMeshAgent>();
-        hero.AddComponent<Animator>();
-        Host.Fill(hero.AddComponent<PlayerAnimator>());
-        PlayerController player = hero.AddComponent<PlayerController>();
-        CapsuleCollider[] capsule = new CapsuleCollider[10];
-        for (int i = 0; i < capsule.Length; i++)
-        {
-            GameObject bone = new GameObject("Bone_" + i);
-            bone.transform.SetParent(hero.transform, false);
-            capsule[i] = bone.AddComponent<CapsuleCollider>();
-            bone.AddComponent<Rigidbody>();
-        }
-        TestScene.SetField(player, "capsule", capsule);
+        PlayerController player = JobsLevelTests.Hero(at);
+        Camera.main.transform.position = eye;
+        Camera.main.transform.rotation = Quaternion.Euler(angles);
         TestScene.SetField(player, "floorMask", (LayerMask)~0);
-
-        GameObject aim = new GameObject("Trajectory");
-        aim.transform.SetParent(hero.transform, false);
-        aim.AddComponent<LineRenderer>();
-        Trajectory trajectory = aim.AddComponent<Trajectory>();
-        GameObject ring = new GameObject("ProjectorRadius");
-        ring.transform.SetParent(aim.transform, false);
-        TestScene.SetField(trajectory, "projectorRadius", ring.AddComponent<Projector>());
-        ring.AddComponent<EffectSmooth>();
-        TestScene.SetField(trajectory, "maskFloor", (LayerMask)~0);
-        player.trajectory = Host.Fill(trajectory);
-
-        Host.Fill(player);
-        JobsLevelTests.Unset(player, "target");
-        JobsLevelTests.Unset(player, "_doorHacking");
-        JobsLevelTests.Unset(player, "_cameraHacking");
-        player.radiusEffect.AddComponent<Projector>();
-        player.radiusEffect.AddComponent<EffectSmooth>();
-        FallowCamera.instance.target = hero.transform;
-        hero.SetActive(true);
+        TestScene.SetField(player.trajectory, "maskFloor", (LayerMask)~0);
         return player;
     }
 
@@ -138,8 +104,7 @@ public class HeroTests
     {
         Level();
         TestScene.LevelScreen();
-        MainCamera(new Vector3(0, 10, -10), new Vector3(45, 0, 0));
-        PlayerController hero = Hero(Vector3.zero);
+        PlayerController hero = Hero(Vector3.zero, new Vector3(0, 10, -10), new Vector3(45, 0, 0));
         Host.Step();
 
         // The back-attack trigger offers a guard, the hero strikes, and the guard walks off the
@@ -160,8 +125,7 @@ public class HeroTests
         TestScene.LevelScreen();
         PlayerSave.SetFloat("RadiusPlayerGrenade", 5f);
         // The camera looks straight down on the hero, 200 units out along x.
-        MainCamera(new Vector3(200, 20, 0), new Vector3(90, 0, 0));
-        PlayerController hero = Hero(new Vector3(199, 0, 0));
+        PlayerController hero = Hero(new Vector3(199, 0, 0), new Vector3(200, 20, 0), new Vector3(90, 0, 0));
         GameObject floor = new GameObject("Floor");
         floor.AddComponent<BoxCollider>().size = new Vector3(100, 0.2f, 100);
         floor.transform.position = new Vector3(200, -0.1f, 0);
