@@ -1,7 +1,6 @@
 using System.IO;
 using LitJson;
 using UnityEngine;
-using UnityEngine.AI;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
