@@ -121,7 +121,7 @@ public class AllianceBankPanel : MonoBehaviour
         {
             // The cast to float keeps integer division from rounding every fill below full down to
             // 0.
-            imgFull.fillAmount = (float)value / (float)AllianceBank.instance.maxCell;
+            imgFull.fillAmount = (float)value / AllianceBank.instance.maxCell;
         }
     }
 }

@@ -164,8 +164,7 @@ namespace NetworkAsync.Alliance
             }
             else
             {
-                JsonData reply = new JsonData();
-                reply = JsonMapper.ToObject(hs_post.text);
+                JsonData reply = JsonMapper.ToObject(hs_post.text);
                 for (int i = 0; i < reply["id_players"].Count; i++)
                 {
                     listIdAlliance.Add(reply["id_players"][i]["id"].ToString());

@@ -104,7 +104,7 @@ namespace NetworkAsync.Alliance
         {
             for (int i = 0; i < data.Count; i++)
             {
-                GameObject panel = Instantiate(prefabPanel) as GameObject;
+                GameObject panel = Instantiate(prefabPanel);
                 panel.transform.SetParent(parentPanel);
                 panel.GetComponent<PanelAlliance>().SetStart(data[i]["id"].ToString(), Resources.Load<Sprite>("UI/Alliance/" + data[i]["icon"]), data[i]["name"].ToString(), data[i]["count"].ToString(), data[i]["info"].ToString());
                 panelList.Add(panel);
@@ -170,7 +170,7 @@ namespace NetworkAsync.Alliance
 
             for (int i = 0; i < _data["id_players"].Count; i++)
             {
-                GameObject panel = Instantiate(prefabPlayer) as GameObject;
+                GameObject panel = Instantiate(prefabPlayer);
                 panel.transform.SetParent(parentPanelPlayer);
                 panel.GetComponent<PanelPlayer>().SetData(_data["id_players"][i]["place"].ToString(), _data["id_players"][i]["name"].ToString(), _data["id_players"][i]["info"].ToString(), _data["id_players"][i]["id"].ToString(), ListOpen.None);
                 panelListPlayer.Add(panel);
@@ -194,7 +194,7 @@ namespace NetworkAsync.Alliance
             {
                 if (idDestroyed != jd["id_players"][i]["id"].ToString())
                 {
-                    GameObject panel = Instantiate(prefabPlayer) as GameObject;
+                    GameObject panel = Instantiate(prefabPlayer);
                     panel.transform.SetParent(parentListUsers);
                     panel.GetComponent<PanelPlayer>().SetData(jd["id_players"][i]["place"].ToString(), jd["id_players"][i]["name"].ToString(), jd["id_players"][i]["info"].ToString(), jd["id_players"][i]["id"].ToString(), typeOpen);
                     panelListPlayer.Add(panel);

@@ -94,7 +94,7 @@ namespace NetworkAsync.Chat
 
                 for (int a = 0; a < data.Count; a++)
                 {     
-                        GameObject gO = (GameObject)Instantiate(prefabMessage);
+                        GameObject gO = Instantiate(prefabMessage);
                         gO.transform.SetParent(parentPanel);
                         gO.GetComponent<PanelMessage>().Set(
                         data[a]["name"].ToString(),
@@ -119,7 +119,7 @@ namespace NetworkAsync.Chat
 
             for (int a = 0; a < data.Count; a++)
             {
-                GameObject ob = (GameObject)Instantiate(prefabMessage);
+                GameObject ob = Instantiate(prefabMessage);
                 ob.transform.SetParent(parentPanel);
                 ob.GetComponent<PanelMessage>().Set(
                  data[a]["name"].ToString(),

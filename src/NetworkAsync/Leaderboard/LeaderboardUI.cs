@@ -126,7 +126,7 @@ namespace NetworkAsync.Leaderboard
             {
                 for (int a = 0; a < jd["id_players"].Count; a++)
                 {
-                    GameObject ob = (GameObject)Instantiate(prefabPanel);
+                    GameObject ob = Instantiate(prefabPanel);
                     ob.transform.SetParent(parentList);
                     ob.GetComponent<PanelRank>().SetData(jd["id_players"][a]["place"].ToString(), jd["id_players"][a]["name"].ToString(),
                     jd["id_players"][a]["score"].ToString(), jd["id_players"][a]["id"].ToString(),

@@ -664,7 +664,7 @@ namespace NetworkAsync.League
             int enemy = int.Parse(jd["enemy_info"].ToString());
             // Fill is my score over the combined score, e.g. 30 and 10 give 0.75; if both are 0
             // the division yields NaN.
-            infoFill.fillAmount = (float)my / (float)(my + enemy);
+            infoFill.fillAmount = (float)my / (my + enemy);
 
             float contribution = 0;
             float total = 0;
