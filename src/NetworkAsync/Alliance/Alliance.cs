@@ -311,12 +311,12 @@ namespace NetworkAsync.Alliance
         IEnumerator _Request(string idAlliance, string idPlayer, string invate, bool creator,bool add)
         {
             AllianceUI.PanelOk(string.Empty, true, AllianceUI.OkPanelClose, AllianceUI.OkPanelClose);
-            string joinURL = "/Server/Alliance/setRequest.php?";
+            string requestURL = "/Server/Alliance/setRequest.php?";
             WWWForm form = new WWWForm();
             form.AddField("idAlliance", idAlliance);
             form.AddField("idPlayer", idPlayer);
             form.AddField("invite", invate);
-            string USE = ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + joinURL;
+            string USE = ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + requestURL;
             WWW hs_post = new WWW(USE, form);
             yield return hs_post;
             if (hs_post.error != null)
@@ -344,11 +344,11 @@ namespace NetworkAsync.Alliance
         IEnumerator _Invate(string idAlliance, string idPlayer)
         {
             AllianceUI.PanelOk(string.Empty, true, AllianceUI.OkPanelClose, AllianceUI.OkPanelClose);
-            string joinURL = "/Server/Alliance/setInvite.php?";
+            string inviteURL = "/Server/Alliance/setInvite.php?";
             WWWForm form = new WWWForm();
             form.AddField("idAlliance", idAlliance);
             form.AddField("idPlayer", idPlayer);
-            string USE = ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + joinURL;
+            string USE = ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + inviteURL;
             WWW hs_post = new WWW(USE, form);
             yield return hs_post;
             if (hs_post.error != null)
@@ -372,11 +372,11 @@ namespace NetworkAsync.Alliance
         IEnumerator _Leave(string idAlliance, string idPlayer)
         {
             AllianceUI.PanelOk(string.Empty, true, AllianceUI.OkPanelClose, AllianceUI.OkPanelClose);
-            string joinURL = "/Server/Alliance/leaveAlliance.php?";
+            string leaveURL = "/Server/Alliance/leaveAlliance.php?";
             WWWForm form = new WWWForm();
             form.AddField("idAlliance", idAlliance);
             form.AddField("idPlayer", idPlayer);
-            string USE = ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + joinURL;
+            string USE = ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + leaveURL;
             WWW hs_post = new WWW(USE, form);
             yield return hs_post;
             if (hs_post.error != null)
@@ -405,11 +405,11 @@ namespace NetworkAsync.Alliance
         IEnumerator _Remove(string idAlliance, string idPlayer, string _name)
         {
             AllianceUI.PanelOk(string.Empty, true, AllianceUI.OkPanelClose, AllianceUI.OkPanelClose);
-            string joinURL = "/Server/Alliance/setRemoveUser.php?";
+            string removeURL = "/Server/Alliance/setRemoveUser.php?";
             WWWForm form = new WWWForm();
             form.AddField("idAlliance", idAlliance);
             form.AddField("idPlayer", idPlayer);
-            string USE = ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + joinURL;
+            string USE = ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + removeURL;
             WWW hs_post = new WWW(USE, form);
             yield return hs_post;
             if (hs_post.error != null)
@@ -432,10 +432,10 @@ namespace NetworkAsync.Alliance
         {
             instance.StartCoroutine(instance.GetB(word));
         }
-        IEnumerator GetB(string tableName)
+        IEnumerator GetB(string word)
         {
             WWWForm form = new WWWForm();
-            form.AddField("Name", tableName);
+            form.AddField("Name", word);
             string USE = ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + "/Server/getBanName.php?";
             WWW hs_get = new WWW(USE, form);
             yield return hs_get;

@@ -148,13 +148,13 @@ namespace NetworkAsync.Alliance
             AllianceUI.instatnce.buttonFindAlliance.interactable = false;
             AllianceUI.instatnce.inputFindName.text = string.Empty;
             AllianceUI.instatnce.allianceButtons[0].transform.Find("Text").GetComponent<Text>().text = LocalizationManager.GetWord("AllianceUI_MyAlliance");
-            Text text1 = AllianceUI.instatnce.allianceButtons[2].transform.Find("Text").GetComponent<Text>();
-            Text text2 = AllianceUI.instatnce.buttonGreateAlliance.transform.Find("Text").GetComponent<Text>();
+            Text tabLabel = AllianceUI.instatnce.allianceButtons[2].transform.Find("Text").GetComponent<Text>();
+            Text createButtonLabel = AllianceUI.instatnce.buttonGreateAlliance.transform.Find("Text").GetComponent<Text>();
             if (PlayerSave.GetString("PlayerAllianceID") == string.Empty)
             {
 
-                text1.text = LocalizationManager.GetWord("AllianceUI_Create");
-                text2.text = LocalizationManager.GetWord("AllianceUI_Create");
+                tabLabel.text = LocalizationManager.GetWord("AllianceUI_Create");
+                createButtonLabel.text = LocalizationManager.GetWord("AllianceUI_Create");
                 AllianceUI.instatnce.inputName.gameObject.SetActive(true);
                 AllianceUI.instatnce.nameGreateAlliance.gameObject.SetActive(false);
                 AllianceUI.instatnce.buttonGreateAlliance.interactable = false;
@@ -170,8 +170,8 @@ namespace NetworkAsync.Alliance
             }
             else
             {
-                text1.text = LocalizationManager.GetWord("AllianceUI_Setting");
-                text2.text = LocalizationManager.GetWord("AllianceUI_Change");
+                tabLabel.text = LocalizationManager.GetWord("AllianceUI_Setting");
+                createButtonLabel.text = LocalizationManager.GetWord("AllianceUI_Change");
                 AllianceUI.instatnce.buttonGreateAlliance.interactable = true;
                 AllianceUI.instatnce.nameGreateAlliance.gameObject.SetActive(true);
                 AllianceUI.instatnce.inputName.gameObject.SetActive(false);

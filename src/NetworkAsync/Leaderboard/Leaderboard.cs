@@ -120,16 +120,16 @@ namespace NetworkAsync.Leaderboard
 
             // Shadow ranking sends the same fields as the player ranking and differs only by its
             // endpoint.
-            WWW get_id = new WWW(ServerData.typeHost + ServerData.hostLeaderboard + "/Server/Leaderboards/getShadow.php?", form);
-            yield return get_id;
-            if (get_id.error != null)
+            WWW get = new WWW(ServerData.typeHost + ServerData.hostLeaderboard + "/Server/Leaderboards/getShadow.php?", form);
+            yield return get;
+            if (get.error != null)
             {                
-                MyDebug.Log("There was an error getting the shadow score: " + get_id.error);
+                MyDebug.Log("There was an error getting the shadow score: " + get.error);
                 LeaderboardUI.instance.Panel(true);
                 yield break;
             }
 
-            JsonData jd = JsonMapper.ToObject(get_id.text);
+            JsonData jd = JsonMapper.ToObject(get.text);
             count = int.Parse(jd["count"].ToString());
 
             LeaderboardUI.instance.Panel(true);

@@ -99,13 +99,13 @@ namespace NetworkAsync.Leaderboard
             Analytics.CustomEvent("Open leaderboard shadow " + (_local ? "local" : "world"), new Dictionary<string, object>{});
         }
 
-        public void ButtonSelect(int _x)
+        public void ButtonSelect(int index)
         {
             for (int a = 0; a < buttons.Length; a++)
             {
                 buttons[a].interactable = true;
             }
-            buttons[_x].interactable = false;
+            buttons[index].interactable = false;
         }
 
         public void Panel(bool _open)
@@ -152,10 +152,10 @@ namespace NetworkAsync.Leaderboard
                 panelPlayer.gameObject.SetActive(PlayerSave.GetString("PlayerAllianceID") != string.Empty ? Leaderboard.instance.count != 0 : false);
             else panelPlayer.gameObject.SetActive(true);
 
-            StartCoroutine(Scr());
+            StartCoroutine(Scroll());
         }
 
-        IEnumerator Scr()
+        IEnumerator Scroll()
         {
             // Waits for the end of the frame so the layout includes the new rows, then scrolls to
             // the top (1 is the top).

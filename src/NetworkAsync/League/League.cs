@@ -129,19 +129,19 @@ namespace NetworkAsync.League
             form.AddField("idAlliance", PlayerSave.GetString("PlayerAllianceID"));
 
             // Standings come from the leaderboard host.
-            WWW get_id = new WWW(ServerData.typeHost + ServerData.hostLeaderboard + "/Server/League/getAlliance.php?", form);
-            yield return get_id;
+            WWW get = new WWW(ServerData.typeHost + ServerData.hostLeaderboard + "/Server/League/getAlliance.php?", form);
+            yield return get;
             // On error the loading image goes and the table stays empty.
-            if (get_id.error != null)
+            if (get.error != null)
             {                
-                Debug.LogError("There was an error getting the alliance league: " + get_id.error);
+                Debug.LogError("There was an error getting the alliance league: " + get.error);
                 LeagueUI.instance.Panel(true);
             }else
             {
                 
-                count = int.Parse(JsonMapper.ToObject(get_id.text)["count"].ToString());
+                count = int.Parse(JsonMapper.ToObject(get.text)["count"].ToString());
                 LeagueUI.instance.Panel(true);
-                LeagueUI.instance.SetUI(LeagueUI.Type.Alliance, JsonMapper.ToObject(get_id.text));
+                LeagueUI.instance.SetUI(LeagueUI.Type.Alliance, JsonMapper.ToObject(get.text));
             }
         }
 
@@ -162,18 +162,18 @@ namespace NetworkAsync.League
             form.AddField("idAlliance", PlayerSave.GetString("PlayerAllianceID"));
 
             // Battle data uses the host chosen by valueHost, not the leaderboard host.
-            WWW get_ = new WWW(ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + "/Server/League/getDataBattle.php?", form);
-            yield return get_;
-            if (get_.error != null)
+            WWW get = new WWW(ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + "/Server/League/getDataBattle.php?", form);
+            yield return get;
+            if (get.error != null)
             {
-                Debug.Log("There was an error getting the get alliance: " + get_.error);
+                Debug.Log("There was an error getting the get alliance: " + get.error);
                 LeagueUI.instance.Panel(true);
             }
             else
             {
                 // The data is applied before the list is revealed, the reverse of the order in
                 // _GetAL.
-                LeagueUI.instance.SetDataBatlle(JsonMapper.ToObject(get_.text));
+                LeagueUI.instance.SetDataBatlle(JsonMapper.ToObject(get.text));
                 LeagueUI.instance.Panel(true);
             }
         }

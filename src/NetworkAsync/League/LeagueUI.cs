@@ -194,13 +194,13 @@ namespace NetworkAsync.League
         /// Makes every tab button clickable except the selected one, which marks it as the current
         /// tab.
         /// </summary>
-        public void ButtonSelect(int _x)
+        public void ButtonSelect(int index)
         {
             for (int i = 0; i < buttons.Length; i++)
             {
                 buttons[i].interactable = true;
             }
-            buttons[_x].interactable = false;
+            buttons[index].interactable = false;
         }
 
         public void Panel(bool _open)
@@ -224,18 +224,18 @@ namespace NetworkAsync.League
             {
                 // The inner loop repeats the same assignment jd.Count times, so the league header
                 // is set from id_league whatever the loop count.
-                int list_number = int.Parse(jd["id_league"].ToString());
+                int leagueNumber = int.Parse(jd["id_league"].ToString());
                 for (int i = 0; i < jd.Count; i++)
                 {
                     if (_typeLeader == Type.Player)
                     {
-                        leaguePlayer = list_number;
-                        NumberLeague(list_number);
+                        leaguePlayer = leagueNumber;
+                        NumberLeague(leagueNumber);
                     }
                     else if (_typeLeader == Type.Alliance)
                     {
-                        leagueAlliance = list_number;
-                        NumberLeagueAlliance(list_number);
+                        leagueAlliance = leagueNumber;
+                        NumberLeagueAlliance(leagueNumber);
                     }
                 }
 
@@ -253,8 +253,8 @@ namespace NetworkAsync.League
                     if (int.Parse(jd["data"][i]["place"].ToString()) == 1)
                     {
                         SetAwardPanel(
-                            int.Parse(ImprovementPlayer.dataFeatures[leagueAward][list_number]["win_crypto"].ToString()),
-                            int.Parse(ImprovementPlayer.dataFeatures[leagueAward][list_number]["win_gold"].ToString()),
+                            int.Parse(ImprovementPlayer.dataFeatures[leagueAward][leagueNumber]["win_crypto"].ToString()),
+                            int.Parse(ImprovementPlayer.dataFeatures[leagueAward][leagueNumber]["win_gold"].ToString()),
                             true);
                     }
 
@@ -263,8 +263,8 @@ namespace NetworkAsync.League
                     if (int.Parse(jd["data"][i]["place"].ToString()) - 1 == int.Parse(ImprovementPlayer.dataFeatures[lWin].ToString()))
                     {
                         SetAwardPanel(
-                            int.Parse(ImprovementPlayer.dataFeatures[leagueAward][list_number]["crypto"].ToString()),
-                            int.Parse(ImprovementPlayer.dataFeatures[leagueAward][list_number]["gold"].ToString()), false);
+                            int.Parse(ImprovementPlayer.dataFeatures[leagueAward][leagueNumber]["crypto"].ToString()),
+                            int.Parse(ImprovementPlayer.dataFeatures[leagueAward][leagueNumber]["gold"].ToString()), false);
                     }
 
                     if (int.Parse(jd["data"][i]["place"].ToString()) - 1 == int.Parse(ImprovementPlayer.dataFeatures[lLose].ToString()))

@@ -48,16 +48,16 @@ namespace NetworkAsync.Profile
             form.AddField("idPlayer", id == string.Empty ? PlayerSave.GetString("PlayerID") : id);
             form.AddField("Data", dataToServer);
 
-            WWW get_id = new WWW(url, form);
+            WWW post = new WWW(url, form);
 
-            yield return get_id;
-            if (get_id.error != null)
+            yield return post;
+            if (post.error != null)
             {
-                MyDebug.Log("There was an error getting the set value array: " + get_id.error);
+                MyDebug.Log("There was an error getting the set value array: " + post.error);
             }
             else
             {
-                MyDebug.Log("Set data: " + get_id.text);
+                MyDebug.Log("Set data: " + post.text);
             }
             Destroy(gameObject, 1f);
         }

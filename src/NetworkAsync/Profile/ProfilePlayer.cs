@@ -88,10 +88,10 @@ namespace NetworkAsync.Profile
 
         public static void Set(string nameTable, string value, string id = "")
         {
-            instance._gg(nameTable, value, id);
+            instance._Set(nameTable, value, id);
         }
 
-        public void _gg(string nameTable, string value, string _id)
+        public void _Set(string nameTable, string value, string _id)
         {
             if(_id != string.Empty)
                 new GameObject(nameTable).AddComponent<GetData>().Set(ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + "/Server/ProfilePlayer/setValue.php?", nameTable, value, _id, this);

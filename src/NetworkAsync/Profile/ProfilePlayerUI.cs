@@ -22,7 +22,7 @@ namespace NetworkAsync.Profile
         [SerializeField] private GameObject panel;
         [SerializeField] private GameObject imgLoad;
         [SerializeField] private GameObject buttonInvite;
-        private string _nameData;
+        private string nameAlliance;
         private string id;
         private int lvl;
         [SerializeField] private Text needLvl;
@@ -41,7 +41,7 @@ namespace NetworkAsync.Profile
         [SerializeField] private GameObject buttonWatch;
         [SerializeField] private GameObject buttonTest;
         string sceneProfile;
-        PanelInvite s_panelInvite;
+        PanelInvite pendingInvite;
         
         List<GameObject> objList = new List<GameObject>();
 
@@ -74,7 +74,7 @@ namespace NetworkAsync.Profile
         {
             lvl = int.Parse(_data["level"].ToString());
             dataPlayer[3].transform.parent.gameObject.SetActive(_data["name_alliance"].ToString() != "not_all");
-            _nameData = _data["name_alliance"].ToString();
+            nameAlliance = _data["name_alliance"].ToString();
             dataPlayer[0].text = _data["name"].ToString();
             dataPlayer[1].text = lvl.ToString();
             dataPlayer[2].text = _data["sum_info"].ToString();
@@ -126,7 +126,7 @@ namespace NetworkAsync.Profile
 
         public void MoreAlliance()
         {
-            if(_nameData != "not_all")
+            if(nameAlliance != "not_all")
             {
                 AllianceUI.instatnce.panelAlliance.SetActive(true);
                 AllianceControll.instance.MoreAlliance(idAlliance, string.Empty);
@@ -189,7 +189,7 @@ namespace NetworkAsync.Profile
         {
             panelSure.SetActive(true);
             idAllianceInvite = _id;
-            s_panelInvite = _panel;
+            pendingInvite = _panel;
         }
 
         private void SetButtonBase(bool value)
@@ -204,7 +204,7 @@ namespace NetworkAsync.Profile
             Alliance.Alliance.JoinAlliance(idAllianceInvite, PlayerSave.GetString("PlayerID", false));
             Alliance.Alliance.SetListInviteRemove(idAllianceInvite);
 
-            s_panelInvite.RemovePanel();
+            pendingInvite.RemovePanel();
         }
         #endregion
 
