@@ -12,7 +12,7 @@ using Xunit;
 public class HeroTests
 {
     /// <summary>
-    /// The level of the level jobs' tests, with the quest list (one quest) and the profile object
+    /// The level of the level-play tests, with the quest list (one quest) and the profile object
     /// that batches setValue.php writes.
     /// </summary>
     static ScoreLevel Level(string scene = null)
@@ -54,7 +54,7 @@ public class HeroTests
         return main.AddComponent<Camera>();
     }
 
-    /// <summary>The level jobs' hero, with the main camera at a place and angle and his floor masks on every layer.</summary>
+    /// <summary>The level-play tests' hero, with the main camera at a place and angle and his floor masks on every layer.</summary>
     static PlayerController Hero(Vector3 at, Vector3 eye, Vector3 angles)
     {
         PlayerController player = JobsLevelTests.Hero(at);

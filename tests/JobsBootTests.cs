@@ -12,9 +12,9 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// One test per boot, sync and tooling job of shared/jobs.md: first-run notices and the intro
-/// story (2), the base scene's bootstrap (3), profile writes (4), cloud restore from the menu (17),
-/// the feedback survey (18), push notifications (19), anti-cheat bans (41) and the debug console (42).
+/// One test per feature of start-up, sync and tooling: first-run notices and the intro
+/// story, the base scene's bootstrap, profile writes, cloud restore from the menu,
+/// the feedback survey, push notifications, anti-cheat bans and the debug console.
 /// </summary>
 public class JobsBootTests
 {

@@ -9,9 +9,9 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// One test per economy and menu job of shared/jobs.md: black market delivery (5), crypto mining
-/// (8), info transcript (9), locked info (10), level-up award (11), menu inventory (12), upgrades
-/// (13), statistics (14), quests (15) and settings (16).
+/// One test per economy and menu feature: black market delivery, crypto mining,
+/// info transcript, locked info, level-up award, menu inventory, upgrades,
+/// statistics, quests and settings.
 /// </summary>
 public class JobsEconomyTests
 {

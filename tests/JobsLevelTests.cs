@@ -7,8 +7,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// One test per level-play job of shared/jobs.md: stealth (33), guards (34), hacking (35), loot
-/// (36), timer bombs (37), the drone (38) and the tutorial level (39).
+/// One test per part of level play: stealth, guards, hacking, loot,
+/// timer bombs, the drone and the tutorial level.
 /// </summary>
 public class JobsLevelTests
 {

@@ -8,8 +8,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 4 and 40 of shared/jobs.md on the menu: the state pulled from the server on menu entry and
-/// fanned out to the menu (4), and the main-menu guided tutorial (40).
+/// The menu: the state pulled from the server on menu entry and
+/// fanned out to the menu, and the main-menu guided tutorial.
 /// </summary>
 public class JobsMenuTests
 {

@@ -10,9 +10,9 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// One test per ranking and raid job of shared/jobs.md: leaderboard (27), league and alliance
-/// battles (28), finding a rival and attacking (29), attack log and revenge (30), the level run (31)
-/// and the level finish with its reward (32).
+/// One test per ranking and raid feature: leaderboard, league and alliance
+/// battles, finding a rival and attacking, attack log and revenge, the level run
+/// and the level finish with its reward.
 /// </summary>
 public class JobsRaidTests
 {

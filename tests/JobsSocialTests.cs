@@ -13,7 +13,7 @@ using Xunit;
 using ChatRoom = NetworkAsync.Chat.Chat;
 
 /// <summary>
-/// Jobs 20-26 of shared/jobs.md: the base editor, the warehouse, the base rooms, the alliance
+/// The base editor, the warehouse, the base rooms, the alliance
 /// (screen, bank, chat) and another player's profile, each through the game's own entry points
 /// against the game server stand-in.
 /// </summary>
@@ -133,7 +133,7 @@ public class JobsSocialTests
         return JsonMapper.ToObject(Post(server, "/Server/ProfilePlayer/createPlayer.php", Form("Name", name, "Device", "Android")))["id"].ToString();
     }
 
-    // ---------------- jobs 20 and 21: the base editor ----------------
+    // ---------------- the base editor and the warehouse ----------------
 
     /// <summary>The footprint a placed object (or a ghost) shows in the editor, without a view cone of its own.</summary>
     static ObjectImgPosition Footprint(Transform owner, bool ghost = false)
@@ -340,7 +340,7 @@ public class JobsSocialTests
         }
     }
 
-    // ---------------- job 22 ----------------
+    // ---------------- base rooms ----------------
 
     [Fact]
     public void ARoomNextToAnOpenOneIsBoughtWithKeyCardsMaterialsAndCrypto()
@@ -418,7 +418,7 @@ public class JobsSocialTests
         }
     }
 
-    // ---------------- job 23 ----------------
+    // ---------------- the alliance screen ----------------
 
     /// <summary>The alliance screen: its tabs, lists, detail view and message panel, with row prefabs.</summary>
     static AllianceUI AllianceScreen()
@@ -536,7 +536,7 @@ public class JobsSocialTests
         Assert.Empty(Host.Errors);
     }
 
-    // ---------------- job 24 ----------------
+    // ---------------- the alliance bank ----------------
 
     /// <summary>An inventory grid of count cells named by their index, 10 apart from origin along x.</summary>
     static InventoryArray Grid(string save, string word, int count, Vector3 origin)
@@ -644,7 +644,7 @@ public class JobsSocialTests
         }
     }
 
-    // ---------------- job 25 ----------------
+    // ---------------- the alliance chat ----------------
 
     [Fact]
     public void AllianceChatShowsASentMessageAndTakesAComplaintAboutItsAuthor()
@@ -725,7 +725,7 @@ public class JobsSocialTests
         }
     }
 
-    // ---------------- job 26 ----------------
+    // ---------------- another player's profile ----------------
 
     [Fact]
     public void AnotherPlayersProfileShowsTheirDataAndTestingTheirBaseLoadsItsScene()

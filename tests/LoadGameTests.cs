@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// The loading job: LoadGame in the load scene, as the start builds it, against the game server stand-in.
+/// Loading: LoadGame in the load scene, as the start builds it, against the game server stand-in.
 /// </summary>
 public class LoadGameTests : IDisposable
 {

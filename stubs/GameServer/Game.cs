@@ -1,5 +1,5 @@
 // Stand-in for the game's PHP game server: the request handlers. Each answers from the state kept in
-// memory (Model.cs); replies follow shared/server-api.md (scalars as strings, flags "true"/"false",
+// memory (Model.cs); replies are shaped as the client reads them (scalars as strings, flags "true"/"false",
 // objects where the client reads keys, never null).
 using System;
 using System.Collections.Generic;

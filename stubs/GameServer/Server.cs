@@ -1,5 +1,5 @@
 // Stand-in for the game's PHP game server (and its master server): a minimal HTTP/1.1 server on
-// 127.0.0.1 that serves the /Server/... paths the client calls (shared/server-api.md), routed by path
+// 127.0.0.1 that serves the /Server/... paths the client calls, routed by path
 // whatever the Host header says, and keeps the game's state in memory.
 using System;
 using System.Collections.Generic;
