@@ -442,10 +442,10 @@ public class JobsEconomyTests
     }
 
     // Sound grenades saved in a cell of the loadout ("InventaryPlayer_") or the base ("InventaryBase_").
-    static void Stack(string array, int cell, int count)
+    static void Stack(string prefix, int cell, int count)
     {
-        PlayerSave.SetString(array + cell, "Item0");
-        PlayerSave.SetInt(array + "GrenadeType_1_" + cell, count);
+        PlayerSave.SetString(prefix + cell, "Item0");
+        PlayerSave.SetInt(prefix + "GrenadeType_1_" + cell, count);
     }
 
     [Fact]

@@ -365,17 +365,17 @@ public class JobsLevelTests
     /// <summary>An inventory grid whose cells are named by their index, as the game's are.</summary>
     static InventoryArray Cells(string save, string word, int count, Vector3 at)
     {
-        InventoryArray array = new GameObject(word).AddComponent<InventoryArray>();
-        array.nameInventary = save;
-        array.WordName = word;
-        array.transform.position = at;
+        InventoryArray grid = new GameObject(word).AddComponent<InventoryArray>();
+        grid.nameInventary = save;
+        grid.WordName = word;
+        grid.transform.position = at;
         for (int i = 0; i < count; i++)
         {
             Transform cell = new GameObject(i.ToString()).transform;
-            cell.SetParent(array.transform, false);
-            array.cells.Add(new InventoryArray.Cell { cell = cell, onlyName = string.Empty });
+            cell.SetParent(grid.transform, false);
+            grid.cells.Add(new InventoryArray.Cell { cell = cell, onlyName = string.Empty });
         }
-        return array;
+        return grid;
     }
 
     [Fact]
