@@ -49,9 +49,9 @@ public class JobsMenuTests
         using (GameServer.Server server = TestScene.StartServer())
         {
             // What earlier play left on the server.
-            Post(server, "/Server/ProfilePlayer/setValue.php", "menu-4",
+            Post(server, "/Server/ProfilePlayer/setValue.php", "menu-1",
                 "Gold,120;Crypto,3400;Info,700;InfoLocked,25;InfoEncript,55;InfoTrans,30;Name,Shade");
-            PlayerSave.SetString("PlayerID", "menu-4");
+            PlayerSave.SetString("PlayerID", "menu-1");
             PlayerSave.SetString("InvateAllianceID", string.Empty);
             PlayerSave.SetInt("InfoEncripted", 0);
             PlayerSave.SetInt("BufferInfo", 0);
@@ -98,7 +98,7 @@ public class JobsMenuTests
             Assert.Equal("700", transcript.transform.Find("infoText").GetComponent<Text>().text);
             Assert.Equal("Shade", menu.namePlayer.text);
             Assert.Equal(30, PlayerSave.GetInt("BufferInfo"));
-            Assert.Equal(Post(server, "/Server/ProfilePlayer/getAllData.php", "menu-4")["time_league"].ToString(), PlayerSave.GetString("NetworkTimeLeague"));
+            Assert.Equal(Post(server, "/Server/ProfilePlayer/getAllData.php", "menu-1")["time_league"].ToString(), PlayerSave.GetString("NetworkTimeLeague"));
             Assert.Same(LeagueUI.jd, Purhaser.jd);
         }
     }
