@@ -88,14 +88,14 @@ public class ControlConsole : MonoBehaviour {
 	/// below 1 give 0.
 	/// </summary>
 	private int GoldNext (int currentGame) {
-		int g = 0;
+		int price = 0;
 		if (currentGame == 1) {
-				g = currentGame*GameControllInLevel.instance.startHackingGold;
+				price = currentGame*GameControllInLevel.instance.startHackingGold;
 		} else if (currentGame >= 2) {
-				g = 2*bufferInt;
+				price = 2*bufferInt;
 		}
-		bufferInt = g;
-		return g;
+		bufferInt = price;
+		return price;
 	}
 
 	/// <summary>

@@ -183,9 +183,9 @@ public class ControlGame : MonoBehaviour
 			
 			PlayerSave.SetFloat("PowerTB_Laser", 500f);
 			
-			List<float> i = new List<float>();i.Add(30);i.Add(70);
+			List<float> percentItemYes = new List<float>();percentItemYes.Add(30);percentItemYes.Add(70);
 			
-			PlayerSave.SetArrayFloat("PercentItemYes", i);
+			PlayerSave.SetArrayFloat("PercentItemYes", percentItemYes);
 			
 			PlayerSave.SetInt("CryptoItemValue", 16);
 			
@@ -257,7 +257,7 @@ public class ControlGame : MonoBehaviour
 			consoleGame.SetActive(false);
 		}
 		
-		_start();
+		ShowViews();
 		
 		yield return new WaitForEndOfFrame();
 		
@@ -458,7 +458,7 @@ public class ControlGame : MonoBehaviour
 	/// Shows exactly one view for the current mode. In Game and TestBase, gameObj needs at least 2
 	/// entries, since gameObj[1] is shown only when a drone is in the inventory.
 	/// </summary>
-	void _start()
+	void ShowViews()
 	{
 		menu.SetActive(_typeGame == TypeGame.Menu);
 		
@@ -487,24 +487,24 @@ public class ControlGame : MonoBehaviour
 	/// </summary>
 	public bool CheckForInventary(string _nameInventary, string _nameItem, string _item)
 	{
-		bool _boolean = false;
+		bool found = false;
 		
-		bool _b = true;
+		bool searching = true;
 		
 		if(_nameInventary == "InventaryPlayer")
 		{
 			for (int i = 0; i < (PlayerSave.GetInt("VIP") == 1 ? cellVip : cell); i++)
 			{
-				if(PlayerSave.GetString(_nameInventary + "_" + i) == _item && PlayerSave.GetInt(_nameInventary + "_" + _nameItem + "_" + i) > 0 && _b)
+				if(PlayerSave.GetString(_nameInventary + "_" + i) == _item && PlayerSave.GetInt(_nameInventary + "_" + _nameItem + "_" + i) > 0 && searching)
 				{
-					_boolean = true;
+					found = true;
 					
-					_b = false;
+					searching = false;
 				}
 			}
 		}
 		
-		return _boolean;
+		return found;
 	}
 	
 	/// <summary>
@@ -513,24 +513,24 @@ public class ControlGame : MonoBehaviour
 	/// </summary>
 	public int NumberForInventary(string _nameInventary, string _nameItem, string _item)
 	{
-		int _boolean = -1;
+		int slot = -1;
 		
-		bool _b = true;
+		bool searching = true;
 		
 		if(_nameInventary == "InventaryPlayer")
 		{
 			for (int i = 0; i < (PlayerSave.GetInt("VIP") == 1 ? cellVip : cell); i++)
 			{
-				if(PlayerSave.GetString(_nameInventary + "_" + i) == _item && PlayerSave.GetInt(_nameInventary + "_" + _nameItem + "_" + i) > 0 && _b)
+				if(PlayerSave.GetString(_nameInventary + "_" + i) == _item && PlayerSave.GetInt(_nameInventary + "_" + _nameItem + "_" + i) > 0 && searching)
 				{
-					_boolean = i;
+					slot = i;
 					
-					_b = false;
+					searching = false;
 				}
 			}
 		}
 		
-		return _boolean;
+		return slot;
 	}
 	
 	/// <summary>
@@ -540,7 +540,7 @@ public class ControlGame : MonoBehaviour
 	{
 		_typeGame = _type;
 		
-		_start();
+		ShowViews();
 	}
 	
 	public void CloseChange()

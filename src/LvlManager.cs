@@ -33,32 +33,32 @@ public class LvlManager : MonoBehaviour
     }
     public void _Start()
     {
-        StartCoroutine(_s());
+        StartCoroutine(CheckLevel());
     }
     /// <summary>
     /// CurrentLevel fills cryptoCoin, goldCoin, m and nextLevel, so it must run before OpenAward
     /// and GetLevel.
     /// </summary>
-    private IEnumerator _s()
+    private IEnumerator CheckLevel()
     {
         int score = PlayerSave.GetInt("LvlPlayerScore");
-        int lvl = PlayerSave.GetInt("LevelPlayer");
+        int savedLevel = PlayerSave.GetInt("LevelPlayer");
 
-        int x = CurrentLevel(score);
+        int level = CurrentLevel(score);
 
         // The award is paid only when the saved level trails the computed one, and only once for a
         // multi-level jump, at the new level's rate.
-        if (lvl < x)
+        if (savedLevel < level)
         {
             yield return new WaitForSecondsRealtime(1f);
 
             OpenAward(cryptoCoin, goldCoin);
-            ProfilePlayer.Set("Level", x.ToString());
-            PlayerSave.SetInt("LevelPlayer", x);
+            ProfilePlayer.Set("Level", level.ToString());
+            PlayerSave.SetInt("LevelPlayer", level);
             PlayerSave.Save();
             PlayerSaveCloud.SaveCloud(PlayerSave.GetString("PlayerID"));
         }
-        GetLevel(x, score);
+        GetLevel(level, score);
         // Fill is progress within the level: score 3000 at level 1 gives (3000-2401)/7203.
         UIMenu.instance.imgLevel.fillAmount = ((float)score - (float)m) / (float)nextLevel;
 
@@ -100,19 +100,19 @@ public class LvlManager : MonoBehaviour
     }
     public int CurrentLevel(int value)
     {
-        int a = 0;
+        int level = 0;
 
         // A negative score gives NaN from Sqrt.
-        a = (int)Mathf.Floor(Mathf.Sqrt(value) / index);
+        level = (int)Mathf.Floor(Mathf.Sqrt(value) / index);
 
-        Award(a);
+        Award(level);
 
-        m = (int)(Mathf.Pow(a * index, 2));
+        m = (int)(Mathf.Pow(level * index, 2));
 
         // nextLevel is the score span of the current level: for level 1, 98²-49² = 7203.
-        nextLevel = (int)Mathf.Pow((a + 1) * index, 2) - m;
+        nextLevel = (int)Mathf.Pow((level + 1) * index, 2) - m;
 
-        return a;
+        return level;
     }
     private void Award(int value)
     {

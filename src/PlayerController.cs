@@ -423,26 +423,26 @@ public class PlayerController : MonoBehaviour
 
         if (_invisible)
         {
-            bool onr = true;
-            int set = -1;
+            bool searching = true;
+            int usedCell = -1;
             LevelUI.instance.buttonInvisible.SetActive(false);
             // Consumes one charge from the first inventory cell holding any. The cell count
             // depends on VIP.
             for (int i = 0; i < (PlayerSave.GetInt("VIP") == 1 ? ControlGame.cellVip : ControlGame.cell); i++)
             {
-                if (PlayerSave.GetInt("InventaryPlayer_Invisible_" + i) > 0 && onr)
+                if (PlayerSave.GetInt("InventaryPlayer_Invisible_" + i) > 0 && searching)
                 {
                     PlayerSave.SetInt("InventaryPlayer_Invisible_" + i, PlayerSave.GetInt("InventaryPlayer_Invisible_" + i) - 1);
-                    set = i;
-                    onr = false;
+                    usedCell = i;
+                    searching = false;
                 }
             }
 
             // An emptied cell has its count and item name cleared, then the file is saved.
-            if (PlayerSave.GetInt("InventaryPlayer_Invisible_" + set) <= 0)
+            if (PlayerSave.GetInt("InventaryPlayer_Invisible_" + usedCell) <= 0)
             {
-                PlayerSave.SetInt("InventaryPlayer_Invisible_" + set, 0);
-                PlayerSave.SetString("InventaryPlayer_" + set, string.Empty);
+                PlayerSave.SetInt("InventaryPlayer_Invisible_" + usedCell, 0);
+                PlayerSave.SetString("InventaryPlayer_" + usedCell, string.Empty);
                 print("Set null invisible");
             }
 
@@ -471,28 +471,28 @@ public class PlayerController : MonoBehaviour
     /// </summary>
     public void CheckInvisible()
     {
-        bool onr = true;
+        bool searching = true;
         LevelUI.instance.buttonInvisible.SetActive(false);
 
         for (int i = 0; i < (PlayerSave.GetInt("VIP") == 1 ? ControlGame.cellVip : ControlGame.cell); i++)
         {
-            if (PlayerSave.GetInt("InventaryPlayer_Invisible_" + i) > 0 && onr)
+            if (PlayerSave.GetInt("InventaryPlayer_Invisible_" + i) > 0 && searching)
             {
                 LevelUI.instance.buttonInvisible.SetActive(true);
                 LevelUI.instance.buttonInvisible.transform.Find("Image").transform.Find("Text").gameObject.GetComponent<UnityEngine.UI.Text>().text = PlayerSave.GetInt("InventaryPlayer_Invisible_" + i).ToString();
-                onr = false;
+                searching = false;
             }
         }
     }
 
-    void ColorInvisible(bool invs)
+    void ColorInvisible(bool invisible)
     {
         // Colour only eases while it is still changing. SetLastColor sets red so the next frame
         // passes this check again. Nothing eases back while shadow is set.
         if (lastCoor != _renderer.material.color)
         {
             lastCoor = _renderer.material.color;
-            if (invs)
+            if (invisible)
             {
                 _renderer.material.color = Color.Lerp(_renderer.material.color, invisibleColor, Time.deltaTime * speedChangeColor);
                 outline = Mathf.Lerp(outline, outlineHeight, Time.deltaTime * speedChangeColor);
@@ -795,13 +795,13 @@ public class PlayerController : MonoBehaviour
     /// Picks the transform nearest the arm. Returns null for an empty list, and on a tie the first
     /// one wins.
     /// </summary>
-    public Transform GetClosest(List<Transform> joing)
+    public Transform GetClosest(List<Transform> targets)
     {
         Transform closest = null;
         float minDist = Mathf.Infinity;
         int nums = 0;
         Vector3 position = arm.position;
-        foreach (Transform t in joing)
+        foreach (Transform t in targets)
         {
             float dist = Vector3.Distance(t.position, position);
             if (dist < minDist)

@@ -81,7 +81,7 @@ public class Trajectory : MonoBehaviour {
     }
 
 
-    public void TrajectoryGrenade(bool _true, int _type, float grenade = 0)
+    public void TrajectoryGrenade(bool _open, int _type, float grenade = 0)
     {
         radius = PlayerSave.GetFloat("RadiusPlayerGrenade");
 
@@ -91,10 +91,10 @@ public class Trajectory : MonoBehaviour {
 
         pathBullet.positionCount = 0;
 
-        projectorRadius.GetComponent<EffectSmooth>().Set(_true, radius);
+        projectorRadius.GetComponent<EffectSmooth>().Set(_open, radius);
 
         // An inactive object gets no Update, and its coroutines stop.
-        gameObject.SetActive(_true);
+        gameObject.SetActive(_open);
 
         grenadeRadius = grenade;
         // Recentres under the parent and keeps the height. Update pins the world position to
@@ -104,9 +104,9 @@ public class Trajectory : MonoBehaviour {
 
         UpdateTrajectory();
 
-        if (!_true)
+        if (!_open)
         {
-            LevelUI.instance.butttonThrow.SetActive(_true);
+            LevelUI.instance.butttonThrow.SetActive(_open);
         }
         else
         {
@@ -115,7 +115,7 @@ public class Trajectory : MonoBehaviour {
 
         type = _type;
 
-        FallowCamera.instance.finger = _true;
+        FallowCamera.instance.finger = _open;
 
         if (SceneManager.GetActiveScene().name == "Tutorial")
         {
@@ -272,10 +272,10 @@ public class Trajectory : MonoBehaviour {
             forward.rotation = Quaternion.Euler(0, forward.eulerAngles.y, 0);
             // Subtracting the negated forward moves radius + offset ahead, e.g. 5 + 0.5 = 5.5
             // units. If the downward ray misses the floor, posPoint keeps its last value.
-            Vector3 vector3 = forward.position - -forward.forward * (radius + offset);
+            Vector3 aheadPoint = forward.position - -forward.forward * (radius + offset);
 
             RaycastHit hit;
-            if(Physics.Raycast(vector3, Vector3.down, out hit, radius, maskFloor))
+            if(Physics.Raycast(aheadPoint, Vector3.down, out hit, radius, maskFloor))
             {
                 posPoint = hit.point;
             }
@@ -307,8 +307,8 @@ public class Trajectory : MonoBehaviour {
         float elapse_time = 0;
         float timer = 0;
 
-        List<Vector3> _vector = new List<Vector3>();
-        _vector.Add(forward.position);
+        List<Vector3> pathPoints = new List<Vector3>();
+        pathPoints.Add(forward.position);
 
         while (elapse_time < flightDuration)
         {
@@ -318,7 +318,7 @@ public class Trajectory : MonoBehaviour {
 
             if (timer >= detail)
             {
-                _vector.Add(obj.transform.position);
+                pathPoints.Add(obj.transform.position);
                 timer = 0;
             }
             
@@ -332,12 +332,12 @@ public class Trajectory : MonoBehaviour {
         }
 
         // Ends exactly on the target, whatever the last sampled step was.
-        _vector.Add(target);
+        pathPoints.Add(target);
 
-        pathBullet.positionCount = _vector.Count;
-        for (int i = 0; i < _vector.Count; i++)
+        pathBullet.positionCount = pathPoints.Count;
+        for (int i = 0; i < pathPoints.Count; i++)
         {
-            pathBullet.SetPosition(i, _vector[i]);
+            pathBullet.SetPosition(i, pathPoints[i]);
         }
     }
 
