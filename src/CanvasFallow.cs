@@ -22,11 +22,11 @@ public class CanvasFallow : MonoBehaviour {
 	/// </summary>
 	private List<GameObject> listObjs = new List<GameObject>();
 	/// <summary>
-	/// Holds the target objects, index-aligned with listArrow2 which holds the spawned arrows; both
+	/// Holds the target objects, index-aligned with arrows which holds the spawned arrows; both
 	/// lists must be added to and removed from together.
 	/// </summary>
-	private List<GameObject> listArrow = new List<GameObject>();
-	private List<GameObject> listArrow2 = new List<GameObject>();
+	private List<GameObject> arrowTargets = new List<GameObject>();
+	private List<GameObject> arrows = new List<GameObject>();
 	/// <summary>
 	/// Shared by CreateButton and CreateButtonItem, so DestroyButton and DestroyButtonItem remove
 	/// either kind for a given target.
@@ -78,8 +78,8 @@ public class CanvasFallow : MonoBehaviour {
 	}
 
 	public void CreateArrow (Transform target, FallowImg.TypeImg _type) {
-		// listArrow stores targets, so this allows at most one arrow per target object.
-		int index = (listArrow.IndexOf(target.gameObject));
+		// arrowTargets stores targets, so this allows at most one arrow per target object.
+		int index = (arrowTargets.IndexOf(target.gameObject));
 		if (index == -1) {
 			Create(target, _type);
 		}
@@ -91,16 +91,16 @@ public class CanvasFallow : MonoBehaviour {
 		obj.GetComponent<FallowImg>().SetTarget(target, _type);
 		// Recorded after SetTarget so the stored key is whatever target the arrow actually ended
 		// up with.
-		listArrow.Add(obj.GetComponent<FallowImg>().target.gameObject);
-		listArrow2.Add(obj);
+		arrowTargets.Add(obj.GetComponent<FallowImg>().target.gameObject);
+		arrows.Add(obj);
 	}
 
 	public void DestroyArrow (Transform target) {
-		for (int i = 0; i < listArrow.Count; i++) {
-			if (listArrow[i].transform == target) {
-				Destroy(listArrow2[i]);
-				listArrow2.RemoveAt(i);
-				listArrow.RemoveAt(i);
+		for (int i = 0; i < arrowTargets.Count; i++) {
+			if (arrowTargets[i].transform == target) {
+				Destroy(arrows[i]);
+				arrows.RemoveAt(i);
+				arrowTargets.RemoveAt(i);
 			}
 		}
 	}

@@ -12,12 +12,12 @@ public class Door : MonoBehaviour {
 	public float timeHacking = 5f;
 	public int room = -1;
 	private bool startHacking;
-	private bool openDoor;
+	private bool hacked;
 	private float startTime;
 	private Transform drone;
 	[SerializeField] private Projector soundEffect;
 	[SerializeField] private LayerMask targetMask;
-	private bool _openDoor;
+	private bool soundPulse;
 	private AudioSource sound;
 
 	[Space (15)]
@@ -61,10 +61,10 @@ public class Door : MonoBehaviour {
 					OpenDoor (true);
 				}
 				if (other.gameObject.CompareTag("PlayerEvent") || other.gameObject.CompareTag("DroneEvent")) {
-					startHacking = openDoor == false;
+					startHacking = hacked == false;
 					// Once hacked, later player or drone entries open the door straight away and
 					// trigger the noise pulse.
-					if (openDoor == true) {
+					if (hacked == true) {
 						OpenDoor (true);
 					}
 					playerHacking = true;
@@ -91,14 +91,14 @@ public class Door : MonoBehaviour {
 				if (other.gameObject.CompareTag("PlayerEvent") || other.gameObject.CompareTag("DroneEvent")) {
 					if (drone == null && player == true) {
 						OpenDoor (false);
-						if (openDoor == false) {
+						if (hacked == false) {
 							startHacking = false;
 							timeHacking = startTime;
 							CanvasFallow.instance.DestroyHacking(transform);
 						}
 					} else  if (drone != null && player == false) {
 						OpenDoor (false);
-						if (openDoor == false) {
+						if (hacked == false) {
 							startHacking = false;
 							timeHacking = startTime;
 							CanvasFallow.instance.DestroyHacking(transform);
@@ -125,7 +125,7 @@ public class Door : MonoBehaviour {
 	public void Exit () {
 		if (drone == null && player == true) {
 				OpenDoor (false);
-				if (openDoor == false) {
+				if (hacked == false) {
 					startHacking = false;
 					timeHacking = startTime;
 					CanvasFallow.instance.DestroyHacking(transform);
@@ -162,16 +162,16 @@ public class Door : MonoBehaviour {
 		}
 	}
 	void Open () {
-		if (openDoor == true) {
+		if (hacked == true) {
 			// Holds the noise radius up for 1.2 seconds, then lets it shrink.
-			_openDoor = true;
+			soundPulse = true;
 			StartCoroutine (DoorEffect());
 		}
 	}
 
 	IEnumerator DoorEffect () {
 		yield return new WaitForSeconds (1.2f);
-		_openDoor = false;
+		soundPulse = false;
 	}
 
 	void Update () {
@@ -183,7 +183,7 @@ public class Door : MonoBehaviour {
 				ScoreLevel.SetLevelScore (ScoreLevel.TypeLevelScore.HackingDoor, false);
 				ScoreLevel.SetShadowScore (ScoreLevel.TypeShadowScore.HackingDoor, false);
 				CanvasFallow.instance.DestroyHacking(transform);
-				openDoor = true;
+				hacked = true;
 				OpenDoor (true);
 				Open ();
 				startHacking = false;
@@ -197,7 +197,7 @@ public class Door : MonoBehaviour {
 		}
 		if (close == false) {
 			// Radius eases toward 8 while the pulse is on and toward 0 after.
-			soundEffect.orthographicSize = Mathf.Lerp (soundEffect.orthographicSize, (_openDoor == true ? 8 : 0), Time.deltaTime*2f);
+			soundEffect.orthographicSize = Mathf.Lerp (soundEffect.orthographicSize, (soundPulse == true ? 8 : 0), Time.deltaTime*2f);
 		}
 	}
 

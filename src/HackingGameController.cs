@@ -42,13 +42,13 @@ public class HackingGameController : MonoBehaviour {
         hackingObj = obj;
         // Keeps the index inside the array when currentLine has run past the end.
         SetParent(lines[obj.currentLine > lines.Length ? obj.currentLine - 1 : obj.currentLine]);
-        StartCoroutine(_Set());
+        StartCoroutine(StartMovingAfterDelay());
         for (int i = 0; i < lines.Length; i++){
             zones[i].sizeDelta = new Vector2(zones[i].sizeDelta.x, hackingObj.heightZone);
         }
     }
 
-    IEnumerator _Set(){
+    IEnumerator StartMovingAfterDelay(){
         // Zones start moving 0.3 seconds after opening, and never for an already hacked object.
         yield return new WaitForSeconds(0.3f);
         if(!hackingObj.hacked) move = true;

@@ -180,14 +180,14 @@ public class LevelUI : MonoBehaviour {
 	{
 		lang[27].text = LocalizationManager.GetWord(key);
 		foundPanel.SetActive(true);
-		StartCoroutine(_Found());
+		StartCoroutine(CloseFoundLater());
 		foundSound.Play();
 	}
 
 	/// <summary>
 	/// Closes the found panel two seconds after it opens.
 	/// </summary>
-	private System.Collections.IEnumerator _Found()
+	private System.Collections.IEnumerator CloseFoundLater()
 	{
 		yield return new WaitForSeconds(2F);
 		foundPanelAnim.Close();
