@@ -97,8 +97,7 @@ public class RecordController : MonoBehaviour {
 
     public static Position SetPosition(Vector3 vector)
     {
-        Position pos = new Position { x = vector.x, y = vector.y, z = vector.z };
-        return pos;
+        return new Position { x = vector.x, y = vector.y, z = vector.z };
     }
 
     // Main Save
