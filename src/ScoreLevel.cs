@@ -179,7 +179,7 @@ public class ScoreLevel : MonoBehaviour
     {
         if (once)
         {
-            if((int)type >= 7)
+            if((int)type >= (int)TypeShadowScore.GeneratorExplosion)
             {
                 if (instance.shadowOnce[(int)type] == 0)
                 {
@@ -195,7 +195,7 @@ public class ScoreLevel : MonoBehaviour
         }
         else
         {
-            if((int)type >= 7)
+            if((int)type >= (int)TypeShadowScore.GeneratorExplosion)
             {
                 instance.scoreShadow[(int)type] = instance.scoreShadowDefault[(int)type];
             }
@@ -252,7 +252,7 @@ public class ScoreLevel : MonoBehaviour
         GameObject go = Instantiate(panelScorePrefab, parentPanelShadow[value - valueInstanceShadow].parent);
         go.name = "PanelShadow";
         go.transform.Find("TextName").GetComponent<Text>().text = LocalizationManager.GetWord("ShadowFinishName_" + value);
-        go.transform.Find("Text").GetComponent<Text>().text = value >= 7 ? "-" + scoreShadow[value].ToString() : scoreShadow[value].ToString();
+        go.transform.Find("Text").GetComponent<Text>().text = value >= (int)TypeShadowScore.GeneratorExplosion ? "-" + scoreShadow[value].ToString() : scoreShadow[value].ToString();
         parentPanelShadow[value - valueInstanceShadow].occupied = true;
     }
     /// <summary>
@@ -304,11 +304,11 @@ public class ScoreLevel : MonoBehaviour
 
         // Rewards 0..6 are added to the stored shadow total, penalties 7..10 subtracted; the last
         // slot (EnemyView) is left out of both loops.
-        for (int i = 0; i < 7; i++)
+        for (int i = 0; i < (int)TypeShadowScore.GeneratorExplosion; i++)
         {
             EncriptValue.AddInt("ShadowLevel", scoreShadow[i]);
         }
-        for (int i = 7; i < scoreShadow.Length-1; i++)
+        for (int i = (int)TypeShadowScore.GeneratorExplosion; i < scoreShadow.Length-1; i++)
         {
             EncriptValue.MinusInt("ShadowLevel", scoreShadow[i]);
         }
