@@ -57,16 +57,16 @@ public class ServerEnemy : MonoBehaviour
     /// </summary>
     private int GoldNext(int currentGame)
     {
-        int valueReturn = 0;
+        int price = 0;
         if(currentGame == 1)
         {
-            valueReturn = currentGame * GameControllInLevel.instance.startHackingGold;
+            price = currentGame * GameControllInLevel.instance.startHackingGold;
         }
         else if(currentGame >= 2)
         {
-            valueReturn = 2 * bufferInt;
+            price = 2 * bufferInt;
         }
-        bufferInt = valueReturn;
-        return valueReturn;
+        bufferInt = price;
+        return price;
     }
 }
