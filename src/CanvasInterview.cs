@@ -69,7 +69,7 @@ public class CanvasInterview : MonoBehaviour
 		Analytics.CustomEvent("Feedback: yes", new Dictionary<string, object>());
 		panelStar.SetActive(false);
 		panelThanck.SetActive(true);
-		StartCoroutine(_SET());
+		StartCoroutine(SendRating());
 		buttonOk.SetActive(false);
 		// Marking the question answered here, before the upload finishes, keeps Interview from
 		// offering it again even if the request fails.
@@ -77,7 +77,7 @@ public class CanvasInterview : MonoBehaviour
 		AudioManager.Play("Button");
 	}
 
-	System.Collections.IEnumerator _SET()
+	System.Collections.IEnumerator SendRating()
 	{
 		WWWForm form = new WWWForm();
 		form.AddField("id", questionId);
@@ -88,9 +88,9 @@ public class CanvasInterview : MonoBehaviour
 
 		// Only a null error counts as success; the outcome is logged and the panel closes either
 		// way.
-		bool _end = (hs_post.error == null) ? true : false;
+		bool sent = (hs_post.error == null) ? true : false;
 
-		MyDebug.Log((!_end) ? "There was an error quastion raiting: " + hs_post.error : "Done! Quastion");
+		MyDebug.Log((!sent) ? "There was an error quastion raiting: " + hs_post.error : "Done! Quastion");
 
 		// The thank-you panel stays visible for 2.5 seconds, then the close animation gets one
 		// second before the object is destroyed.

@@ -419,7 +419,7 @@ public class FindEnemy : MonoBehaviour {
 			_form.AddField("id", PlayerSave.GetString("PlayerID"));
 			_form.AddField("idEnemy", listEnemy[current]["id_player"].ToString());
 
-			WWW get_id = new WWW(ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + "/Server/ProfilePlayer/setTakeRevenge.php?", _form);
+			WWW revengeRequest = new WWW(ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + "/Server/ProfilePlayer/setTakeRevenge.php?", _form);
 		}
 
         // These values are zeroed before the attack scene loads.
@@ -449,19 +449,19 @@ public class FindEnemy : MonoBehaviour {
     {
         WWWForm _form = new WWWForm();
 
-        WWW get_id = new WWW(ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + "/Server/ServerTime/getUTC.php?");
+        WWW timeRequest = new WWW(ServerData.typeHost + ServerData.hosts[ServerData.valueHost] + "/Server/ServerTime/getUTC.php?");
 
-        yield return get_id;
+        yield return timeRequest;
 
         // An error is logged and the loading overlay hidden; the attack does not start.
-        if (get_id.error != null)
+        if (timeRequest.error != null)
         {
-            MyDebug.Log("There was an error getting the energy time from attack: " + get_id.error);
+            MyDebug.Log("There was an error getting the energy time from attack: " + timeRequest.error);
             loadAnswer.SetActive(false);
             yield break;
         }
 
-        PlayerSave.SetInt("EnergyTime", int.Parse(LitJson.JsonMapper.ToObject(get_id.text)["date"].ToString()));
+        PlayerSave.SetInt("EnergyTime", int.Parse(LitJson.JsonMapper.ToObject(timeRequest.text)["date"].ToString()));
 
         PlayerSave.SetInt("Energy", PlayerSave.GetInt("Energy") - energy);
 

@@ -49,19 +49,19 @@ public class JsonToValue : UnityEngine.MonoBehaviour
     /// </summary>
     public static bool JsonNull(JsonData data, string key)
      {
-         bool contains = true;
+         bool missing = true;
  
         // Data.Keys requires a JSON object; other data is not guarded against here.
-        List<string> l = new List<string>(data.Keys);
-        for (int i = 0; i < l.Count; i++)
+        List<string> keys = new List<string>(data.Keys);
+        for (int i = 0; i < keys.Count; i++)
         {
-            if(l[i] == key)
+            if(keys[i] == key)
             {
-                contains = false;
+                missing = false;
             }
         }
  
-         return contains;
+         return missing;
      }
 
     /// <summary>
@@ -71,10 +71,10 @@ public class JsonToValue : UnityEngine.MonoBehaviour
     {
         bool contains = false;
 
-        List<string> l = new List<string>(data.Keys);
-        for (int i = 0; i < l.Count; i++)
+        List<string> keys = new List<string>(data.Keys);
+        for (int i = 0; i < keys.Count; i++)
         {
-            if (l[i] == key)
+            if (keys[i] == key)
             {
                 contains = true;
             }

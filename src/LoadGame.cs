@@ -513,13 +513,13 @@ public class LoadGame : MonoBehaviour
         }
     }
 
-    void Load(bool _x)
+    void Load(bool firstLoad)
     {
         print("LOAD GAME");
         Resources.UnloadUnusedAssets();
 
 
-        if (_x == true)
+        if (firstLoad == true)
         {
             LoadScene.nameLoad = "Scene_" + PlayerSave.GetInt("SceneGamePlayer", true);
         }
@@ -651,11 +651,11 @@ public class LoadGame : MonoBehaviour
         Application.OpenURL(urlStart);
     }
 
-    void SetLoad(string _name, float imgLoad)
+    void SetLoad(string _name, float fill)
     {
         filledLoad.transform.parent.gameObject.SetActive(!panelLogo.activeSelf);
         _textLoad.text = _name;
-        filledLoad.fillAmount = imgLoad;
+        filledLoad.fillAmount = fill;
     }
 
     void SetHelp(int value)

@@ -94,15 +94,15 @@ public class LocalizationManager : MonoBehaviour {
 	/// The lan argument is ignored; the text always comes from the loaded language.
 	/// </summary>
 	public static string GetWord (string lan, string key) {
-		string str = string.Empty;
+		string word = string.Empty;
 		
 		try {
-			str = instance.languages[key];
+			word = instance.languages[key];
 		} catch {
 			Debug.LogError("Not key language    " + key + "    in file " + instance.langFile.name);
 		}
 		
-		return str;
+		return word;
 	}
 	
 	/// <summary>
@@ -110,15 +110,15 @@ public class LocalizationManager : MonoBehaviour {
 	/// </summary>
 	/// <param name="key">Ключ</param>
 	public static string GetWord (string key) {
-		string str = string.Empty;
+		string word = string.Empty;
 		
 		try {
-			str = instance.languages[key];
+			word = instance.languages[key];
 		} catch {
 			Debug.LogError("Not key language    " + key + "    in file " + instance.langFile.name);
 		}
 		
-		return str;
+		return word;
 	}
 	/// <summary>
 	/// Метод для смены локализации по ключу
@@ -155,11 +155,11 @@ public class LocalizationManager : MonoBehaviour {
 	/// </summary>
 	public int IntFromKey (string key)
 	{
-		int num = -1;
+		int index = -1;
 		for (int i = 0; i < keys.Length; i++) {
 			if (key == keys[i])
-				num = i;
+				index = i;
 		}
-		return num;
+		return index;
 	}
 }

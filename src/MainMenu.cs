@@ -61,35 +61,35 @@ public class MainMenu : MonoBehaviour
         obj.SetActive(false);
     }
 
-    public void ShopButtons(int num)
+    public void ShopButtons(int index)
     {
         for (int i = 0; i < UIMenu.instance.shopButtons.Length; i++)
         {
             UIMenu.instance.shopButtons[i].interactable = true;
         }
-        UIMenu.instance.shopButtons[num].interactable = false;
+        UIMenu.instance.shopButtons[index].interactable = false;
     }
 
-    public void CharacterButtons(int num)
+    public void CharacterButtons(int index)
     {
         for (int i = 0; i < UIMenu.instance.featuresSelectPlayer.Length; i++)
         {
             UIMenu.instance.featuresSelectPlayer[i].interactable = true;
         }
         // Indices 10-14 and 20-21 must match the button order in featuresSelectPlayer.
-        UIMenu.instance.featuresSelectPlayer[num].interactable = false;
-        ImprovementPlayer.instance.SetFeatures(num);
-        if (num == 10)
+        UIMenu.instance.featuresSelectPlayer[index].interactable = false;
+        ImprovementPlayer.instance.SetFeatures(index);
+        if (index == 10)
             UIMenu.instance.GrenadeActive(0);
-        if (num == 11 || num == 12)
+        if (index == 11 || index == 12)
             UIMenu.instance.GrenadeActive(1);
-        if (num == 13)
+        if (index == 13)
             UIMenu.instance.GrenadeActive(2);
-        if (num == 14)
+        if (index == 14)
             UIMenu.instance.GrenadeActive(3);
-        if (num == 20)
+        if (index == 20)
             UIMenu.instance.FurnitureActive(1);
-        if (num == 21)
+        if (index == 21)
             UIMenu.instance.FurnitureActive(2);
     }
     public void CharacterAllTrue()
@@ -112,76 +112,76 @@ public class MainMenu : MonoBehaviour
         }
     }
     /// <summary>
-    /// The if on 0 is separate from the else-if chain, so num 0 also reaches the final else and
+    /// The if on 0 is separate from the else-if chain, so index 0 also reaches the final else and
     /// activates the features panel.
     /// </summary>
-    public void FeaturesButtons(int num)
+    public void FeaturesButtons(int index)
     {
         for (int i = 0; i < UIMenu.instance.featuresButtons.Length; i++)
         {
             UIMenu.instance.featuresButtons[i].interactable = true;
         }
-        UIMenu.instance.featuresButtons[num].interactable = false;
-        ImprovementPlayer.instance.SetPanel(num);
+        UIMenu.instance.featuresButtons[index].interactable = false;
+        ImprovementPlayer.instance.SetPanel(index);
         // Any entry with no case (2, 3 and others) keeps the previous model because LoadObjUI is
         // not called.
         SetImgLoad(false);
-        if (num == 0)
+        if (index == 0)
         {
             LoadObjUI("PlayerUI", 0);
         }
-        if (num == 1)
+        if (index == 1)
         {
-            UIMenu.instance.ActiveDronePanel(num == 1 && PlayerSave.GetInt("DroneInGame") == 1);
-            UIMenu.instance.PanelFeaturesActive(num == 1 && PlayerSave.GetInt("DroneInGame") == 1);
+            UIMenu.instance.ActiveDronePanel(index == 1 && PlayerSave.GetInt("DroneInGame") == 1);
+            UIMenu.instance.PanelFeaturesActive(index == 1 && PlayerSave.GetInt("DroneInGame") == 1);
             LoadObjUI("DroneUI", 1);
         }
-        else if (num == 4)
+        else if (index == 4)
         {
             UIMenu.instance.PanelFeaturesActive(ControlGame.instance.enemyController.Count != 0);
             LoadObjUI("EnemyUI", 8);
         }
-        else if (num == 5)
+        else if (index == 5)
         {
             UIMenu.instance.PanelFeaturesActive(ControlGame.instance.turret.Count != 0);
             LoadObjUI("TurretUI", 9);
         }
-        else if (num == 6)
+        else if (index == 6)
         {
             UIMenu.instance.PanelFeaturesActive(ControlGame.instance.laser.Count != 0);
             LoadObjUI("SideLaserUI", 10);
         }
-        else if (num == 7)
+        else if (index == 7)
         {
             UIMenu.instance.PanelFeaturesActive(ControlGame.instance.camEnemy.Count != 0);
             LoadObjUI("CameraUI", 11);
         }
-        else if (num == 8)
+        else if (index == 8)
         {
             UIMenu.instance.PanelFeaturesActive(ControlGame.instance.controlConsole);
             UIMenu.instance.SetFurniture(0, ControlGame.instance.controlConsole);
             // With create false, the old model is still destroyed and nothing replaces it.
             LoadObjUI("ControlConsoleUI", 3, ControlGame.instance.controlConsole != null);
         }
-        else if (num == 9)
+        else if (index == 9)
         {
             UIMenu.instance.PanelFeaturesActive(ControlGame.instance.generator.Count > 0);
             UIMenu.instance.SetFurniture(1, ControlGame.instance.generator.Count > 0);
             LoadObjUI("GeneratorUI", 6, ControlGame.instance.generator.Count > 0);
         }
-        else if (num == 10)
+        else if (index == 10)
         {
             UIMenu.instance.PanelFeaturesActive(true);
             LoadObjUI("TeleportUI", 7);
             UIMenu.instance.SetFurniture(-1, true);
         }
-        else if (num == 11)
+        else if (index == 11)
             {
             UIMenu.instance.PanelFeaturesActive(ControlGame.instance.server.Count > 0 && ControlGame.instance.consoleCamera != null);
             LoadObjUI("CameraConsoleUI", 4, ControlGame.instance.consoleCamera != null);
             UIMenu.instance.SetFurniture(-1, true);
         }
-        else if (num == 12)
+        else if (index == 12)
         {
             UIMenu.instance.PanelFeaturesActive(ControlGame.instance.velcro.Count > 0);
             LoadObjUI("VelcroUI", 13, ControlGame.instance.velcro.Count > 0);

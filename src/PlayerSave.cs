@@ -16,23 +16,23 @@ public static class PlayerSave
     // Keys set since the file was last written, by map: "i:", "f:", "s:" or "a:" and the key.
     static HashSet<string> changed = new HashSet<string>();
 
-    public static int GetInt(string key, bool flag = false)
+    public static int GetInt(string key, bool loadFile = false)
     {
-        if (flag) PlayerSaveFile.LoadFile();
+        if (loadFile) PlayerSaveFile.LoadFile();
         int value;
         return ints.TryGetValue(key, out value) ? value : 0;
     }
 
-    public static float GetFloat(string key, bool flag = false)
+    public static float GetFloat(string key, bool loadFile = false)
     {
-        if (flag) PlayerSaveFile.LoadFile();
+        if (loadFile) PlayerSaveFile.LoadFile();
         float value;
         return floats.TryGetValue(key, out value) ? value : 0f;
     }
 
-    public static string GetString(string key, bool flag = false)
+    public static string GetString(string key, bool loadFile = false)
     {
-        if (flag) PlayerSaveFile.LoadFile();
+        if (loadFile) PlayerSaveFile.LoadFile();
         string value;
         return strings.TryGetValue(key, out value) ? value : string.Empty;
     }

@@ -33,20 +33,20 @@ public class SceneDebug : MonoBehaviour
         WWWForm form = new WWWForm();
         form.AddField("idPlayer", id);
 
-        WWW get_id = new WWW(host + "/Server/ProfilePlayer/getBaseData.php?", form);
-        yield return get_id;
-        if (get_id.error != null)
+        WWW baseRequest = new WWW(host + "/Server/ProfilePlayer/getBaseData.php?", form);
+        yield return baseRequest;
+        if (baseRequest.error != null)
         {
-            MyDebug.LogError("There was an error getting the base debug: " + get_id.error);
+            MyDebug.LogError("There was an error getting the base debug: " + baseRequest.error);
         }
-        print(get_id.text);
+        print(baseRequest.text);
         LoadGame.debug = true;
         ProfileBase.idEnemy = id;
         GameControllInLevel.numRestart = 0;
         ControlGame._typeGame = ControlGame.TypeGame.Menu;
         // Expects the reply to be a JSON array whose first element has a "scene" field; the scene
         // loaded next is "Scene_" plus that value.
-        LoadScene.nameLoad = "Scene_" + JsonMapper.ToObject(get_id.text)[0]["scene"].ToString();
+        LoadScene.nameLoad = "Scene_" + JsonMapper.ToObject(baseRequest.text)[0]["scene"].ToString();
         SceneManager.LoadSceneAsync("load");
     }
 	

@@ -38,33 +38,33 @@ public class Statistic : MonoBehaviour
 	/// </summary>
 	private string SecontToTime(int value)
 	{
-		string _value = string.Empty;
+		string text = string.Empty;
         if (value < 60)
-            _value = value + LocalizationManager.GetWord("s");
+            text = value + LocalizationManager.GetWord("s");
 		if (value >= 60) {
-            int d = value / 60;
-            int s = value - d * 60;
-            _value = (d) + LocalizationManager.GetWord("m") + " " + s + LocalizationManager.GetWord("s");
-			if (d >= 60) 
+            int minutes = value / 60;
+            int s = value - minutes * 60;
+            text = (minutes) + LocalizationManager.GetWord("m") + " " + s + LocalizationManager.GetWord("s");
+			if (minutes >= 60) 
             {
-                int h = d / 60;
-                int m = d - h * 60;
-                _value = h + LocalizationManager.GetWord("h") + " " + m + LocalizationManager.GetWord("m");
+                int h = minutes / 60;
+                int m = minutes - h * 60;
+                text = h + LocalizationManager.GetWord("h") + " " + m + LocalizationManager.GetWord("m");
 			}
-			if (d > 1440) {
-				int dd = d / 1440;
-				int h = (d - dd * 1440) / 60;
-				int m =d - (d / 60) * 60;
-				_value = dd + LocalizationManager.GetWord("d") + " " + h + LocalizationManager.GetWord("h") + " " + m + LocalizationManager.GetWord("m");
+			if (minutes > 1440) {
+				int days = minutes / 1440;
+				int h = (minutes - days * 1440) / 60;
+				int m =minutes - (minutes / 60) * 60;
+				text = days + LocalizationManager.GetWord("d") + " " + h + LocalizationManager.GetWord("h") + " " + m + LocalizationManager.GetWord("m");
 			}
 		}
-		return _value;
+		return text;
 	}
-	public void SetLvl(string _levelScore, float imgs)
+	public void SetLvl(string _levelScore, float fill)
 	{
 		dataPlayer [5].text = PlayerSave.GetInt ("LevelPlayer").ToString ();
 		dataPlayer [6].text = _levelScore;
-		imageLvl.fillAmount = imgs;
+		imageLvl.fillAmount = fill;
 	}
 	public void Profile(LitJson.JsonData _data)//zapoln UI dannimi
 	{

@@ -57,18 +57,18 @@ public class UpdateGameInfo : MonoBehaviour
     private int LangToNum()
     {
         // Every language other than Russian maps to 0, so -1 is never returned.
-        int num = -1;
+        int index = -1;
 
         if (Application.systemLanguage.ToString() != "English")
-            num = 0;
+            index = 0;
 
         if (Application.systemLanguage.ToString() == "English")
-            num = 0;
+            index = 0;
 
         if (Application.systemLanguage.ToString() == "Russian")
-            num = 1;
+            index = 1;
 
-        return num;
+        return index;
     }
 
     private void _Start() {
