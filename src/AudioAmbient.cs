@@ -38,8 +38,7 @@ public class AudioAmbient : MonoBehaviour
     {
         // Picks one of the tracks named 0 to 5, since Random.Range with ints excludes the upper
         // bound 6.
-        AudioClip clip = (AudioClip)Instantiate(Resources.Load("Music/Game/" + Random.Range(0, 6)));
-        source.clip = clip;
+        source.clip = (AudioClip)Instantiate(Resources.Load("Music/Game/" + Random.Range(0, 6)));
         source.Play();
         print("Play music");
     }

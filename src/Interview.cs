@@ -20,8 +20,7 @@ public class Interview: MonoBehaviour {
 			if (PlayerSave.GetInt("Feedback_" + id, false) == 0)
 			{
 				GameObject itemQuestion = Instantiate(Resources.Load("UI/CanvasInterview")) as GameObject;
-				CanvasInterview itemPanel = itemQuestion.GetComponent<CanvasInterview>();
-				itemPanel.Set(id);
+				itemQuestion.GetComponent<CanvasInterview>().Set(id);
 				once = true;
 			}
 		}

@@ -102,7 +102,7 @@ public class QuestPanel : MonoBehaviour
 
 
 
-		imgProgress.fillAmount = (float)progress / (float)targetProgress;
+		imgProgress.fillAmount = (float)progress / targetProgress;
 		progressText.text = progress.ToString() + "/" + targetProgress.ToString();
 
 		for (int i = 0; i<imgAward.Length; i++)

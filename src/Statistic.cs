@@ -78,8 +78,7 @@ public class Statistic : MonoBehaviour
 
 		dataPlayer [3].text = ((_data ["place_shadow"]).ToString ());
 		dataPlayer [4].text = ((_data ["place_info"]).ToString ());
-        string country = ((_data["country"]).ToString());
-        imgFlag.sprite = Flag(country);
+        imgFlag.sprite = Flag((_data["country"]).ToString());
 		idAlliance = ((_data ["alliance"] ["id"]).ToString ());
 		iconAlliance.sprite = Icon (((_data ["alliance"] ["icon"]).ToString ()));
 	}
