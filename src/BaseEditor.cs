@@ -74,13 +74,13 @@ public class BaseEditor : MonoBehaviour
 
     public void _Start(JsonData jd)
     {
-        StartCoroutine(_s(jd));
+        StartCoroutine(ApplyRooms(jd));
     }
 
     /// <summary>
     /// Waits one second before applying the server's room list, then checks the rooms once.
     /// </summary>
-    IEnumerator _s(JsonData jd)
+    IEnumerator ApplyRooms(JsonData jd)
     {
         yield return new WaitForSeconds(1);
         for (int a = 0; a < jd["room"].Count; a++)
@@ -156,15 +156,15 @@ public class BaseEditor : MonoBehaviour
         buttonInventory.SetActive(true);
         for (int a = 0; a < 4; a++)
         {
-            bool optOut = true;
+            bool searching = true;
             card[a].SetActive(false);
             for (int b = 0; b < 4; b++)
             {
-                // optOut stops the search at the first variant found for each card.
-                if (PlayerSave.GetInt(nameInventary + idRoom + "KeyCardRoom_" + (a + 1) + "_" + b) > 0 && optOut)
+                // searching stops the search at the first variant found for each card.
+                if (PlayerSave.GetInt(nameInventary + idRoom + "KeyCardRoom_" + (a + 1) + "_" + b) > 0 && searching)
                 {
                     card[a].SetActive(true);
-                    optOut = false;
+                    searching = false;
                 }
             }
         }

@@ -350,18 +350,18 @@ public class BlackMarcket : MonoBehaviour {
     /// (9 + 1) / 5 = 2 gold.
     /// </summary>
     int goldToEnd(){
-        int i = 0;
+        int cost = 0;
         if(minuteToEnd <= 0){
-            i = 1;
+            cost = 1;
         }else{
-            i = (int)((minuteToEnd + 1) / PlayerSave.GetFloat("DeltaToEndShipping"));
+            cost = (int)((minuteToEnd + 1) / PlayerSave.GetFloat("DeltaToEndShipping"));
         }
 
-        if(i <= 0){
-            i = 1;
+        if(cost <= 0){
+            cost = 1;
         }
 
-        return i;
+        return cost;
     }
 
     public void UpdateItem(){
@@ -425,64 +425,64 @@ public class BlackMarcket : MonoBehaviour {
     /// </summary>
     public void Finish () {
         MyDebug.Log("FInish BM");
-        bool br = true;
+        bool searching = true;
 
         if (PlayerSave.GetInt("ShippingUpdate") != -1) {
-            var i = itemList[PlayerSave.GetInt("ShippingUpdate")];
-            PlayerSave.SetInt("BM_" + i.type, PlayerSave.GetInt("BM_" + i.type) + 1);
+            var card = itemList[PlayerSave.GetInt("ShippingUpdate")];
+            PlayerSave.SetInt("BM_" + card.type, PlayerSave.GetInt("BM_" + card.type) + 1);
 
             // Every type except drones and guns is furniture, and it goes into the first empty
             // warehouse slot.
-            if (i.type != TypeShop.Drone && i.type != TypeShop.DroneGun && i.type != TypeShop.EnemyGun) {
+            if (card.type != TypeShop.Drone && card.type != TypeShop.DroneGun && card.type != TypeShop.EnemyGun) {
 
-                if(i.type == TypeShop.ControlConsole){
+                if(card.type == TypeShop.ControlConsole){
                     PlayerSave.SetInt("BM_ControlConsole", 1);
                 }
 
-                if(i.type == TypeShop.CameraConsole){
+                if(card.type == TypeShop.CameraConsole){
                     PlayerSave.SetInt("BM_CameraConsole", 1);
                     MyDebug.Log("BM_CameraConsole: " + PlayerSave.GetInt("BM_CameraConsole"));
                 }
 
-                i.AllCloseButton(false);
-                i.Open();
+                card.AllCloseButton(false);
+                card.Open();
 
                 for (int k = 0; k < CreateFurniture.maxWarehouse; k++) {
-                    // br makes the loop fill only one slot. If no slot is empty, the item is not
+                    // searching makes the loop fill only one slot. If no slot is empty, the item is not
                     // stored.
-                    if (PlayerSave.GetString("TypeFurniture_" + k) == string.Empty  && br == true) {
-                        PlayerSave.SetString("TypeFurniture_" + k, i.type.ToString());
-                        print("Finish shipping " + i.type.ToString());
-                        br = false;
+                    if (PlayerSave.GetString("TypeFurniture_" + k) == string.Empty  && searching == true) {
+                        PlayerSave.SetString("TypeFurniture_" + k, card.type.ToString());
+                        print("Finish shipping " + card.type.ToString());
+                        searching = false;
                     }
                 }
             }
 
-            if(i.type == TypeShop.Drone){
+            if(card.type == TypeShop.Drone){
                 print("Drone buy");
 
                 PlayerSave.SetInt("DroneInGame", 1);
-                i.AllCloseButton(false);
-                i.Open();
+                card.AllCloseButton(false);
+                card.Open();
 
                 BuyItem("Drone", "Item10");
             }
 
-            if(i.type == TypeShop.DroneGun){
+            if(card.type == TypeShop.DroneGun){
                 print("Gun drone buy");
                 // Drone gun cells are named "Item1" + (typeGun + 1), and the saved value is the
                 // level counted from 1.
-                BuyItem("DroneGun", "Item1" + (i.typeGun + 1), i.levelGun + 1);
+                BuyItem("DroneGun", "Item1" + (card.typeGun + 1), card.levelGun + 1);
 
-                i.AllCloseButton(false);
-                i.Open();
+                card.AllCloseButton(false);
+                card.Open();
             }
 
-            if(i.type == TypeShop.EnemyGun){
+            if(card.type == TypeShop.EnemyGun){
                 print("Gun enemy buy");
-                PlayerSave.SetInt("EnemyGunBlackMarcket_" + i.typeGun + "_" + i.levelGun, 1);
-                i.AllCloseButton(false);
-                i.Open();
+                PlayerSave.SetInt("EnemyGunBlackMarcket_" + card.typeGun + "_" + card.levelGun, 1);
+                card.AllCloseButton(false);
+                card.Open();
             }
         } else {
             // Instant purchases reach here with no pending index; only stackables need to be put

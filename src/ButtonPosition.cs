@@ -108,13 +108,13 @@ public class ButtonPosition : MonoBehaviour, IPointerDownHandler, IPointerUpHand
 	public void OnDrag(PointerEventData eventData){
 		if (setting) {
 			if (!left) {
-				float num = Screen.width - Input.mousePosition.x;
+				float fromRight = Screen.width - Input.mousePosition.x;
 				// This works out to -(Screen.width - mouse x), an offset measured leftward from
 				// the right edge; with width 1920 and mouse x 1800 the x becomes -120.
-				float num2 = num - (Screen.width - Input.mousePosition.x) * 2f;
+				float x = fromRight - (Screen.width - Input.mousePosition.x) * 2f;
 				// Screen pixels are divided by the SizeContent scale factor, which must sit on the
 				// great-grandparent of this button.
-				_transform.anchoredPosition = new Vector2 (num2, Input.mousePosition.y) / transform.parent.transform.parent.transform.parent.GetComponent<SizeContent>().scaleFactor;
+				_transform.anchoredPosition = new Vector2 (x, Input.mousePosition.y) / transform.parent.transform.parent.transform.parent.GetComponent<SizeContent>().scaleFactor;
 			} else {
 				_transform.anchoredPosition = eventData.position / transform.parent.transform.parent.transform.parent.GetComponent<SizeContent>().scaleFactor;
 			}

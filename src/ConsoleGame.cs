@@ -21,8 +21,8 @@ public class ConsoleGame : MonoBehaviour {
     {
         if (_input.text != string.Empty)
         {
-            bool _true = _input.text.Contains("add");
-            if (_true)
+            bool isAdd = _input.text.Contains("add");
+            if (isAdd)
             {
                 // Arguments are read by position. Too few words throws IndexOutOfRangeException,
                 // and non-numeric values make int.Parse throw FormatException.
@@ -71,9 +71,9 @@ public class ConsoleGame : MonoBehaviour {
         // Each command starts another 2 s reset to "Ready!". Timers started earlier still fire.
         StartCoroutine(_Stat());
     }
-    void Status(string _t)
+    void Status(string message)
     {
-        status.text = "Status: " + _t;
+        status.text = "Status: " + message;
     }
 
     IEnumerator _Stat()

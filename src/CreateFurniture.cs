@@ -227,15 +227,15 @@ public class CreateFurniture : MonoBehaviour
     /// </summary>
     public int CheckWarehouseValue(string nameType)
     {
-        int v = 0;
+        int slot = 0;
         for (int i = 0; i < CreateFurniture.maxWarehouse; i++)
         {
             if (PlayerSave.GetString("TypeFurniture_" + i, false) == nameType)
             {
-                v = i;
+                slot = i;
             }
         }
-        return v;
+        return slot;
     }
 
     /// <summary>

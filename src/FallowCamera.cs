@@ -249,9 +249,9 @@ public class FallowCamera : MonoBehaviour
     /// Pan bounds for finger mode, set by StartMove.
     /// </summary>
     float maxX;
-    float maxXm;
+    float minX;
     float maxZ;
-    float maxZm;
+    float minZ;
 
     public void MoveLevel(Vector2 posDelta)
     {
@@ -262,8 +262,8 @@ public class FallowCamera : MonoBehaviour
             fingerTarget.Translate(Vector3.right * -posDelta.x * speed);
             fingerTarget.Translate(Vector3.forward * -posDelta.y * speed);
 
-            fingerTarget.position = new Vector3(Mathf.Clamp(fingerTarget.position.x, maxXm, maxX),
-            distance, Mathf.Clamp(fingerTarget.position.z, maxZm, maxZ));
+            fingerTarget.position = new Vector3(Mathf.Clamp(fingerTarget.position.x, minX, maxX),
+            distance, Mathf.Clamp(fingerTarget.position.z, minZ, maxZ));
         }
 
         // In ChangeBase a delta shorter than 3 clears openPanel, so the following UpClick selects
@@ -287,9 +287,9 @@ public class FallowCamera : MonoBehaviour
             playerPos.y = 10;
             float radGrenade = PlayerSave.GetFloat("RadiusPlayerGrenade", false) + 1;
             maxX = playerPos.x + radGrenade;
-            maxXm = playerPos.x - radGrenade;
+            minX = playerPos.x - radGrenade;
             maxZ = playerPos.z + radGrenade;
-            maxZm = playerPos.z - radGrenade;
+            minZ = playerPos.z - radGrenade;
         }
     }
     /// <summary>

@@ -72,17 +72,17 @@ public class ImprovementPlayer : MonoBehaviour
     /// Upgrades screen tab (MainMenu.FeaturesButtons): shows the tab's panel group and fills the
     /// feature bars with the tab object's table at the equipped levels.
     /// </summary>
-    public void SetPanel(int num)
+    public void SetPanel(int tab)
     {
         UIMenu ui = UIMenu.instance;
-        if (ui.panelFeaturesPlayer != null) ui.panelFeaturesPlayer.SetActive(num <= 1);
-        if (ui.guardPanel != null) ui.guardPanel.SetActive(num >= 4 && num <= 7);
-        if (ui.furniturePanel != null) ui.furniturePanel.SetActive(num >= 8);
+        if (ui.panelFeaturesPlayer != null) ui.panelFeaturesPlayer.SetActive(tab <= 1);
+        if (ui.guardPanel != null) ui.guardPanel.SetActive(tab >= 4 && tab <= 7);
+        if (ui.furniturePanel != null) ui.furniturePanel.SetActive(tab >= 8);
 
-        string objectName = PanelObject(num);
+        string objectName = PanelObject(tab);
         if (objectName == null || itemData == null || !itemData.ContainsKey(objectName))
             return;
-        GameObject parent = num <= 1 ? ui.panelFeaturesPlayer : (num <= 7 ? ui.guardPanel : ui.furniturePanel);
+        GameObject parent = tab <= 1 ? ui.panelFeaturesPlayer : (tab <= 7 ? ui.guardPanel : ui.furniturePanel);
         ShowFeatures(objectName, parent != null ? parent.transform : ui.transform);
     }
 
@@ -90,18 +90,18 @@ public class ImprovementPlayer : MonoBehaviour
     /// Player feature button (MainMenu.CharacterButtons): shows that feature's panel, hides the
     /// others, and fills the bars of the tab it belongs to.
     /// </summary>
-    public void SetFeatures(int num)
+    public void SetFeatures(int button)
     {
         GameObject[] panels = UIMenu.instance.featuresPlayerPanel;
         for (int i = 0; i < panels.Length; i++)
         {
             if (panels[i] != null)
-                panels[i].SetActive(i == num);
+                panels[i].SetActive(i == button);
         }
 
-        string objectName = FeatureObject(num);
-        if (objectName != null && itemData != null && itemData.ContainsKey(objectName) && num < panels.Length && panels[num] != null)
-            ShowFeatures(objectName, panels[num].transform);
+        string objectName = FeatureObject(button);
+        if (objectName != null && itemData != null && itemData.ContainsKey(objectName) && button < panels.Length && panels[button] != null)
+            ShowFeatures(objectName, panels[button].transform);
     }
 
     /// <summary>
@@ -130,9 +130,9 @@ public class ImprovementPlayer : MonoBehaviour
     }
 
     // The itemData table behind each upgrades tab.
-    static string PanelObject(int num)
+    static string PanelObject(int tab)
     {
-        switch (num)
+        switch (tab)
         {
             case 4: return "Enemy";
             case 5: return "Turret";
@@ -146,11 +146,11 @@ public class ImprovementPlayer : MonoBehaviour
 
     // The itemData table behind a feature button: 17-19 control console, 20 camera console,
     // 22-23 generator.
-    static string FeatureObject(int num)
+    static string FeatureObject(int button)
     {
-        if (num >= 17 && num <= 19) return "ControlConsole";
-        if (num == 20) return "Other";
-        if (num == 22 || num == 23) return "Generator";
+        if (button >= 17 && button <= 19) return "ControlConsole";
+        if (button == 20) return "Other";
+        if (button == 22 || button == 23) return "Generator";
         return null;
     }
 

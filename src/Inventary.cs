@@ -157,7 +157,7 @@ public class Inventary : MonoBehaviour
 
     public void CreateItem(string nameValue, int value)
     {
-        bool onlyTrue = true;
+        bool searching = true;
         //FlashData TimeStart
         if (!ChecFreeCell())
         {
@@ -166,10 +166,10 @@ public class Inventary : MonoBehaviour
             // if all ten are used it is dropped.
             for (int i = 0; i < 10; i++)
             {
-                if (PlayerSave.GetInt("BufferFlashData_" + i.ToString()) == 0 && onlyTrue)
+                if (PlayerSave.GetInt("BufferFlashData_" + i.ToString()) == 0 && searching)
                 {
                     PlayerSave.SetInt("BufferFlashData_" + i.ToString(), value);
-                    onlyTrue = false;
+                    searching = false;
                 }
             }
             PlayerSave.Save();
@@ -366,24 +366,24 @@ public class Inventary : MonoBehaviour
     /// </summary>
     public int CheckInFreeCell(string nameItem ,string nameCell)
     {
-        bool onlyTrue = true;
-        int numC = 0;
+        bool searching = true;
+        int room = 0;
         for (int i = 0; i < 12; i++)
-            if (PlayerSave.GetString("InventaryBase_" + i) == string.Empty && onlyTrue)
+            if (PlayerSave.GetString("InventaryBase_" + i) == string.Empty && searching)
             {
-                numC = maxInCell;
-                onlyTrue = false;
+                room = maxInCell;
+                searching = false;
             }
-        if(numC == 0)
+        if(room == 0)
             for (int i = 0; i < 12; i++)
-                if (PlayerSave.GetString("InventaryBase_" + i) == nameCell && onlyTrue)
+                if (PlayerSave.GetString("InventaryBase_" + i) == nameCell && searching)
                 {
                         // With maxInCell 5 and 3 already stored, this gives 2.
-                        numC = maxInCell - PlayerSave.GetInt("InventaryBase_" + nameItem + "_" + i);
-                        onlyTrue = false;
+                        room = maxInCell - PlayerSave.GetInt("InventaryBase_" + nameItem + "_" + i);
+                        searching = false;
                 }
 
-        return numC;
+        return room;
     }
 
     /// <summary>
@@ -392,24 +392,24 @@ public class Inventary : MonoBehaviour
     /// </summary>
     public int ChecNumberCell(string nameCell, bool oneItem = false)
     {
-        bool onlyTrue = true;
-        int numC = 0;
+        bool searching = true;
+        int cell = 0;
         for (int i = 0; i < 12; i++)
-            if (PlayerSave.GetString("InventaryBase_" + i) == string.Empty && onlyTrue)
+            if (PlayerSave.GetString("InventaryBase_" + i) == string.Empty && searching)
             {
-                numC = i;
-                onlyTrue = false;
+                cell = i;
+                searching = false;
             }
 
         //One cell Item
-        if (onlyTrue && !oneItem)
+        if (searching && !oneItem)
             for (int i = 0; i < 12; i++)
-                if (PlayerSave.GetString("InventaryBase_" + i) == nameCell && onlyTrue)
+                if (PlayerSave.GetString("InventaryBase_" + i) == nameCell && searching)
                 {
-                    numC = i;
-                    onlyTrue = false;
+                    cell = i;
+                    searching = false;
                 }
-        return numC;
+        return cell;
     }
 
     /// <summary>
@@ -417,22 +417,22 @@ public class Inventary : MonoBehaviour
     /// </summary>
     public bool ChecFreeCell()
     {
-        bool onlyTrue = true, check = false;
+        bool searching = true, found = false;
         for (int i = 0; i < 12; i++)
-            if (PlayerSave.GetString("InventaryBase_" + i) == string.Empty && onlyTrue)
+            if (PlayerSave.GetString("InventaryBase_" + i) == string.Empty && searching)
             {
-                check = true;
-                onlyTrue = false;
+                found = true;
+                searching = false;
                 break;
             }
 
-        return check;
+        return found;
     }
 
     public void Divide()
     {        
         if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Tutorial") return;
-        bool onlyTrue = true;
+        bool searching = true;
         string key = item[inventoryItem.numArray].transform.parent.transform.parent.GetComponent<InventoryArray>().nameInventary + inventoryItem.nameItem + "_" + inventoryItem.cellNum;
         // Integer halving: a stack of 5 gives 2 to the new cell and keeps 3; a stack of 1 gives 0.
         int divideNumber = PlayerSave.GetInt(key) / 2;
@@ -441,14 +441,14 @@ public class Inventary : MonoBehaviour
         // Only the first empty, unrestricted cell (onlyName empty) receives the new stack.
         for (int i = 0; i < arrayDivide.cells.Count; i++)
         {
-            if (PlayerSave.GetString(arrayDivide.nameInventary + i) == string.Empty && onlyTrue && arrayDivide.cells[i].onlyName == string.Empty)
+            if (PlayerSave.GetString(arrayDivide.nameInventary + i) == string.Empty && searching && arrayDivide.cells[i].onlyName == string.Empty)
             {
                 newObj = Instantiate(Resources.Load("UI/ItemInventary/" + inventoryItem.gameObject.name), arrayDivide.cells[i].cell) as GameObject;
                 newObj.gameObject.name = inventoryItem.gameObject.name;
                 item.Add(newObj);
                 newObj.GetComponent<InventaryItem>().Set(arrayDivide, arrayDivide == cells ? cellsBox : cells, item.IndexOf(newObj), this);        
 
-                onlyTrue = false;
+                searching = false;
             }
         }
 
@@ -457,11 +457,11 @@ public class Inventary : MonoBehaviour
 
         // newObj is null if no free cell was found, so this dereference needs a free cell to
         // exist; CheckDivide only shows the button when one does.
-        InventaryItem _item = newObj.GetComponent<InventaryItem>();
-        string key2 = newObj.transform.parent.transform.parent.GetComponent<InventoryArray>().nameInventary + _item.nameItem + "_" + _item.cellNum;
-        PlayerSave.SetString(newObj.transform.parent.transform.parent.GetComponent<InventoryArray>().nameInventary + _item.cellNum, newObj.gameObject.name);
-        PlayerSave.SetInt(key2, divideNumber);
-        _item.UpdateValue();
+        InventaryItem newItem = newObj.GetComponent<InventaryItem>();
+        string newKey = newObj.transform.parent.transform.parent.GetComponent<InventoryArray>().nameInventary + newItem.nameItem + "_" + newItem.cellNum;
+        PlayerSave.SetString(newObj.transform.parent.transform.parent.GetComponent<InventoryArray>().nameInventary + newItem.cellNum, newObj.gameObject.name);
+        PlayerSave.SetInt(newKey, divideNumber);
+        newItem.UpdateValue();
         // The button state is computed once the new cell is written, so a split into the last
         // free cell turns it off.
         CheckDivide(arrayDivide, PlayerSave.GetInt(key) > 1);
@@ -530,17 +530,17 @@ public class Inventary : MonoBehaviour
 
     public bool CheckForInventary(string _nameInventary, string _nameItem, string _item)
     {
-        bool checkGun = false;
-        bool checkFalse = true;
+        bool found = false;
+        bool searching = true;
         if (_nameInventary == "InventaryPlayer")
         {
             // The player inventory is scanned over the VIP or normal cell count from ControlGame.
             for (int i = 0; i < (PlayerSave.GetInt("VIP") == 1 ? ControlGame.cellVip : ControlGame.cell); i++)
             {
-                if (PlayerSave.GetString(_nameInventary + "_" + i) == _item && PlayerSave.GetInt(_nameInventary + "_" + _nameItem + "_" + i) > 0 && checkFalse)
+                if (PlayerSave.GetString(_nameInventary + "_" + i) == _item && PlayerSave.GetInt(_nameInventary + "_" + _nameItem + "_" + i) > 0 && searching)
                 {
-                    checkGun = true;
-                    checkFalse = false;
+                    found = true;
+                    searching = false;
                 }
             }
         }
@@ -549,14 +549,14 @@ public class Inventary : MonoBehaviour
             // Other inventories are scanned over the box's cell count.
             for (int i = 0; i < cellsBox.cells.Count; i++)
             {
-                if (PlayerSave.GetString(_nameInventary + "_" + i) == _item && PlayerSave.GetInt(_nameInventary + "_" + _nameItem + "_" + i) > 0 && checkFalse)
+                if (PlayerSave.GetString(_nameInventary + "_" + i) == _item && PlayerSave.GetInt(_nameInventary + "_" + _nameItem + "_" + i) > 0 && searching)
                 {
-                    checkGun = true;
-                    checkFalse = false;
+                    found = true;
+                    searching = false;
                 }
             }
         }
-        return checkGun;
+        return found;
     }
     //
 

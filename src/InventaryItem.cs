@@ -519,9 +519,9 @@ public class InventaryItem : MonoBehaviour, IDragHandler, IPointerUpHandler, IPo
 		}
 	}
 
-	public void Plus(int value, InventaryItem _it)
+	public void Plus(int value, InventaryItem dropped)
 	{
-		StartCoroutine (ItemPlus (value, _it));
+		StartCoroutine (ItemPlus (value, dropped));
 	}
 
 	/// <summary>
@@ -529,7 +529,7 @@ public class InventaryItem : MonoBehaviour, IDragHandler, IPointerUpHandler, IPo
 	/// change. If the sum fits in max, the dropped item is removed. Otherwise this stack is capped
 	/// at max and the excess goes back, e.g. 4 + 3 with max 5 keeps 5 and returns 2.
 	/// </summary>
-	IEnumerator ItemPlus(int value, InventaryItem _it)
+	IEnumerator ItemPlus(int value, InventaryItem dropped)
 	{
 		yield return new WaitForEndOfFrame ();
 
@@ -540,9 +540,9 @@ public class InventaryItem : MonoBehaviour, IDragHandler, IPointerUpHandler, IPo
 				PlayerSave.SetInt (inventaryArray.nameInventary + nameItem + "_" + cellNum, PlayerSave.GetInt (inventaryArray.nameInventary + nameItem + "_" + cellNum) + value, false);
 
 				inventary.SetCurrentImg (transform, this);
-				inventary.RemoveFromInventory (_it.gameObject);
+				inventary.RemoveFromInventory (dropped.gameObject);
 			} else if (PlayerSave.GetInt (inventaryArray.nameInventary + nameItem + "_" + cellNum) + value > max) {
-				_it.StartParent (PlayerSave.GetInt (inventaryArray.nameInventary + nameItem + "_" + cellNum) + value - max);
+				dropped.StartParent (PlayerSave.GetInt (inventaryArray.nameInventary + nameItem + "_" + cellNum) + value - max);
 
 				PlayerSave.SetInt (inventaryArray.nameInventary + nameItem + "_" + cellNum, max, false);
 			}
@@ -555,9 +555,9 @@ public class InventaryItem : MonoBehaviour, IDragHandler, IPointerUpHandler, IPo
 			if (itemFind.numberItem + value <= max) {
 				itemFind.numberItem += value;
 				inventary.SetCurrentImg (transform, this);
-				inventary.RemoveFromInventory (_it.gameObject);
+				inventary.RemoveFromInventory (dropped.gameObject);
 			} else if (itemFind.numberItem + value > max) {
-				_it.StartParent (itemFind.numberItem + value - max);
+				dropped.StartParent (itemFind.numberItem + value - max);
 
 				itemFind.numberItem = max;
 			}
@@ -639,8 +639,8 @@ public class InventaryItem : MonoBehaviour, IDragHandler, IPointerUpHandler, IPo
 	public Transform GetClosest (List<Transform> joing) 
 	{
 		Transform bestTarget = null;
-		float closestDistanceSqr = Mathf.Infinity;
-		float num = 0;
+		float closestDistance = Mathf.Infinity;
+		float distance = 0;
 		Vector3 currentPosition = transform.position;
 
 		for (int i = 0; i < joing.Count; i++) 
@@ -648,11 +648,11 @@ public class InventaryItem : MonoBehaviour, IDragHandler, IPointerUpHandler, IPo
 			if (joing [i].gameObject.activeSelf) {
 
 				if (joing [i] != null)
-					num = Vector3.Distance (joing [i].transform.position, currentPosition);
+					distance = Vector3.Distance (joing [i].transform.position, currentPosition);
 
-				if (num < closestDistanceSqr) {
+				if (distance < closestDistance) {
 					bestTarget = joing [i].transform;
-					closestDistanceSqr = num;
+					closestDistance = distance;
 				}
 			}
 		}
@@ -662,8 +662,8 @@ public class InventaryItem : MonoBehaviour, IDragHandler, IPointerUpHandler, IPo
 
 	public float GetDist (List<Transform> joing) 
 	{
-		float closestDistanceSqr = Mathf.Infinity;
-		float num = 0;
+		float closestDistance = Mathf.Infinity;
+		float distance = 0;
 		Vector3 currentPosition = transform.position;
 
 		for (int i = 0; i < joing.Count; i++) 
@@ -671,14 +671,14 @@ public class InventaryItem : MonoBehaviour, IDragHandler, IPointerUpHandler, IPo
 			if (joing [i].gameObject.activeSelf) {
 
 				if (joing [i] != null)
-					num = Vector3.Distance (joing [i].transform.position, currentPosition);
+					distance = Vector3.Distance (joing [i].transform.position, currentPosition);
 
-				if (num < closestDistanceSqr) {
-					closestDistanceSqr = num;
+				if (distance < closestDistance) {
+					closestDistance = distance;
 				}
 			}
 		}
 
-		return closestDistanceSqr;
+		return closestDistance;
 	}
 }

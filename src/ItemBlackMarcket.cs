@@ -230,9 +230,9 @@ public class ItemBlackMarcket : MonoBehaviour
         }
         if (value >= 60)
         {
-            int t = value / 60;
-            int m = value - t * 60;
-            s = t + LocalizationManager.GetWord("h") + " " + m + LocalizationManager.GetWord("m");
+            int h = value / 60;
+            int m = value - h * 60;
+            s = h + LocalizationManager.GetWord("h") + " " + m + LocalizationManager.GetWord("m");
         }
         // Above one day days are split out: 1500 gives 1d 1h 0m; exactly 1440 still shows as 24h
         // 0m.

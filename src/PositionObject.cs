@@ -203,7 +203,7 @@ public class PositionObject : MonoBehaviour {
 
 		// The work is deferred to a coroutine so the load panel activated above can show before
 		// the save or revert runs.
-		StartCoroutine(Sav());
+		StartCoroutine(SaveOrRevert());
 	}
 
 	public void LoadAnsewerServer (bool value = false) {
@@ -237,7 +237,7 @@ public class PositionObject : MonoBehaviour {
 		panelLoadAnswer.GetComponent<AnimationMenu>().Close();
 	}
 
-	IEnumerator Sav () {
+	IEnumerator SaveOrRevert () {
 		// Waits a moment so the load panel can appear before heavy save work starts.
 		yield return new WaitForSeconds(0.01f);
 		if (savePanel) {
@@ -317,8 +317,8 @@ public class PositionObject : MonoBehaviour {
 	public static void PanelOk (string _text, bool _load, UnityEngine.Events.UnityAction clickEvent, UnityEngine.Events.UnityAction clickEventClose, string nameButton = "Ok") {
 		instance._panelOk.SetActive(true);
 
-		GameObject _object = instance._panelOk.transform.Find("Panel").transform.Find("ImageLoad").gameObject;
-		_object.SetActive(_load);
+		GameObject loadPanel = instance._panelOk.transform.Find("Panel").transform.Find("ImageLoad").gameObject;
+		loadPanel.SetActive(_load);
 
 		GameObject panelOkMessage = instance._panelOk.transform.Find("Panel").transform.Find("PanelOk").gameObject;
 		panelOkMessage.SetActive(!_load);
@@ -775,17 +775,17 @@ public class PositionObject : MonoBehaviour {
 					}
 				}
 			} else {
-				float v = 0;
+				float angle = 0;
                 // In the editor the scroll wheel rotates one degree per scroll step. On device the
                 // two-finger twist from Calculate is used, and the camera pan is frozen while
                 // turning.
                 if (Application.isEditor) {
-					v = obj.eulerAngles.y + Input.mouseScrollDelta.y;
+					angle = obj.eulerAngles.y + Input.mouseScrollDelta.y;
 					FallowCamera.move = Input.mouseScrollDelta.y == 0 ? true : false;
 				} else {
-					v = obj.eulerAngles.y + Calculate();
+					angle = obj.eulerAngles.y + Calculate();
 				}
-				obj.rotation = Quaternion.Euler(0, v, 0);
+				obj.rotation = Quaternion.Euler(0, angle, 0);
 				changed = true;
 				if (buttonTest.activeSelf) {
 					buttonTest.SetActive(false);

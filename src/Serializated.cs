@@ -40,14 +40,14 @@ internal sealed class Texture2DSurrogate : ISerializationSurrogate
     public void GetObjectData(System.Object obj,
                               SerializationInfo info, StreamingContext context)
     {
-        Texture2D v3 = (Texture2D)obj;
+        Texture2D texture = (Texture2D)obj;
     }
 
     public System.Object SetObjectData(System.Object obj,
                                        SerializationInfo info, StreamingContext context,
                                        ISurrogateSelector selector)
     {
-        Texture2D v3 = (Texture2D)obj;
+        Texture2D texture = (Texture2D)obj;
         return obj;
     }
 }
@@ -56,14 +56,14 @@ internal sealed class TransformSurrogate : ISerializationSurrogate
     public void GetObjectData(System.Object obj,
                               SerializationInfo info, StreamingContext context)
     {
-        Transform v3 = (Transform)obj;
+        Transform transform = (Transform)obj;
     }
 
     public System.Object SetObjectData(System.Object obj,
                                        SerializationInfo info, StreamingContext context,
                                        ISurrogateSelector selector)
     {
-        Transform v3 = (Transform)obj;
+        Transform transform = (Transform)obj;
         return obj;
     }
 }

@@ -37,7 +37,7 @@ public class TranscriptInfo : MonoBehaviour {
 
     [SerializeField] private int[] drawingPrice;
     [SerializeField] private float[] drawningChance;
-    int inf;
+    int infoLeft;
 
     bool yesCard;
 
@@ -120,13 +120,13 @@ public class TranscriptInfo : MonoBehaviour {
         // 20; the int casts below drop any fraction, and the step is at least one unit.
         walkNextInfo = System.Math.Max(1d, EncriptValue.GetDouble("InfoEncripted") / 5d);
 
-        bool _default = PlayerSave.GetInt("BufferInfo") != 0;
+        bool inProgress = PlayerSave.GetInt("BufferInfo") != 0;
 
-        startPanel.SetActive(!_default);
+        startPanel.SetActive(!inProgress);
         InfoToTime();
 
-        finishPanel.SetActive(_default);
-        if (_default == true) {
+        finishPanel.SetActive(inProgress);
+        if (inProgress == true) {
             loadImg.SetActive(false);
 
             FinishPanel();
@@ -247,44 +247,44 @@ public class TranscriptInfo : MonoBehaviour {
     }
 
     public void SetStatInfo(int value) {
-        string _qText = string.Empty;
+        string bucket = string.Empty;
 
         // Analytics bucket only; values of exactly 1000, 5000, 10000 or 20000 match no branch and
         // leave the label empty.
         if (value < 1000) {
-            _qText = "1000";
+            bucket = "1000";
         }
         if (value < 5000 && value > 1000) {
-            _qText = "5000";
+            bucket = "5000";
         }
         if (value < 10000 && value > 5000) {
-            _qText = "10000";
+            bucket = "10000";
         }
         if (value < 20000 && value > 10000) {
-            _qText = "20000";
+            bucket = "20000";
         }
         if (value > 20000) {
-            _qText = "20000+";
+            bucket = "20000+";
         }
 
-        inf = value;
+        infoLeft = value;
         Quest.Set(TypeQuest.Type.TranscriptInfo, value);
 
-        Analytics.CustomEvent("Finish transcript info " + _qText, new Dictionary<string, object> {
+        Analytics.CustomEvent("Finish transcript info " + bucket, new Dictionary<string, object> {
         });
     }
 
 
     /// <summary>
-    /// Each draw subtracts a randomly chosen price from inf and recurses while the remainder stays
-    /// positive, so the card that drives inf to zero or below is not granted. The very first
+    /// Each draw subtracts a randomly chosen price from infoLeft and recurses while the remainder stays
+    /// positive, so the card that drives infoLeft to zero or below is not granted. The very first
     /// transcript ignores the balance and grants two type-0 cards.
     /// </summary>
     void Issunace() {
         int i = (int)Choose(drawningChance);
-        inf -= drawingPrice[i];
+        infoLeft -= drawingPrice[i];
         if (PlayerSave.GetInt("FirstTranscript") == 1) {
-            if (inf > 0) {
+            if (infoLeft > 0) {
                 yesCard = true;
                 DrawningCard.instance.Type(i, true);
                 Issunace();

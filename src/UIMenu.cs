@@ -199,10 +199,10 @@ public class UIMenu : MonoBehaviour
 	{
 		// The profile write is delayed by 0.01 seconds, so it reads the Crypto value after any
 		// change made earlier in the same frame.
-		StartCoroutine(Cr());
+		StartCoroutine(SendCrypto());
 	}
 
-	IEnumerator Cr()
+	IEnumerator SendCrypto()
 	{
 		yield return new WaitForSeconds(0.01f);
 
@@ -219,7 +219,7 @@ public class UIMenu : MonoBehaviour
 		NetworkAsync.Profile.ProfilePlayer.Set("Gold", EncriptValue.GetInt("Gold").ToString(), string.Empty);
 	}
 
-	IEnumerator Gl()
+	IEnumerator SendGold()
 	{
 		yield return new WaitForSeconds(0.01f);
 
