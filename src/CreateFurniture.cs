@@ -151,14 +151,14 @@ public class CreateFurniture : MonoBehaviour
     {
         // Button preview prefabs are cached per type name, so each type is loaded from Resources
         // only once.
-        GameObject but = (GameObject)Instantiate(_prefab, parent);
+        GameObject but = Instantiate(_prefab, parent);
 
         if (!imgButtons.ContainsKey(PlayerSave.GetString("TypeFurniture_" + i, false)))
         {
             imgButtons.Add(PlayerSave.GetString("TypeFurniture_" + i, false), (GameObject)Resources.Load("UI/CreateFurniture/" + PlayerSave.GetString("TypeFurniture_" + i, false)));
         }
 
-        GameObject photo = (GameObject)Instantiate(imgButtons[PlayerSave.GetString("TypeFurniture_" + i, false)], but.transform);
+        GameObject photo = Instantiate(imgButtons[PlayerSave.GetString("TypeFurniture_" + i, false)], but.transform);
         
         buttonObj[i] = but.GetComponent<ButCreateFurniture>();
         // The object name is set to the type string; CheckWarehouseButton counts buttons by this

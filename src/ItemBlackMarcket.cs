@@ -325,14 +325,14 @@ public class ItemBlackMarcket : MonoBehaviour
         AudioManager.Play("Button");
         // The display name is read from a child named "TextLabel"; renaming that child breaks
         // buying.
-        BlackMarcket.instance.OpenBuy(type, priceCrypto, priceShipping, ((Text)transform.Find("TextLabel").GetComponent<Text>()).text, time, imgLoad,this);
+        BlackMarcket.instance.OpenBuy(type, priceCrypto, priceShipping, transform.Find("TextLabel").GetComponent<Text>().text, time, imgLoad,this);
     }
     public void ShipingBuy()
     {
         // For these types the buy dialog is opened here because their buy button is never shown.
         if (type == BlackMarcket.TypeShop.ShieldBase || type == BlackMarcket.TypeShop.FlashData)
         {
-            BlackMarcket.instance.OpenBuy(type, priceCrypto, priceShipping, ((Text)transform.Find("TextLabel").GetComponent<Text>()).text, time, imgLoad, this);
+            BlackMarcket.instance.OpenBuy(type, priceCrypto, priceShipping, transform.Find("TextLabel").GetComponent<Text>().text, time, imgLoad, this);
         }
         AudioManager.Play("Button");
         BlackMarcket.instance.ShipingBuy(this);

@@ -99,7 +99,7 @@ public class LockedInfo : MonoBehaviour
         {
             for (int i = 0; i < PlayerSave.GetInt("LenghtLockedFlash"); i++)
             {
-                GameObject o = Instantiate(prefab, _parent) as GameObject;
+                GameObject o = Instantiate(prefab, _parent);
                 o.transform.Find("Text").GetComponent<Text>().text = PlayerSave.GetString("LockedFlashName" + i);
                 o.transform.Find("Full").GetComponent<Image>().fillAmount = PlayerSave.GetFloat("LockedFlashFull" + i);
                 objs.Add(o);

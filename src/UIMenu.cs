@@ -393,7 +393,7 @@ public class UIMenu : MonoBehaviour
 		// Only one description card exists at a time; the previous one is destroyed before a new
 		// one is made.
 		if (cardDescription != null) Destroy(cardDescription);
-		cardDescription = Instantiate(prefab as GameObject, parentCard);
+		cardDescription = Instantiate(prefab, parentCard);
 		cardDescription.GetComponent<ButtonCard>().Set(typeCard, lvlCard, -1, -1);
 	}
 
