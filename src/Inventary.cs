@@ -106,7 +106,7 @@ public class Inventary : MonoBehaviour
         SetGunDrone(CheckForInventary("InventaryPlayer","Drone","Item10"));
         
         //drone add
-        if( PlayerSave.GetInt("DroneInGame") == 1 && (int)ControlGame._typeGame == 0 )
+        if( PlayerSave.GetInt("DroneInGame") == 1 && ControlGame._typeGame == ControlGame.TypeGame.Menu )
         if( !CheckForInventary("InventaryPlayer","Drone","Item10") && !CheckForInventary("InventaryBase","Drone","Item10") )
         {
             if(cellsBox.nameInventary == "InventaryBase_")
