@@ -636,22 +636,22 @@ public class InventaryItem : MonoBehaviour, IDragHandler, IPointerUpHandler, IPo
 	/// <summary>
 	/// Nearest active transform by distance, or null if none is active.
 	/// </summary>
-	public Transform GetClosest (List<Transform> joing) 
+	public Transform GetClosest (List<Transform> targets) 
 	{
 		Transform bestTarget = null;
 		float closestDistance = Mathf.Infinity;
 		float distance = 0;
 		Vector3 currentPosition = transform.position;
 
-		for (int i = 0; i < joing.Count; i++) 
+		for (int i = 0; i < targets.Count; i++) 
 		{
-			if (joing [i].gameObject.activeSelf) {
+			if (targets [i].gameObject.activeSelf) {
 
-				if (joing [i] != null)
-					distance = Vector3.Distance (joing [i].transform.position, currentPosition);
+				if (targets [i] != null)
+					distance = Vector3.Distance (targets [i].transform.position, currentPosition);
 
 				if (distance < closestDistance) {
-					bestTarget = joing [i].transform;
+					bestTarget = targets [i].transform;
 					closestDistance = distance;
 				}
 			}
@@ -660,18 +660,18 @@ public class InventaryItem : MonoBehaviour, IDragHandler, IPointerUpHandler, IPo
 		return bestTarget;
 	}
 
-	public float GetDist (List<Transform> joing) 
+	public float GetDist (List<Transform> targets) 
 	{
 		float closestDistance = Mathf.Infinity;
 		float distance = 0;
 		Vector3 currentPosition = transform.position;
 
-		for (int i = 0; i < joing.Count; i++) 
+		for (int i = 0; i < targets.Count; i++) 
 		{
-			if (joing [i].gameObject.activeSelf) {
+			if (targets [i].gameObject.activeSelf) {
 
-				if (joing [i] != null)
-					distance = Vector3.Distance (joing [i].transform.position, currentPosition);
+				if (targets [i] != null)
+					distance = Vector3.Distance (targets [i].transform.position, currentPosition);
 
 				if (distance < closestDistance) {
 					closestDistance = distance;
