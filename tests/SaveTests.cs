@@ -129,7 +129,7 @@ public class SaveTests
         Assert.Equal(2, game.barrel.Count);
 
         SaveLoadMenu.SaveBase();
-        // An edit that is then thrown away (PositionObject.Sav reloads the saved base).
+        // An edit that is then thrown away (PositionObject.SaveOrRevert reloads the saved base).
         first.transform.position = new Vector3(50, 0, 50);
         SaveLoad.LoadBase(ProfileBase.cloudData);
         Host.Step();
