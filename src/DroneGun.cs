@@ -315,11 +315,11 @@ public class DroneGun : MonoBehaviour
                     {
                         sound.enabled = true;
                         prefabBullet.SetActive(true);
-                        Collider[] joing = Physics.OverlapSphere(spawnBullet[0].position, length, targetMask);
+                        Collider[] targets = Physics.OverlapSphere(spawnBullet[0].position, length, targetMask);
 
                         // With no target in range the method returns early. Heat does not build,
                         // and the bolt keeps whatever enabled state it had in the previous frame.
-                        if (joing.Length == 0)
+                        if (targets.Length == 0)
                         {
                             return;
                         }
@@ -327,8 +327,8 @@ public class DroneGun : MonoBehaviour
                         Vector3 dirLigth = transform.forward;//направление вперёд
                         // Direction and angle are measured from transform, but the distance is
                         // measured from spawnBullet[0].
-                        Vector3 dirToTarget = (GetClosest(joing).position - transform.position);//направление к цели относительно пушки
-                        float pointLigth = Vector3.Distance(spawnBullet[0].position, GetClosest(joing).position);//получем дистанцию до цели
+                        Vector3 dirToTarget = (GetClosest(targets).position - transform.position);//направление к цели относительно пушки
+                        float pointLigth = Vector3.Distance(spawnBullet[0].position, GetClosest(targets).position);//получем дистанцию до цели
 
                         // angle is the full cone width, so the check uses half of it on each side
                         // of forward.
@@ -339,21 +339,21 @@ public class DroneGun : MonoBehaviour
                                 // These objects are matched by GameObject name, and each supplies
                                 // its own anchor point for the bolt end. Renaming them in the
                                 // scene moves the bolt end back to the transform position.
-                                if (GetClosest(joing).name == "Camera")
+                                if (GetClosest(targets).name == "Camera")
                                 {
-                                    bolt.EndPosition = GetClosest(joing).GetComponent<CameraEnemy>().lightAnchored.position;
+                                    bolt.EndPosition = GetClosest(targets).GetComponent<CameraEnemy>().lightAnchored.position;
                                 }
-                                else if (GetClosest(joing).name == "Laser")
+                                else if (GetClosest(targets).name == "Laser")
                                 {
-                                    bolt.EndPosition = GetClosest(joing).GetComponent<Laser>().electroSpawn.position;
+                                    bolt.EndPosition = GetClosest(targets).GetComponent<Laser>().electroSpawn.position;
                                 }
-                                else if (GetClosest(joing).name == "Velcro")
+                                else if (GetClosest(targets).name == "Velcro")
                                 {
-                                    bolt.EndPosition = GetClosest(joing).GetComponent<Velcro>().transform.position;
+                                    bolt.EndPosition = GetClosest(targets).GetComponent<Velcro>().transform.position;
                                 }
                                 else
                                 {
-                                    bolt.EndPosition = GetClosest(joing).position;
+                                    bolt.EndPosition = GetClosest(targets).position;
                                 }
 
                                 Debug.DrawLine(spawnBullet[0].position, bolt.EndPosition, Color.blue);
@@ -363,7 +363,7 @@ public class DroneGun : MonoBehaviour
 
                                 // Re-applied every frame while the target is held. The duration
                                 // passed each time is the full timerEffectElectro.
-                                HitElectro(GetClosest(joing).gameObject, GetClosest(joing).position);//проверяем набор игровых объектов и наносим им повреждения
+                                HitElectro(GetClosest(targets).gameObject, GetClosest(targets).position);//проверяем набор игровых объектов и наносим им повреждения
                             }
                             else//если не видит цель
                             {
@@ -486,25 +486,25 @@ public class DroneGun : MonoBehaviour
     /// Returns the collider nearest to the gun's transform by plain distance, not squared distance.
     /// It returns null only when the array is empty.
     /// </summary>
-    private Transform GetClosest(Collider[] joing)//получаем ближайшего противника
+    private Transform GetClosest(Collider[] targets)//получаем ближайшего противника
     {
         Transform bestTarget = null;
-        float closestDistanceSqr = Mathf.Infinity;
-        float direction = 0;
+        float closestDistance = Mathf.Infinity;
+        float distance = 0;
         Vector3 posTarget = transform.position;
-        for (int i = 0; i < joing.Length; i++)
+        for (int i = 0; i < targets.Length; i++)
         {
             // A null entry keeps the previous distance, so it can still be selected and then throw
             // when its transform is read.
-            if (joing[i] != null)
+            if (targets[i] != null)
             {
-                direction = Vector3.Distance(joing[i].transform.position, posTarget);
+                distance = Vector3.Distance(targets[i].transform.position, posTarget);
             }
 
-            if (direction < closestDistanceSqr)
+            if (distance < closestDistance)
             {
-                bestTarget = joing[i].transform;
-                closestDistanceSqr = direction;
+                bestTarget = targets[i].transform;
+                closestDistance = distance;
             }
         }
         return bestTarget;

@@ -963,28 +963,27 @@ public class EnemyAI : MonoBehaviour
     }
 
     /// <summary>
-    /// Nearest non-null active transform, null if none; distances are plain, not squared, despite
-    /// the variable name.
+    /// Nearest non-null active transform, null if none; distances are plain, not squared.
     /// </summary>
-    public Transform GetClosest(Transform[] joing)
+    public Transform GetClosest(Transform[] targets)
     {
         Transform bestTarget = null;
-        float closestDistanceSqr = Mathf.Infinity;
+        float closestDistance = Mathf.Infinity;
         float dis = 0;
         Vector3 currentPosition = transform.position;
-        for (int i = 0; i < joing.Length; i++)
+        for (int i = 0; i < targets.Length; i++)
         {
-            if (joing[i] != null && joing[i].gameObject.activeSelf)
+            if (targets[i] != null && targets[i].gameObject.activeSelf)
             {
-                if (joing[i] != null)
+                if (targets[i] != null)
                 {
-                    dis = Vector3.Distance(joing[i].transform.position, currentPosition);
+                    dis = Vector3.Distance(targets[i].transform.position, currentPosition);
                 }
                 
-                if (dis < closestDistanceSqr)
+                if (dis < closestDistance)
                 {
-                    bestTarget = joing[i].transform;
-                    closestDistanceSqr = dis;
+                    bestTarget = targets[i].transform;
+                    closestDistance = dis;
                 }
             }
         }
@@ -996,25 +995,25 @@ public class EnemyAI : MonoBehaviour
     /// Farthest non-null active transform; with one active entry it equals GetClosest, and null if
     /// none.
     /// </summary>
-    public Transform GetFurther(Transform[] joing)
+    public Transform GetFurther(Transform[] targets)
     {
         Transform bestTarget = null;
-        float closestDistanceSqr = 0;
+        float furthestDistance = 0;
         float dis = 0;
         Vector3 currentPosition = transform.position;
-        for (int i = 0; i < joing.Length; i++)
+        for (int i = 0; i < targets.Length; i++)
         {
-            if(joing[i] != null && joing[i].gameObject.activeSelf)
+            if(targets[i] != null && targets[i].gameObject.activeSelf)
             {
-                if (joing[i] != null)
+                if (targets[i] != null)
                 {
-                    dis = Vector3.Distance(joing[i].transform.position, currentPosition);
+                    dis = Vector3.Distance(targets[i].transform.position, currentPosition);
                 }
 
-                if (dis > closestDistanceSqr)
+                if (dis > furthestDistance)
                 {
-                    bestTarget = joing[i].transform;
-                    closestDistanceSqr = dis;
+                    bestTarget = targets[i].transform;
+                    furthestDistance = dis;
                 }
             }
         }

@@ -408,23 +408,23 @@ public class Turret : MonoBehaviour {
     /// Inactive targets are skipped; returns null when none is active, so callers need at least one
     /// active target.
     /// </summary>
-    public Transform GetClosest(Transform[] joing)
+    public Transform GetClosest(Transform[] targets)
     {
         Transform trans = null;
         float minDist = Mathf.Infinity;
         float dist = 0;
         Vector3 currentPos = transform.position;
-        for (int i = 0; i < joing.Length; i++)
+        for (int i = 0; i < targets.Length; i++)
         {
-            if (joing[i].gameObject.activeSelf)
+            if (targets[i].gameObject.activeSelf)
             {
-                if (joing[i] != null)
+                if (targets[i] != null)
                 {
-                    dist = Vector3.Distance(joing[i].transform.position, currentPos);
+                    dist = Vector3.Distance(targets[i].transform.position, currentPos);
                 }
                 if (dist < minDist)
                 {
-                    trans = joing[i].transform;
+                    trans = targets[i].transform;
                     minDist = dist;
                 }
 
@@ -433,23 +433,23 @@ public class Turret : MonoBehaviour {
         return trans;
     }
 
-    public Transform GetFurther(Transform[] joing)
+    public Transform GetFurther(Transform[] targets)
     {
         Transform trans = null;
         float maxDist = 0.0f;
         float dist = 0;
         Vector3 currentPos = transform.position;
-        for (int i = 0; i < joing.Length; i++)
+        for (int i = 0; i < targets.Length; i++)
         {
-            if (joing[i].gameObject.activeSelf)
+            if (targets[i].gameObject.activeSelf)
             {
-                if (joing[i] != null)
+                if (targets[i] != null)
                 {
-                    dist = Vector3.Distance(joing[i].transform.position, currentPos);
+                    dist = Vector3.Distance(targets[i].transform.position, currentPos);
                 }
                 if (dist > maxDist)
                 {
-                    trans = joing[i].transform;
+                    trans = targets[i].transform;
                     maxDist = dist;
                 }
             }

@@ -187,19 +187,19 @@ public class Velcro : MonoBehaviour
     /// <summary>
     /// Skips null and inactive entries; ties keep the earlier one.
     /// </summary>
-    public Transform GetClosest(Transform[] joing)
+    public Transform GetClosest(Transform[] targets)
     {
         Transform tMin = null;
         float minDist = Mathf.Infinity;
         float dist = 0;
         Vector3 currentPos = transform.position;
 
-        for(int i = 0; i < joing.Length; i++) {
-            if(joing[i] != null && joing[i].gameObject.activeSelf) {
-                dist = Vector3.Distance(joing[i].transform.position, currentPos);
+        for(int i = 0; i < targets.Length; i++) {
+            if(targets[i] != null && targets[i].gameObject.activeSelf) {
+                dist = Vector3.Distance(targets[i].transform.position, currentPos);
 
                 if(dist < minDist) {
-                    tMin = joing[i].transform;
+                    tMin = targets[i].transform;
                     minDist = dist;
                 }
             }
