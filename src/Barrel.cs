@@ -10,7 +10,7 @@ public class Barrel : MonoBehaviour
         Explosion // взрывная
     }
 
-    bool soundP3; // может ли издавать звуки
+    bool canSound; // может ли издавать звуки
 
     [SerializeField]
     private AudioSource sound; // Исходник звука
@@ -26,7 +26,7 @@ public class Barrel : MonoBehaviour
     {
         ControlGame.instance.SetBarrel(this); // добавляем бочку в лист
         yield return new WaitForSeconds(2);
-        soundP3 = true;
+        canSound = true;
     }
 
     void Update()
@@ -41,7 +41,7 @@ public class Barrel : MonoBehaviour
     // метод можно ли издавать звук. Неиграющий первые 2 секунды
     void OnCollisionEnter(Collision collision)
     {
-        if (!soundP3)
+        if (!canSound)
         {
             return;
         }

@@ -82,10 +82,10 @@ public class DroneController : MonoBehaviour {
 		LevelUI.instance.shield.gameObject.SetActive(!shieldDestroy);
 		int lvl = PlayerSave.GetInt("InventaryPlayer_DroneGun_4", false);
 		if(lvl > 0 && PlayerSave.GetString("InventaryPlayer_4", false) != string.Empty) {
-			string num = PlayerSave.GetString("InventaryPlayer_4", false);
+			string item = PlayerSave.GetString("InventaryPlayer_4", false);
 			// Takes only the last character of the saved item id as the drone number, so numbers
 			// above 9 cannot be read; a non-digit throws.
-			int nDrone = int.Parse(num.Remove(0, num.Length-1));
+			int nDrone = int.Parse(item.Remove(0, item.Length-1));
 			// Prefab indices are zero-based, hence the minus one on both number and level.
 			GameObject gun = Instantiate(Resources.Load("GunDrone/Gun_" + (nDrone - 1) + "_" + (lvl - 1)), transform.Find("BodyObj").transform) as GameObject;
 		}
@@ -174,16 +174,16 @@ public class DroneController : MonoBehaviour {
 			}
 		} else {
 			// Agent speed clamped to 0..1 so pitch and sound radius match manual stick input.
-			float vec = agent.desiredVelocity.magnitude;
-			if(vec > 1) { vec = 1; }
+			float agentSpeed = agent.desiredVelocity.magnitude;
+			if(agentSpeed > 1) { agentSpeed = 1; }
 
-			if(vec > 0) {
+			if(agentSpeed > 0) {
 				moveEffect.Play();
 			} else {
 				moveEffect.Stop();
 			}
 
-			speedPos = vec;
+			speedPos = agentSpeed;
 			if(!automaticFire) {
                 if(shield.activeSelf) {
                     if(shieldUpdate) {
@@ -332,10 +332,10 @@ public class DroneController : MonoBehaviour {
 		
 	}
 
-	private void Collider(bool _off) {
-		characterController.enabled = _off;
-		GetComponentInChildren<MeshCollider>().enabled = _off;
-		GetComponent<BoxCollider>().enabled = _off;
+	private void Collider(bool _on) {
+		characterController.enabled = _on;
+		GetComponentInChildren<MeshCollider>().enabled = _on;
+		GetComponent<BoxCollider>().enabled = _on;
 	}
 
 	public void LifeShield(float power) {

@@ -328,13 +328,13 @@ public class DroneGun : MonoBehaviour
                         // Direction and angle are measured from transform, but the distance is
                         // measured from spawnBullet[0].
                         Vector3 dirToTarget = (GetClosest(targets).position - transform.position);//направление к цели относительно пушки
-                        float pointLigth = Vector3.Distance(spawnBullet[0].position, GetClosest(targets).position);//получем дистанцию до цели
+                        float distanceToTarget = Vector3.Distance(spawnBullet[0].position, GetClosest(targets).position);//получем дистанцию до цели
 
                         // angle is the full cone width, so the check uses half of it on each side
                         // of forward.
                         if (Vector3.Angle(dirLigth, dirToTarget) < angle / 2)//проверяем угол
                         {
-                            if (!Physics.Raycast(transform.position, dirToTarget, pointLigth, obstacleMask))//проверяем рейкастом наличие препятствия
+                            if (!Physics.Raycast(transform.position, dirToTarget, distanceToTarget, obstacleMask))//проверяем рейкастом наличие препятствия
                             {
                                 // These objects are matched by GameObject name, and each supplies
                                 // its own anchor point for the bolt end. Renaming them in the

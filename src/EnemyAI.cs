@@ -117,12 +117,12 @@ public class EnemyAI : MonoBehaviour
 
         // Distance to the current destination; the 1, 1.1 and 1.5 thresholds below all test
         // arrival against this same value.
-        float dist3 = Vector3.Distance(transform.position, targetPosition);
+        float destinationDistance = Vector3.Distance(transform.position, targetPosition);
 
         if (!alarm)
         {
             //Новая точка в патруле
-            if (dist3 < 1 && controller.typePatrol == 1 && !soundFind)
+            if (destinationDistance < 1 && controller.typePatrol == 1 && !soundFind)
             {
                 RandomPosition("Point random in patrol");
             }
@@ -358,13 +358,13 @@ public class EnemyAI : MonoBehaviour
         }
         
         //Выберает случайную точку если в сигнал тревоги
-        if (alarm && dist3 < 1.1f && randomPos != targetPosition && !fireEverySecond && !rotationFind)
+        if (alarm && destinationDistance < 1.1f && randomPos != targetPosition && !fireEverySecond && !rotationFind)
         {
             randomPos = targetPosition;
             RandomPosition("Random find by alarm");
         }
 
-        CheckAfterFind(dist3);
+        CheckAfterFind(destinationDistance);
 
         //Сбрасываем путь
         if (stopPath)

@@ -214,7 +214,7 @@ public class EnemyAnimator : MonoBehaviour
     {
         // Blocks further smashes for one second; SmashG reports this flag.
         smashGun = false;
-        StartCoroutine(SM());
+        StartCoroutine(SmashCooldown());
         _animator.SetTrigger("Smash");
 
         Vector3 direction = PlayerController.instance.transform.position - transform.position;
@@ -234,7 +234,7 @@ public class EnemyAnimator : MonoBehaviour
         }
     }
 
-    IEnumerator SM()
+    IEnumerator SmashCooldown()
     {
         yield return new WaitForSeconds(1);
         smashGun = true;

@@ -58,10 +58,10 @@ public class EnemyBullet : MonoBehaviour
 
         startPos = _parent.position;
         // Lifetime limit. A bullet that hits nothing returns to the pool inactive after 3 s.
-        StartCoroutine(TrailTrue());
+        StartCoroutine(DisableAfterLifetime());
     }
 
-    private IEnumerator TrailTrue()
+    private IEnumerator DisableAfterLifetime()
     {
         yield return new WaitForSeconds(3.0f);
         gameObject.SetActive(false);

@@ -36,7 +36,7 @@ public class EnemyController : MonoBehaviour
     public List<Vector3> path = new List<Vector3>();
     int lastcurrentPath = -1;
     [System.NonSerialized]
-    private int currentPath1;
+    private int currentPath;
 
     [Header("View")]
     public Transform head;
@@ -133,12 +133,12 @@ public class EnemyController : MonoBehaviour
         // startLife is the reference for the health bar fraction, so it must follow _Start.
         startLife = life;
 
-        Vector3 heights = head.position + head.TransformDirection(headLine);
+        Vector3 eyePosition = head.position + head.TransformDirection(headLine);
         Vector3 leftRayDirection = DirFromAngle(-viewAngle / 2, false);
         Vector3 rightRayDirection = DirFromAngle(viewAngle / 2, false);
 
         // Draws the view cone from the head offset by headLine, half of viewAngle on each side.
-        viewAngleDraw.Set(heights, heights + leftRayDirection * lenghtView, heights + headLine + rightRayDirection * lenghtView, lenghtView);
+        viewAngleDraw.Set(eyePosition, eyePosition + leftRayDirection * lenghtView, eyePosition + headLine + rightRayDirection * lenghtView, lenghtView);
     }
 
     public void _Start()
@@ -161,8 +161,8 @@ public class EnemyController : MonoBehaviour
         {
             if (path.Count != 0)
             {
-                // currentPath1 is only ever kept within 0..path.Count-1 by ChangePath and Change.
-                enemyAI.SetDestination(path[currentPath1]);
+                // currentPath is only ever kept within 0..path.Count-1 by ChangePath and Change.
+                enemyAI.SetDestination(path[currentPath]);
             }
         }
     }
@@ -187,7 +187,7 @@ public class EnemyController : MonoBehaviour
         {
             if (path.Count != 0)
             {
-                enemyAI.SetDestination(path[currentPath1]);
+                enemyAI.SetDestination(path[currentPath]);
             }
         }
 
@@ -220,7 +220,7 @@ public class EnemyController : MonoBehaviour
                 if(path.Count != 0)
                 {
                     enemyAI.SetDestination(path[0]);
-                    currentPath1 = 0;
+                    currentPath = 0;
                 }
             }
         }
@@ -337,25 +337,25 @@ public class EnemyController : MonoBehaviour
     {
         if(path.Count != 0)
         {
-            if (Vector3.Distance(transform.position, path[currentPath1]) < 1)
+            if (Vector3.Distance(transform.position, path[currentPath]) < 1)
             {
                 // lastcurrentPath stops advancing more than once while still within 1 unit of the
                 // same point; moving away resets it to -1.
-                if (lastcurrentPath != currentPath1)
+                if (lastcurrentPath != currentPath)
                 {
-                    currentPath1++;
+                    currentPath++;
 
-                    if (currentPath1 < path.Count)
+                    if (currentPath < path.Count)
                     {
-                        enemyAI.SetDestination(path[currentPath1]);
+                        enemyAI.SetDestination(path[currentPath]);
                     }
                     else
                     {
                         // After the last point the route wraps to the first.
-                        currentPath1 = 0;
-                        enemyAI.SetDestination(path[currentPath1]);
+                        currentPath = 0;
+                        enemyAI.SetDestination(path[currentPath]);
                     }
-                    lastcurrentPath = currentPath1;
+                    lastcurrentPath = currentPath;
                 }
             }
             else

@@ -67,10 +67,10 @@ public class FieldOfView : MonoBehaviour {
     {
         DrawFieldOfView();
         _meshCol.convex = true;
-        StartCoroutine(Con());
+        StartCoroutine(EndConvex());
     }
 
-    IEnumerator Con()
+    IEnumerator EndConvex()
     {
         yield return new WaitForEndOfFrame () ;
 
@@ -191,15 +191,15 @@ public class FieldOfView : MonoBehaviour {
         for (int i = 0; i < targetInViewRadius.Length; i++)
         {
             RaycastHit hit;
-            Vector3 dist = targetInViewRadius[i].transform.position - transform.position;
+            Vector3 direction = targetInViewRadius[i].transform.position - transform.position;
 
             float distToTarget = Vector3.Distance(transform.position, targetInViewRadius[i].transform.position);
 
             // A target counts only if a buttonMask collider lies on the ray within the distance to
             // it and no obstacleMask collider blocks that same ray.
-            if (Physics.Raycast(transform.position, dist, out hit, distToTarget, buttonMask))
+            if (Physics.Raycast(transform.position, direction, out hit, distToTarget, buttonMask))
             {
-                if (!Physics.Raycast(transform.position, dist, distToTarget, obstacleMask))
+                if (!Physics.Raycast(transform.position, direction, distToTarget, obstacleMask))
                 {
                     if (targetInViewRadius[i].gameObject.GetComponent<ObjectImgPosition>() != null &&
                         targetInViewRadius[i].gameObject.GetComponent<ObjectImgPosition>().gun)

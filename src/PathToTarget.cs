@@ -50,7 +50,7 @@ public class PathToTarget : MonoBehaviour
     /// </summary>
     public bool CalculateNewPath(Vector3 pos, NavMeshPath _path)
     {
-        bool _full = false, _rerver = false;
+        bool _full = false, _nearMesh = false;
 
         agent.CalculatePath(pos, _path);
         if (_path.status != NavMeshPathStatus.PathComplete)
@@ -65,16 +65,16 @@ public class PathToTarget : MonoBehaviour
         // not count.
         if (NavMesh.SamplePosition(pos, out NavMeshHit hit, 0.25f, NavMesh.AllAreas))
         {
-            _rerver = true;
+            _nearMesh = true;
         }
         else
         {
-            _rerver = false;
+            _nearMesh = false;
         }
 
         posPoint = hit.position;
 
-        if (!_full || !_rerver)
+        if (!_full || !_nearMesh)
             return false;
         return true;
     }

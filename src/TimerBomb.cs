@@ -108,9 +108,9 @@ public class TimerBomb : MonoBehaviour {
         changeColor = true;
     }
 
-    private void ColorRadius (bool _c) {
+    private void ColorRadius (bool _toBlack) {
 
-        if (_c) {
+        if (_toBlack) {
             effect.material.color = Color.Lerp (effect.material.color, black, Time.deltaTime * speedChangeColor);
             if (effect.material.color == black) {
                 effect.gameObject.SetActive (false);

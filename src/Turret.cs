@@ -125,10 +125,10 @@ public class Turret : MonoBehaviour {
 
         // Cone edges are at plus and minus half of viewAngle, e.g. 35 gives 17.5 degrees each
         // side.
-        Vector3 right = DirFromAngle (-viewAngle / 2, false);
-        Vector3 left = DirFromAngle (viewAngle / 2, false);
+        Vector3 left = DirFromAngle (-viewAngle / 2, false);
+        Vector3 right = DirFromAngle (viewAngle / 2, false);
 
-        drawLine.Set (baseObjX.position, baseObjX.position + right * lenghtView, baseObjX.position + left * lenghtView, lenghtView);
+        drawLine.Set (baseObjX.position, baseObjX.position + left * lenghtView, baseObjX.position + right * lenghtView, lenghtView);
     }
     
     public void _Update () {

@@ -22,11 +22,11 @@ public class UiDrone : MonoBehaviour {
 			string valGunType = PlayerSave.GetString("InventaryPlayer_4", false);
 			// Only the last character of the stored string is read as the gun type, so types must
 			// be one digit from 1 to 9.
-			int number1 = int.Parse(valGunType.Remove(0, valGunType.Length - 1));
+			int gunType = int.Parse(valGunType.Remove(0, valGunType.Length - 1));
 			// Resource indices are zero-based, so type 2 at level 3 loads "GunDrone/Gun_1_2".
-			GameObject gun1 = Instantiate(Resources.Load("GunDrone/Gun_" + (number1 - 1) + "_" + (gunVal - 1)), this.transform) as GameObject;
+			GameObject gun = Instantiate(Resources.Load("GunDrone/Gun_" + (gunType - 1) + "_" + (gunVal - 1)), this.transform) as GameObject;
 
-			number = number1;
+			number = gunType;
 		}
 
 		// Without a gun, number stays 0 and the type passed is -1, but SetGunFeatures then hides
