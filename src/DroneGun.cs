@@ -190,7 +190,7 @@ public class DroneGun : MonoBehaviour
             if (_type == Type.Type_1 || _type == Type.Type_2)//стрельба из снарядных пушек
             {
                 speedFire -= Time.deltaTime;
-                // Only decremented here. This value is never read in the code shown.
+                // Only decremented here; nothing reads this value.
                 fire -= Time.deltaTime;
 
                 if (speedFire < 0)

@@ -34,7 +34,7 @@ public class EnemyGun : MonoBehaviour
     public bool fireGun;
     private float speedFire;
     /// <summary>
-    /// Never read in the code shown.
+    /// Never read.
     /// </summary>
     private float fire;
 
