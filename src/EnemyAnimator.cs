@@ -253,27 +253,27 @@ public class EnemyAnimator : MonoBehaviour
         int _anim = -1;
         if (_animator.GetCurrentAnimatorStateInfo(0).IsName("Idle"))
         {
-            _anim = 0;
+            _anim = (int)States.Idle;
         }
         if (_animator.GetCurrentAnimatorStateInfo(0).IsName("Riffle_walk"))
         {
-            _anim = 1;
+            _anim = (int)States.Walk;
         }
         if (_animator.GetCurrentAnimatorStateInfo(0).IsName("left_45"))
         {
-            _anim = 2;
+            _anim = (int)States.AngleL;
         }
         if (_animator.GetCurrentAnimatorStateInfo(0).IsName("right_45"))
         {
-            _anim = 3;
+            _anim = (int)States.AngleR;
         }
         if (_animator.GetCurrentAnimatorStateInfo(0).IsName("Riffle_run"))
         {
-            _anim = 4;
+            _anim = (int)States.Run;
         }
         if (_animator.GetCurrentAnimatorStateInfo(0).IsName("Smash"))
         {
-            _anim = 5;
+            _anim = (int)States.Smash;
         }
 
         return _anim;
