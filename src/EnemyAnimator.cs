@@ -37,8 +37,7 @@ public class EnemyAnimator : MonoBehaviour
     {
         // Every 10 to 30 seconds a random idle variant 1 to 4 is requested; Random.Range excludes
         // the int upper bound 5.
-        float _time = Random.Range(10f, 30f);
-        yield return new WaitForSeconds(_time);
+        yield return new WaitForSeconds(Random.Range(10f, 30f));
 
         int anim = Random.Range(1, 5);
 

@@ -420,8 +420,7 @@ public class EnemyController : MonoBehaviour
                 FirstTutorial.instance.DeadEnemy();
             }
 
-            Dictionary<string, object> _parameters = new Dictionary<string, object>();
-            Analytics.CustomEvent("Tutorial: Dead enemy in room: " + roomTutorial, _parameters);
+            Analytics.CustomEvent("Tutorial: Dead enemy in room: " + roomTutorial, new Dictionary<string, object>());
         }
 
         Statistic.Set(Statistic.ListStat.DeadEnemy, false);
