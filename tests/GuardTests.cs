@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.UI;
 using Xunit;
-using static JobsLevelTests;
+using static LevelPlayTests;
 using Object = UnityEngine.Object;
 
 /// <summary>

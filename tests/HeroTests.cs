@@ -17,7 +17,7 @@ public class HeroTests
     /// </summary>
     static ScoreLevel Level(string scene = null)
     {
-        ScoreLevel score = JobsLevelTests.Level(scene);
+        ScoreLevel score = LevelPlayTests.Level(scene);
         Quest.instance = ControlGame.instance.gameObject.AddComponent<Quest>();
         Quest.instance.listQuest.Add(new TypeQuest());
         NetworkAsync.Profile.ProfilePlayer profile = TestScene.Add<NetworkAsync.Profile.ProfilePlayer>("ProfilePlayer");
@@ -57,7 +57,7 @@ public class HeroTests
     /// <summary>The level-play tests' hero, with the main camera at a place and angle and his floor masks on every layer.</summary>
     static PlayerController Hero(Vector3 at, Vector3 eye, Vector3 angles)
     {
-        PlayerController player = JobsLevelTests.Hero(at);
+        PlayerController player = LevelPlayTests.Hero(at);
         Camera.main.transform.position = eye;
         Camera.main.transform.rotation = Quaternion.Euler(angles);
         TestScene.SetField(player, "floorMask", (LayerMask)~0);

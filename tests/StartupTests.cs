@@ -16,7 +16,7 @@ using Xunit;
 /// story, the base scene's bootstrap, profile writes, cloud restore from the menu,
 /// the feedback survey, push notifications, anti-cheat bans and the debug console.
 /// </summary>
-public class JobsBootTests
+public class StartupTests
 {
     static readonly HttpClient http = new HttpClient();
 

@@ -17,7 +17,7 @@ using ChatRoom = NetworkAsync.Chat.Chat;
 /// (screen, bank, chat) and another player's profile, each through the game's own entry points
 /// against the game server stand-in.
 /// </summary>
-public class JobsSocialTests
+public class BaseAndAllianceTests
 {
     static readonly HttpClient http = new HttpClient();
 

@@ -14,7 +14,7 @@ using Xunit;
 /// battles, finding a rival and attacking, attack log and revenge, the level run
 /// and the level finish with its reward.
 /// </summary>
-public class JobsRaidTests
+public class RaidTests
 {
     static readonly HttpClient http = new HttpClient();
 

@@ -10,7 +10,7 @@ using Xunit;
 /// One test per part of level play: stealth, guards, hacking, loot,
 /// timer bombs, the drone and the tutorial level.
 /// </summary>
-public class JobsLevelTests
+public class LevelPlayTests
 {
     /// <summary>
     /// Empties a reference the scene leaves unset but Host.Fill filled (runtime links such as the

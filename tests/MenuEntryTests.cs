@@ -11,7 +11,7 @@ using Xunit;
 /// The menu: the state pulled from the server on menu entry and
 /// fanned out to the menu, and the main-menu guided tutorial.
 /// </summary>
-public class JobsMenuTests
+public class MenuEntryTests
 {
     static readonly HttpClient http = new HttpClient();
 

@@ -13,7 +13,7 @@ using Xunit;
 /// info transcript, locked info, level-up award, menu inventory, upgrades,
 /// statistics, quests and settings.
 /// </summary>
-public class JobsEconomyTests
+public class EconomyTests
 {
     // A clean player save in a fresh data folder.
     static void Fresh()
